@@ -1,0 +1,685 @@
+namespace Fonts
+{
+    using FontShared;
+    using Microsoft.Xna.Framework;
+    using Microsoft.Xna.Framework.Graphics;
+    using System;
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// Draws strings from one bitmap font sheet by looking up a fixed source rectangle per
+    /// character. Every glyph cell is 19 pixels wide and 27 high, and a space advances 9 pixels.
+    /// </summary>
+    public class Lucida_Console_20
+    {
+        private Texture2D m_texture;
+        private Align m_defaultalign;
+        private float m_defaultrotation;
+        private float m_defaultdepth;
+        private SpriteEffects m_defaulteffects;
+        private List<BackgroundsToRender> m_backgroundImages = new List<BackgroundsToRender>();
+        private Texture2D m_defaultbackground;
+        private Color m_defaultcolor = Color.White;
+        private Vector2 m_defaultsize = new Vector2(1f, 1f);
+        private SpriteBatch m_spriteBatch;
+
+        /// <summary>
+        /// The sprite batch is stored, not begun here. Callers must have Begin called on it before
+        /// any DrawText call and End afterwards. A null background image leaves the default
+        /// background unset.
+        /// </summary>
+        public Lucida_Console_20(Texture2D texture, ref SpriteBatch spriteBatch, Texture2D backgroundImage)
+        {
+            this.m_texture = texture;
+            this.m_spriteBatch = spriteBatch;
+            if (backgroundImage != null)
+            {
+                this.m_defaultbackground = backgroundImage;
+            }
+        }
+
+        public void DrawText(string text, Vector2 position, FontStyle style)
+        {
+            this.DrawText(text, position, style, this.m_defaultcolor);
+        }
+
+        public void DrawText(string text, Vector2 position, FontStyle style, Color color)
+        {
+            this.DrawText(text, position, style, color, this.m_defaultalign);
+        }
+
+        public void DrawText(string text, Vector2 position, FontStyle style, Color color, Align align)
+        {
+            this.DrawText(text, position, style, color, align, this.m_defaultsize);
+        }
+
+        public void DrawText(string text, Vector2 position, FontStyle style, Color color, Align align, Vector2 size)
+        {
+            this.DrawText(text, position, style, color, align, size, this.m_defaultrotation);
+        }
+
+        public void DrawText(string text, Vector2 position, FontStyle style, Color color, Align align, Vector2 size, float rotation)
+        {
+            this.DrawText(text, position, style, color, align, size, rotation, this.m_defaultdepth);
+        }
+
+        public void DrawText(string text, Vector2 position, FontStyle style, Color color, Align align, Vector2 size, float rotation, float depth)
+        {
+            this.DrawText(text, position, style, color, align, size, rotation, depth, this.m_defaulteffects);
+        }
+
+        /// <summary>
+        /// Passing a one-element zero array means that no extra per-character spacing is applied.
+        /// </summary>
+        public void DrawText(string text, Vector2 position, FontStyle style, Color color, Align align, Vector2 size, float rotation, float depth, SpriteEffects effects)
+        {
+            this.DrawText(text, position, style, color, align, size, rotation, depth, effects, new int[1]);
+        }
+
+        /// <summary>
+        /// Draws the text and returns its bounding rectangle. Each character in XOffsets adds that
+        /// many pixels after the character at the same index. Indices count every character,
+        /// including spaces and newlines. A shorter array simply stops adding offsets.
+        /// </summary>
+        public Rectangle DrawText(string text, Vector2 position, FontStyle style, Color color, Align align, Vector2 size, float rotation, float depth, SpriteEffects effects, int[] XOffsets)
+        {
+            char[] chArray = text.ToCharArray();
+            Vector2 cursor = position;
+            bool newLine = false;
+            Vector2 scale = size;
+            int startIndex = 0;
+            int maxX = 0;
+            // Only characters other than space and newline get a slot. Every slot is filled by the
+            // loop below, so the array is never left with empty entries.
+            int charCount = text.Replace("\n", "").Replace(" ", "").ToCharArray().Length;
+            FontCharacter[] characters = new FontCharacter[charCount];
+            int charIndex = 0;
+            int drawnCount = 0;
+            foreach (char ch in chArray)
+            {
+                // A character not in the table gets an empty rectangle. It still takes a slot and
+                // is drawn with zero size, and it does not advance the cursor.
+                Rectangle rectangle = this.GetRectangle(style, ch);
+                if (ch == '\n')
+                {
+                    newLine = true;
+                }
+                else if (ch != ' ')
+                {
+                    characters[drawnCount] = new FontCharacter(rectangle, cursor, color, Vector2.One, scale, depth, rotation, effects);
+                    drawnCount++;
+                }
+                // The advance is truncated to whole pixels at each step. At scale 0.5 a glyph 19
+                // pixels wide advances 9 pixels, not 9.5.
+                cursor.X += (int) (rectangle.Width * size.X);
+                if (XOffsets.Length > charIndex)
+                {
+                    cursor.X += XOffsets[charIndex];
+                }
+                // maxX is the furthest right edge reached on any line. It is measured from screen
+                // x = 0, not from position.X.
+                if (cursor.X > maxX)
+                {
+                    maxX = (int) cursor.X;
+                }
+                // The line break is applied after the newline's own advance. The newline's width
+                // is 0, so only its XOffsets entry can shift the cursor before it resets to
+                // position.X.
+                if (newLine)
+                {
+                    cursor.Y += (int) (rectangle.Height * size.Y);
+                    cursor.X = position.X;
+                    newLine = false;
+                }
+                charIndex++;
+            }
+            // With empty or whitespace-only text, characters is empty, so minX, minY and maxY all
+            // stay 0.
+            int minX = 0;
+            int minY = 0;
+            int maxY = 0;
+            int offset = 0;
+            for (int i = 0; i < characters.Length; i++)
+            {
+                if (i >= startIndex)
+                {
+                    if (i == startIndex)
+                    {
+                        minX = (int) characters[i].position.X;
+                    }
+                    if (characters[i].position.X < minX)
+                    {
+                        minX = (int) characters[i].position.X;
+                    }
+                }
+            }
+            for (int i = 0; i < characters.Length; i++)
+            {
+                if (i >= startIndex)
+                {
+                    if (i == startIndex)
+                    {
+                        minY = (int) characters[i].position.Y;
+                    }
+                    if (characters[i].position.Y < minY)
+                    {
+                        minY = (int) characters[i].position.Y;
+                    }
+                    // maxY is only updated when a glyph's top is lower than the current maxY, and
+                    // it is then set to that glyph's bottom edge.
+                    if (characters[i].position.Y > maxY)
+                    {
+                        maxY = (int) characters[i].position.Y + (int) (characters[i].sourceRect.Height * characters[i].scale.Y);
+                    }
+                }
+            }
+            switch (align)
+            {
+                // Shifts left by half of (maxX - minX). For a single line starting at x = 100 and
+                // ending at 300, the offset is 100, so the text spans 0 to 200. This means it
+                // centres on position.X only when position.X is at half the span.
+                case Align.Center:
+                    offset = (maxX - minX) / 2;
+                    for (int i = 0; i < characters.Length; i++)
+                    {
+                        if (i >= startIndex)
+                        {
+                            characters[i].position.X -= offset;
+                        }
+                    }
+                    break;
+
+                // Moves the text so that its furthest right edge lands on position.X. Starting at
+                // 100 and ending at 300 gives an offset of -200.
+                case Align.Right:
+                    offset = (int) position.X - maxX;
+                    for (int i = 0; i < characters.Length; i++)
+                    {
+                        if (i >= startIndex)
+                        {
+                            characters[i].position.X += offset;
+                        }
+                    }
+                    break;
+            }
+            // The characters are drawn before the size is measured, so the returned rectangle
+            // never affects what is drawn.
+            this.DrawTextToRender(ref characters);
+            Vector2 measured = this.MeasureText(text, size, style, XOffsets);
+            // Subtracting offset undoes the centre shift for X. For Right alignment, offset is
+            // negative, so the X value moves further right instead. Width and height come from
+            // MeasureText, not from the glyph extents.
+            return new Rectangle(minX - offset, minY, (int) measured.X, (int) measured.Y);
+        }
+
+        /// <summary>
+        /// Gives the source rectangle in the font texture. Coordinates are fixed to the current
+        /// sheet layout, so changing the texture means changing this table. Only the Regular style
+        /// is mapped.
+        /// </summary>
+        private Rectangle GetRectangle(FontStyle style, char a)
+        {
+            if (style == FontStyle.Regular)
+            {
+                switch (a)
+                {
+                    case ' ':
+                        return new Rectangle(0, 0, 9, 0x1b);
+
+                    case '+':
+                        return new Rectangle(0x4a, 0xd9, 0x13, 0x1b);
+
+                    case ',':
+                        return new Rectangle(0x152, 0x7c, 0x13, 0x1b);
+
+                    case '-':
+                        return new Rectangle(0xce, 0x9b, 0x13, 0x1b);
+
+                    case '.':
+                        return new Rectangle(0x173, 0x7c, 0x13, 0x1b);
+
+                    case '/':
+                        return new Rectangle(0x194, 0x7c, 0x13, 0x1b);
+
+                    case '0':
+                        return new Rectangle(8, 0x7c, 0x13, 0x1b);
+
+                    case '1':
+                        return new Rectangle(0x29, 0x7c, 0x13, 0x1b);
+
+                    case '2':
+                        return new Rectangle(0x4a, 0x7c, 0x13, 0x1b);
+
+                    case '3':
+                        return new Rectangle(0x6b, 0x7c, 0x13, 0x1b);
+
+                    case '4':
+                        return new Rectangle(140, 0x7c, 0x13, 0x1b);
+
+                    case '5':
+                        return new Rectangle(0xad, 0x7c, 0x13, 0x1b);
+
+                    case '6':
+                        return new Rectangle(0xce, 0x7c, 0x13, 0x1b);
+
+                    case '7':
+                        return new Rectangle(0xef, 0x7c, 0x13, 0x1b);
+
+                    case '8':
+                        return new Rectangle(0x110, 0x7c, 0x13, 0x1b);
+
+                    case '9':
+                        return new Rectangle(0x131, 0x7c, 0x13, 0x1b);
+
+                    case ':':
+                        return new Rectangle(0x173, 0x9b, 0x13, 0x1b);
+
+                    case ';':
+                        return new Rectangle(8, 0x9b, 0x13, 0x1b);
+
+                    case '<':
+                        return new Rectangle(0x110, 0x9b, 0x13, 0x1b);
+
+                    case '=':
+                        return new Rectangle(0xef, 0x9b, 0x13, 0x1b);
+
+                    case '>':
+                        return new Rectangle(0x131, 0x9b, 0x13, 0x1b);
+
+                    case '?':
+                        return new Rectangle(0x152, 0x9b, 0x13, 0x1b);
+
+                    case '@':
+                        return new Rectangle(0xad, 0xba, 0x13, 0x1b);
+
+                    case 'A':
+                        return new Rectangle(8, 0x3e, 0x13, 0x1b);
+
+                    case 'B':
+                        return new Rectangle(0x29, 0x3e, 0x13, 0x1b);
+
+                    case 'C':
+                        return new Rectangle(0x4a, 0x3e, 0x13, 0x1b);
+
+                    case 'D':
+                        return new Rectangle(0x6b, 0x3e, 0x13, 0x1b);
+
+                    case 'E':
+                        return new Rectangle(140, 0x3e, 0x13, 0x1b);
+
+                    case 'F':
+                        return new Rectangle(0xad, 0x3e, 0x13, 0x1b);
+
+                    case 'G':
+                        return new Rectangle(0xce, 0x3e, 0x13, 0x1b);
+
+                    case 'H':
+                        return new Rectangle(0xef, 0x3e, 0x13, 0x1b);
+
+                    case 'I':
+                        return new Rectangle(0x110, 0x3e, 0x13, 0x1b);
+
+                    case 'J':
+                        return new Rectangle(0x131, 0x3e, 0x13, 0x1b);
+
+                    case 'K':
+                        return new Rectangle(0x152, 0x3e, 0x13, 0x1b);
+
+                    case 'L':
+                        return new Rectangle(0x173, 0x3e, 0x13, 0x1b);
+
+                    case 'M':
+                        return new Rectangle(0x194, 0x3e, 0x13, 0x1b);
+
+                    case 'N':
+                        return new Rectangle(8, 0x5d, 0x13, 0x1b);
+
+                    case 'O':
+                        return new Rectangle(0x29, 0x5d, 0x13, 0x1b);
+
+                    case 'P':
+                        return new Rectangle(0x4a, 0x5d, 0x13, 0x1b);
+
+                    case 'Q':
+                        return new Rectangle(0x6b, 0x5d, 0x13, 0x1b);
+
+                    case 'R':
+                        return new Rectangle(140, 0x5d, 0x13, 0x1b);
+
+                    case 'S':
+                        return new Rectangle(0xad, 0x5d, 0x13, 0x1b);
+
+                    case 'T':
+                        return new Rectangle(0xce, 0x5d, 0x13, 0x1b);
+
+                    case 'U':
+                        return new Rectangle(0xef, 0x5d, 0x13, 0x1b);
+
+                    case 'V':
+                        return new Rectangle(0x110, 0x5d, 0x13, 0x1b);
+
+                    case 'W':
+                        return new Rectangle(0x131, 0x5d, 0x13, 0x1b);
+
+                    case 'X':
+                        return new Rectangle(0x152, 0x5d, 0x13, 0x1b);
+
+                    case 'Y':
+                        return new Rectangle(0x173, 0x5d, 0x13, 0x1b);
+
+                    case 'Z':
+                        return new Rectangle(0x194, 0x5d, 0x13, 0x1b);
+
+                    case '[':
+                        return new Rectangle(0x4a, 0x9b, 0x13, 0x1b);
+
+                    case '\\':
+                        return new Rectangle(140, 0x9b, 0x13, 0x1b);
+
+                    case ']':
+                        return new Rectangle(0x6b, 0x9b, 0x13, 0x1b);
+
+                    case '^':
+                        return new Rectangle(0x131, 0xba, 0x13, 0x1b);
+
+                    case '_':
+                        return new Rectangle(0x29, 0xd9, 0x13, 0x1b);
+
+                    case '`':
+                        return new Rectangle(0xad, 0x9b, 0x13, 0x1b);
+
+                    case 'a':
+                        return new Rectangle(8, 0, 0x13, 0x1b);
+
+                    case 'b':
+                        return new Rectangle(0x29, 0, 0x13, 0x1b);
+
+                    case 'c':
+                        return new Rectangle(0x4a, 0, 0x13, 0x1b);
+
+                    case 'd':
+                        return new Rectangle(0x6b, 0, 0x13, 0x1b);
+
+                    case 'e':
+                        return new Rectangle(140, 0, 0x13, 0x1b);
+
+                    case 'f':
+                        return new Rectangle(0xad, 0, 0x13, 0x1b);
+
+                    case 'g':
+                        return new Rectangle(0xce, 0, 0x13, 0x1b);
+
+                    case 'h':
+                        return new Rectangle(0xef, 0, 0x13, 0x1b);
+
+                    case 'i':
+                        return new Rectangle(0x110, 0, 0x13, 0x1b);
+
+                    case 'j':
+                        return new Rectangle(0x131, 0, 0x13, 0x1b);
+
+                    case 'k':
+                        return new Rectangle(0x152, 0, 0x13, 0x1b);
+
+                    case 'l':
+                        return new Rectangle(0x173, 0, 0x13, 0x1b);
+
+                    case 'm':
+                        return new Rectangle(0x194, 0, 0x13, 0x1b);
+
+                    case 'n':
+                        return new Rectangle(8, 0x1f, 0x13, 0x1b);
+
+                    case 'o':
+                        return new Rectangle(0x29, 0x1f, 0x13, 0x1b);
+
+                    case 'p':
+                        return new Rectangle(0x4a, 0x1f, 0x13, 0x1b);
+
+                    case 'q':
+                        return new Rectangle(0x6b, 0x1f, 0x13, 0x1b);
+
+                    case 'r':
+                        return new Rectangle(140, 0x1f, 0x13, 0x1b);
+
+                    case 's':
+                        return new Rectangle(0xad, 0x1f, 0x13, 0x1b);
+
+                    case 't':
+                        return new Rectangle(0xce, 0x1f, 0x13, 0x1b);
+
+                    case 'u':
+                        return new Rectangle(0xef, 0x1f, 0x13, 0x1b);
+
+                    case 'v':
+                        return new Rectangle(0x110, 0x1f, 0x13, 0x1b);
+
+                    case 'w':
+                        return new Rectangle(0x131, 0x1f, 0x13, 0x1b);
+
+                    case 'x':
+                        return new Rectangle(0x152, 0x1f, 0x13, 0x1b);
+
+                    case 'y':
+                        return new Rectangle(0x173, 0x1f, 0x13, 0x1b);
+
+                    case 'z':
+                        return new Rectangle(0x194, 0x1f, 0x13, 0x1b);
+
+                    case '{':
+                        return new Rectangle(8, 0xba, 0x13, 0x1b);
+
+                    case '|':
+                        return new Rectangle(0x4a, 0xba, 0x13, 0x1b);
+
+                    case '}':
+                        return new Rectangle(0x29, 0xba, 0x13, 0x1b);
+
+                    case '~':
+                        return new Rectangle(0x6b, 0xba, 0x13, 0x1b);
+
+                    case '!':
+                        return new Rectangle(140, 0xba, 0x13, 0x1b);
+
+                    case '\'':
+                        return new Rectangle(0x29, 0x9b, 0x13, 0x1b);
+
+                    case '"':
+                        return new Rectangle(0x194, 0x9b, 0x13, 0x1b);
+
+                    case '#':
+                        return new Rectangle(0xce, 0xba, 0x13, 0x1b);
+
+                    case '$':
+                        return new Rectangle(0xef, 0xba, 0x13, 0x1b);
+
+                    case '%':
+                        return new Rectangle(0x110, 0xba, 0x13, 0x1b);
+
+                    case '&':
+                        return new Rectangle(0x152, 0xba, 0x13, 0x1b);
+
+                    case '(':
+                        return new Rectangle(0x194, 0xba, 0x13, 0x1b);
+
+                    case ')':
+                        return new Rectangle(8, 0xd9, 0x13, 0x1b);
+
+                    case '*':
+                        return new Rectangle(0x173, 0xba, 0x13, 0x1b);
+
+                    // A newline keeps a full line height but has no width. MeasureText relies on
+                    // this height to step down a line.
+                    case '\n':
+                        return new Rectangle(0, 0, 0, 0x1b);
+                }
+            }
+            // The fallback for unmapped characters is zero-sized, so they take up no space when
+            // measured.
+            return new Rectangle(0, 0, 0, 0);
+        }
+
+        public Vector2 MeasureText(string text, Vector2 scale, FontStyle style)
+        {
+            return this.MeasureText(text, scale, style, new int[1]);
+        }
+
+        /// <summary>
+        /// Returns the width of the widest line and the total height. One line is 27 × scale.Y, and
+        /// every newline adds another line, including a trailing newline. With scale 1, "ab\ncd"
+        /// measures 38 by 54. Any exception, such as null text or null XOffsets, is swallowed and
+        /// the partial size is returned.
+        /// </summary>
+        public Vector2 MeasureText(string text, Vector2 scale, FontStyle style, int[] XOffsets)
+        {
+            Vector2 vector = new Vector2();
+            try
+            {
+                bool newLine = false;
+                float maxWidth = 0f;
+                int index = 0;
+                foreach (char ch in text.ToCharArray())
+                {
+                    Rectangle rectangle = this.GetRectangle(style, ch);
+                    switch (ch)
+                    {
+                        case '\n':
+                            newLine = true;
+                            break;
+                    }
+                    vector.X += (int) (rectangle.Width * scale.X);
+                    if (XOffsets.Length > index)
+                    {
+                        vector.X += XOffsets[index];
+                    }
+                    // This counts the first line's height exactly once, using the height of the
+                    // first character. An unmapped first character gives 0, so the next character
+                    // tries again.
+                    if (vector.Y == 0f)
+                    {
+                        vector.Y += (int) (rectangle.Height * scale.Y);
+                    }
+                    if (newLine)
+                    {
+                        // The line width is recorded before X resets. The last line is then
+                        // compared after the loop.
+                        if (vector.X > maxWidth)
+                        {
+                            maxWidth = vector.X;
+                        }
+                        vector.Y += (int) (rectangle.Height * scale.Y);
+                        vector.X = 0f;
+                        newLine = false;
+                    }
+                    index++;
+                }
+                if (maxWidth > vector.X)
+                {
+                    vector.X = maxWidth;
+                }
+            }
+            catch
+            {
+            }
+            return vector;
+        }
+
+        public Color DefaultColor
+        {
+            set
+            {
+                this.m_defaultcolor = value;
+            }
+        }
+
+        public Align DefaultAlignment
+        {
+            set
+            {
+                this.m_defaultalign = value;
+            }
+        }
+
+        public Vector2 DefaultSize
+        {
+            set
+            {
+                this.m_defaultsize = value;
+            }
+        }
+
+        public float DefaultRotation
+        {
+            set
+            {
+                this.m_defaultrotation = value;
+            }
+        }
+
+        public float DefaultDepth
+        {
+            set
+            {
+                this.m_defaultdepth = value;
+            }
+        }
+
+        public SpriteEffects DefaultSpriteEffects
+        {
+            set
+            {
+                this.m_defaulteffects = value;
+            }
+        }
+
+        /// <summary>
+        /// Draws the glyphs first, then any queued background images, and then empties the queue so
+        /// each background is drawn only once. Exceptions from drawing are swallowed, so a draw
+        /// failure shows no text rather than stopping the frame.
+        /// </summary>
+        private void DrawTextToRender(ref FontCharacter[] characters)
+        {
+            try
+            {
+                if ((characters.Length + this.m_backgroundImages.Count) <= 0)
+                {
+                    return;
+                }
+                // Without a sprite batch, nothing is drawn and queued backgrounds stay in the
+                // list.
+                if (this.m_spriteBatch == null)
+                {
+                    return;
+                }
+                for (int i = 0; i < characters.Length; i++)
+                {
+                    this.m_spriteBatch.Draw(this.Texture, characters[i].position, new Rectangle?(characters[i].sourceRect), characters[i].color, characters[i].rotation, characters[i].origin, characters[i].scale, characters[i].effects, characters[i].layerDepth);
+                }
+                foreach (BackgroundsToRender render in this.m_backgroundImages)
+                {
+                    this.m_spriteBatch.Draw(render.texture, render.position, new Rectangle?(new Rectangle(0, 0, render.texture.Width, render.texture.Height)), render.color, render.rotation, Vector2.One, SpriteEffects.None, render.layerDepth);
+                }
+                this.m_backgroundImages.Clear();
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private Texture2D Texture
+        {
+            get
+            {
+                return this.m_texture;
+            }
+        }
+
+        /// <summary>
+        /// Only Regular exists, and GetRectangle returns empty rectangles for any other value.
+        /// </summary>
+        public enum FontStyle
+        {
+            Regular
+        }
+    }
+}
