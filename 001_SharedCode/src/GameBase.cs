@@ -30,7 +30,6 @@ namespace SharedCode {
             graphics.PreferMultiSampling  = true;
             graphics.PreferredBackBufferWidth    = Shared.mBounds2D_Screen.Width;
             graphics.PreferredBackBufferHeight   = Shared.mBounds2D_Screen.Height;
-            graphics.MinimumPixelShaderProfile   = ShaderProfile.PS_2_0;
             
             Components.Add(new GamerServicesComponent(this));
             

@@ -10,8 +10,8 @@ namespace SharedCode
     /// </summary>
     public class Rumble
     {
-        public enum Internval { Minutes, Seconds, Milliseconds }
-        public enum OrderType { sequential, asynchronous }
+        public enum Internval { Minutes, Seconds, Milliseconds, ByTime = Milliseconds, Long = Milliseconds }
+        public enum OrderType { sequential, asynchronous, ClearAdd = sequential, Insert = asynchronous }
 
         internal PlayerIndex m_index;
         internal Vector2 m_vibration;

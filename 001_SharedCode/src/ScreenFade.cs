@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 #endregion
 
 namespace SharedCode
@@ -30,8 +29,6 @@ namespace SharedCode
 		#region Properties
 
 		public RenderTarget2D m_renderTarget;
-		DepthStencilBuffer m_depthStencilBuffer;
-		DepthStencilBuffer m_defaultBuffer;
 
 		TimeSpan	m_lastIncrement;
 
@@ -92,8 +89,9 @@ namespace SharedCode
 		#region Constructors
 
 		/// <summary>
-		/// Builds a depth buffer sized and sampled like the render target so BeginDraw can swap it
-		/// in. Any exception here is only logged, leaving a half-built instance.
+		/// The render target carries its own depth buffer, so it should be created with one (for
+		/// example DepthFormat.Depth24Stencil8). Any exception here is only logged, leaving a
+		/// half-built instance.
 		/// </summary>
 		public ScreenFade(
 			RenderTarget2D renderTarget,
@@ -102,14 +100,6 @@ namespace SharedCode
 			try
 			{
 				m_renderTarget = renderTarget;
-
-				m_depthStencilBuffer = new DepthStencilBuffer(
-					renderTarget.GraphicsDevice,
-					renderTarget.Width,
-					renderTarget.Height,
-					renderTarget.GraphicsDevice.DepthStencilBuffer.Format,
-					renderTarget.MultiSampleType,
-					renderTarget.MultiSampleQuality);
 				m_currentAlpha = currentAlpha;
 			}
 			catch (Exception e)
@@ -125,14 +115,6 @@ namespace SharedCode
 			try
 			{
 				m_renderTarget = renderTarget;
-
-				m_depthStencilBuffer = new DepthStencilBuffer(
-					renderTarget.GraphicsDevice,
-					renderTarget.Width,
-					renderTarget.Height,
-					renderTarget.GraphicsDevice.DepthStencilBuffer.Format,
-					renderTarget.MultiSampleType,
-					renderTarget.MultiSampleQuality);
 				m_currentAlpha = currentAlpha;
 				m_baseColor = color;
 			}
@@ -342,15 +324,13 @@ namespace SharedCode
 		#region Drawing methods
 
 		/// <summary>
-		/// Must be paired with EndDraw, which restores the depth buffer saved here.
+		/// Must be paired with EndDraw, which draws to the back buffer again.
 		/// </summary>
 		public void BeginDraw(GraphicsDevice graphicsDevice)
 		{
 			try
 			{
-				graphicsDevice.SetRenderTarget(0, m_renderTarget);
-				m_defaultBuffer = graphicsDevice.DepthStencilBuffer;
-				graphicsDevice.DepthStencilBuffer = m_depthStencilBuffer;
+				graphicsDevice.SetRenderTarget(m_renderTarget);
 
 				graphicsDevice.Clear(Color.Black);
 			}
@@ -363,8 +343,7 @@ namespace SharedCode
 		{
 			try
 			{
-				graphicsDevice.SetRenderTarget(0, null);
-				graphicsDevice.DepthStencilBuffer = m_defaultBuffer;
+				graphicsDevice.SetRenderTarget(null);
 			}
 			catch (Exception e)
 			{
@@ -375,8 +354,8 @@ namespace SharedCode
 
 		#region Unload
 		/// <summary>
-		/// Only the render target is disposed; the depth stencil buffer is left as is. A second
-		/// call throws on null and is only logged.
+		/// Disposes the render target (and with it its depth buffer). A second call throws on null
+		/// and is only logged.
 		/// </summary>
 		public void UnloadContent()
 		{

@@ -198,6 +198,10 @@ namespace SharedCode
         public SpriteBase()
         {
         }
+        public SpriteBase(SpriteSettings SpriteSettings)
+            : this(SpriteSettings, null)
+        {
+        }
         public SpriteBase(SpriteSettings SpriteSettings, SpriteManagerBase manager)
         {
             try
@@ -384,8 +388,8 @@ namespace SharedCode
         }
         #endregion
         /// <summary>
-        /// Must pair with EffectEnd around Draw3DContent's shared-effect path. The passes end in
-        /// reverse order of how they begin.
+        /// Pairs with EffectEnd around Draw3DContent's shared-effect path. The pass is applied
+        /// again before each mesh is drawn, so EffectEnd has nothing to end.
         /// </summary>
         public static void EffectBegin()
         {
@@ -393,8 +397,7 @@ namespace SharedCode
             {
                 if (SpriteBase.mBasicEffect != null)
                 {
-                    SpriteBase.mBasicEffect.Begin();
-                    SpriteBase.mBasicEffect.Techniques[0].Passes[0].Begin();       
+                    SpriteBase.mBasicEffect.Techniques[0].Passes[0].Apply();
                 }
             }
             catch (Exception ex)
@@ -404,18 +407,7 @@ namespace SharedCode
         }
         public static void EffectEnd()
         {
-            try
-            {
-                if (SpriteBase.mBasicEffect != null)
-                {
-                    SpriteBase.mBasicEffect.Techniques[0].Passes[0].End();
-                    SpriteBase.mBasicEffect.End();
-                }
-            }
-            catch (Exception ex)
-            {
-                Error.Write_Ex(ex);
-            }
+            // An applied pass needs no ending.
         }
         public virtual void Activate()
         {
@@ -1371,9 +1363,9 @@ namespace SharedCode
                             else
                             {
                                 // With no texture override, the texture is read from each mesh's
-                                // first effect through the "BasicTexture" parameter, so the shared
+                                // first effect through the "Texture" parameter, so the shared
                                 // effect draws the mesh with its own texture.
-                                SpriteBase.mBasicEffect.Texture = (Texture2D)model.Meshes[i].Effects[0].Parameters["BasicTexture"].GetValueTexture2D();
+                                SpriteBase.mBasicEffect.Texture = (Texture2D)model.Meshes[i].Effects[0].Parameters["Texture"].GetValueTexture2D();
                             }
                             SpriteBase.mBasicEffect.Alpha = m_SpriteSettings.m_BasicEffectSettings.m_Alpha;
                             SpriteBase.mBasicEffect.AmbientLightColor = m_SpriteSettings.m_BasicEffectSettings.m_AmbientLightColor;
@@ -1410,20 +1402,18 @@ namespace SharedCode
                                 SpriteBase.mBasicEffect.DirectionalLight2.Enabled = m_SpriteSettings.m_BasicEffectSettings.m_DirectionalLight2_Enabled;
                                 SpriteBase.mBasicEffect.DirectionalLight2.SpecularColor = m_SpriteSettings.m_BasicEffectSettings.m_DirectionalLight2_SpecularColor;
                             }
-                            // Property changes made inside an active pass reach the device only
-                            // after CommitChanges, and this runs between EffectBegin and
-                            // EffectEnd, so the commit has to come before the draw calls below.
-                            SpriteBase.mBasicEffect.CommitChanges();
+                            // Property changes reach the device only when the pass is applied,
+                            // so it has to be applied before the draw calls below.
+                            SpriteBase.mBasicEffect.CurrentTechnique.Passes[0].Apply();
                             foreach (ModelMeshPart j in model.Meshes[i].MeshParts)
                             {
                                 // Mesh parts with no primitives are skipped, so no draw call is
                                 // issued for an empty part.
                                 if (j.PrimitiveCount > 0)
                                 {
-                                    Shared.mGame.GraphicsDevice.VertexDeclaration = j.VertexDeclaration;
-                                    Shared.mGame.GraphicsDevice.Vertices[0].SetSource(model.Meshes[i].VertexBuffer, j.StreamOffset, j.VertexStride);
-                                    Shared.mGame.GraphicsDevice.Indices = model.Meshes[i].IndexBuffer;
-                                    Shared.mGame.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, j.BaseVertex, 0, j.NumVertices, j.StartIndex, j.PrimitiveCount);
+                                    Shared.mGame.GraphicsDevice.SetVertexBuffer(j.VertexBuffer);
+                                    Shared.mGame.GraphicsDevice.Indices = j.IndexBuffer;
+                                    Shared.mGame.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, j.VertexOffset, j.StartIndex, j.PrimitiveCount);
                                 }
                             }
                         }
@@ -1473,7 +1463,6 @@ namespace SharedCode
                                     be.DirectionalLight2.Enabled = m_SpriteSettings.m_BasicEffectSettings.m_DirectionalLight2_Enabled;
                                     be.DirectionalLight2.SpecularColor = m_SpriteSettings.m_BasicEffectSettings.m_DirectionalLight2_SpecularColor;
                                 }
-                                be.CommitChanges();
                             }
                             model.Meshes[i].Draw();
                         }

@@ -37,7 +37,7 @@ namespace SharedCode
         public SoundEffectInstance m_ImpactSoundInstance = null;
         #endregion
 
-        public Acceleration m_Acceleration = null;
+        public Acceleration m_Acceleration = new Acceleration();
 
         public int m_AllSpriteManagersIndex = -1;
 
@@ -84,9 +84,9 @@ namespace SharedCode
                     m_model = LoadedModels.Load(Shared.Content, m_SpriteSettings.m_ModelPath);
                     // The texture is read from the first effect of the first mesh. The explicit
                     // texture path below is only used when the model supplied none.
-                    if (m_model != null && m_model.Meshes[0].Effects[0].Parameters["BasicTexture"].GetValueTexture2D() != null)
+                    if (m_model != null && m_model.Meshes[0].Effects[0].Parameters["Texture"].GetValueTexture2D() != null)
                     {
-                        m_modelTexture = m_model.Meshes[0].Effects[0].Parameters["BasicTexture"].GetValueTexture2D();
+                        m_modelTexture = m_model.Meshes[0].Effects[0].Parameters["Texture"].GetValueTexture2D();
                     }
                 }
                 if (!String.IsNullOrEmpty(m_SpriteSettings.m_ModelTexturePath) && m_modelTexture == null)

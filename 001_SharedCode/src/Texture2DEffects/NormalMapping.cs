@@ -31,7 +31,7 @@ namespace SharedCode.Texture2DEffects
 		{
             try
             {
-                Shared.mSpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, normalmapEffect);
 
                 Shared.mGame.GraphicsDevice.Textures[1] = normalMapTexture;
 
@@ -49,17 +49,10 @@ namespace SharedCode.Texture2DEffects
                 normalmapEffect.Parameters["LightDirection"].SetValue(lightDir);
 
 
-                // The effect is begun after SpriteBatch.Begin and must stay active until
-                // SpriteBatch.End, because the deferred batch only submits its geometry at End.
-                normalmapEffect.Begin();
-                normalmapEffect.CurrentTechnique.Passes[0].Begin();
-
+                // The batch applies the effect when it submits its geometry at End.
                 Shared.mSpriteBatch.Draw(targetTexture, outputRectangle, textureColor);
 
                 Shared.mSpriteBatch.End();
-
-                normalmapEffect.CurrentTechnique.Passes[0].End();
-                normalmapEffect.End();
             }
             catch (Exception e)
             {

@@ -155,11 +155,11 @@ namespace EZFX.EZFX2D
         public override void Draw(GameTime gameTime)
         {
             // The component runs its own Begin, so the batch it shares must not already be open.
-            // This override has no matching End.
-            m_spriteBatch.Begin(m_ParticleEmitter2DBase.Settings.m_SpriteBlendMode);
+            m_spriteBatch.Begin(SpriteSortMode.Deferred, m_ParticleEmitter2DBase.Settings.m_SpriteBlendMode.ToBlendState());
 
             // draw the particle
             m_ParticleEmitter2DBase.DrawBase(ref m_spriteBatch, ref m_texture);
+            m_spriteBatch.End();
 
             base.Draw(gameTime);
         }

@@ -24,7 +24,10 @@ namespace Pong
             ShowRoundTime,
             ShowNewRecord_FastestWin,
             ShowNewRecord_LongestRound,
-            EndRound
+            EndRound,
+            // Names Paddle queues the new-record captions under; Screens draws them as these.
+            FastestRoundWon = ShowNewRecord_FastestWin,
+            LongestRoundSurvived = ShowNewRecord_LongestRound
         }
 
         public enum GameState
@@ -137,7 +140,20 @@ namespace Pong
             /// Length is the count of stats above it (10 here, members 0 to 9) and sizes arrays
             /// indexed by this enum, so new stats must go before it.
             /// </summary>
-            Length //leave at end of enum or index returns wrong
+            Length, //leave at end of enum or index returns wrong
+            // Alias with an explicit value, so Length keeps its count.
+            GamesPlayed = MatchesPlayed
+        }
+
+        /// <summary>
+        /// Names the ball code counts under; each indexes the same stats array as PlayerStats.
+        /// </summary>
+        public enum Stat
+        {
+            Goals = PlayerStats.RoundsWon,
+            Spawned = PlayerStats.RoundsPlayed,
+            BallContact = PlayerStats.ShotsHit,
+            WallBounces = PlayerStats.Deflections
         }
 
         public enum SearchProperties
@@ -145,7 +161,9 @@ namespace Pong
             CurrentBuild,
             SessionState,
             Difficulty, 
-            HostSide
+            HostSide,
+            // Not a slot: the match key written into slot CurrentBuild by both Create and BeginFind.
+            LocalMultiPlayer = 1
         }
 
         public enum BulletFiredArgs
@@ -205,7 +223,8 @@ namespace Pong
             Supercharged_Explanation3,
             Supercharged_Explanation4,
             Supercharged,
-            Finished
+            Finished,
+            Null = None
         }
     }
 }

@@ -2,6 +2,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SharedCode;
 using SharedCode.Particles2D;
+using MinMax = EZFX.SharedCode.MinMax;
+using MinMaxF = EZFX.SharedCode.MinMaxF;
 
 namespace Pong
 {

@@ -675,11 +675,11 @@ namespace Pong
         {
             try
             {
-                mVariables.graphics.GraphicsDevice.Clear(Microsoft.Xna.Framework.Graphics.Color.Black);
+                mVariables.graphics.GraphicsDevice.Clear(Microsoft.Xna.Framework.Color.Black);
 
                 if (Gamer.SignedInGamers.Count == 0)
                 {
-                    Shared.mSpriteBatch.Begin();
+                    Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                     string str = "No profile signed in!  \nPress the Xbox Guide Button on the controller to sign in.";
                     Vector2 posString = new Vector2(Shared.mBounds2D_Screen.Width * .5F, Shared.mBounds2D_Screen.Height * .5F);
                     posString.X -= mVariables.spriteFont_Arial.MeasureString(str).X * .5F;
@@ -692,7 +692,7 @@ namespace Pong
                 }
 
                 #region Draw Text Content
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 mVariables.mTextSpriteManager.Draw2DContent();
                 Shared.mSpriteBatch.End();
                 #endregion
@@ -746,7 +746,7 @@ namespace Pong
                 string[] strLines = Variables.mErrorMessage.Split('\n');
                 Vector2 vTextPosition = new Vector2(Shared.mBounds2D_Screen.Center.X, Shared.mBounds2D_Screen.Center.Y);
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 Shared.mSpriteBatch.Draw(Textures.mPongImages, Shared.mBounds2D_Screen, ImageRectangles.PongImages.WhiteBox, new Color(Color.Black, 150));
                 Shared.mSpriteBatch.Draw(Textures.mPongImages, new Rectangle(0, (int)vTextPosition.Y - 55, Shared.mBounds2D_Screen.Width, 50 + (25 * strLines.Length)), ImageRectangles.PongImages.WhiteBox, Color.Black);
@@ -782,7 +782,7 @@ namespace Pong
                 string[] strLines = Variables.mTrialMessage.Split('\n');
                 Vector2 vTextPosition = new Vector2(Shared.mBounds2D_Screen.Center.X, Shared.mBounds2D_Screen.Center.Y);
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 Shared.mSpriteBatch.Draw(Textures.mPongImages, Shared.mBounds2D_Screen, ImageRectangles.PongImages.WhiteBox, new Color(Color.Black, 150));
                 Shared.mSpriteBatch.Draw(Textures.mPongImages, new Rectangle(0, (int)vTextPosition.Y - 55, Shared.mBounds2D_Screen.Width, 50 + (25 * strLines.Length)), ImageRectangles.PongImages.WhiteBox, Color.Black);
 
@@ -815,7 +815,7 @@ namespace Pong
                 string[] strLines = "Are you sure you want to exit the Game?".Split('\n');
                 Vector2 vTextPosition = new Vector2(Shared.mBounds2D_Screen.Center.X, Shared.mBounds2D_Screen.Center.Y);
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 Shared.mSpriteBatch.Draw(Textures.mPongImages, Shared.mBounds2D_Screen, ImageRectangles.PongImages.WhiteBox, new Color(Color.Black, 150));
                 Shared.mSpriteBatch.Draw(Textures.mPongImages, new Rectangle(0, (int)vTextPosition.Y - 55, Shared.mBounds2D_Screen.Width, 50 + (25 * strLines.Length)), ImageRectangles.PongImages.WhiteBox, Color.Black);

@@ -73,7 +73,7 @@ namespace Pong
                 int _ySpacing = 38;
                 String _text = "";
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 Draw_Title();
 
@@ -331,7 +331,7 @@ namespace Pong
                 int _ySpacing = 38;
                 String _text = "";
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 Draw_Title();
 
@@ -458,7 +458,7 @@ namespace Pong
                 int _ySpacing = 38;
                 String _text = "";
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 Draw_Title();
 
@@ -552,7 +552,7 @@ namespace Pong
                 int _ySpacing = 38;
                 String _text = "";
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 Draw_Title();
 
@@ -663,7 +663,7 @@ namespace Pong
                 float _scale;
                 int _ySpacing;
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 _xFactor = 0.29f;
                 _scale = 0.9f;
@@ -817,7 +817,7 @@ namespace Pong
                 float _scale;
                 int _ySpacing;
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 _xFactor = 0.21f;
                 _scale = 0.9f;
@@ -1045,7 +1045,7 @@ namespace Pong
             {
                 Vector2 _pos;
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 _pos = new Vector2(Shared.mBounds2D_SafeArea.Left + 115, Shared.mBounds2D_Screen.Center.Y + 20);
                 Shared.mSpriteBatch.Draw(Textures.mPongImages, new Rectangle(0, (int)_pos.Y, Shared.mBounds2D_Screen.Width, 230), ImageRectangles.PongImages.whiteBar, new Color(0, 0, 0, 150));
@@ -1083,7 +1083,7 @@ namespace Pong
 
                 Shared.mSpriteBatch.End();
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 Draw_Title();
 
@@ -1123,7 +1123,7 @@ namespace Pong
         {
             try
             {
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 float _ySpacing = 30f;
                 String _text = "";
@@ -1208,7 +1208,7 @@ namespace Pong
         {
             try
             {
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 bool _canStart = false;
                 float _ySpacing = 75;
@@ -1455,7 +1455,7 @@ namespace Pong
                 int _endSpeed = 60;
                 bool _warn = false;
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 switch (mTutorialStep_SelectedItem)
                 {

@@ -10,7 +10,7 @@ namespace Pong
     /// to specify the position of the emitter, the ParticleSystem object, 
     /// and attributes that describe the speed of particle emission.
     /// </summary>
-    public class ParticleEmitter2D
+    public class TrailEmitter2D
     {
         /// <summary>
         /// The particle systems used for effects.
@@ -36,7 +36,7 @@ namespace Pong
         /// <summary>
         /// Constructs a new emitter.
         /// </summary>
-        public ParticleEmitter2D(ParticleSystem fire, ParticleSystem smoke, float particlesPerSecond, Vector2 initialPosition)
+        public TrailEmitter2D(ParticleSystem fire, ParticleSystem smoke, float particlesPerSecond, Vector2 initialPosition)
         {
             try
             {

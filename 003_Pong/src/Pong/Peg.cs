@@ -6,12 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using SharedCode;
-using SharedCode.DataStructures;
-using SharedCode.Cameras;
-using SharedCode.Particles;
 using SharedCode.Particles2D;
-using SharedCode.Shaders;
-using SharedCode.TerrainEngine;
 using SharedCode.Weapons;
 
 namespace Pong {

@@ -40,8 +40,8 @@ namespace Pong
                 minRotationSpeed = -MathHelper.PiOver4;
                 maxRotationSpeed = MathHelper.PiOver4;
 
-                // Set the SpriteBlendMode of this particle system to Additive.
-                spriteBlendMode = SpriteBlendMode.Additive;
+                // Set the blend state of this particle system to Additive.
+                spriteBlendMode = BlendState.Additive;
 
                 // Set the DrawOrder of this particle system to AdditiveDrawOrder,
                 // which is defined in ParticleSystem.cs as 200.

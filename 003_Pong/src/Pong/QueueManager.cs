@@ -43,7 +43,7 @@ namespace Pong
         /// logged and the event is silently dropped.
         /// </summary>
         public void Add(Enums.GameQueueTarget target, TimeSpan startTime, Shared.Interval interval, 
-                                    int duration, int iterations, params object[] args)
+                                    int duration, int iterations = 1, params object[] args)
         {
             try
             {
@@ -51,7 +51,7 @@ namespace Pong
                 {
                     // Only the fields set here are overwritten. m_sequenceID and
                     // m_OnSequentialActivated keep whatever the recycled slot last held, and Reset
-                    // clears only the sequence ID.
+                    // clears only the sequence ID and the update count.
                     GameQueue newQueue = m_freeQueues.Dequeue();
                     newQueue.m_startTime = startTime;
                     newQueue.m_target = target;
@@ -76,7 +76,7 @@ namespace Pong
         /// Active.
         /// </summary>
         public void AddSequential(Enums.GameQueueTarget target, TimeSpan startTime, Shared.Interval interval, 
-                                    int duration, int iterations, GameQueue.OnSequentialActivated onActivate, params object[] args)
+                                    int duration, int iterations, GameQueue.OnSequentialActivated onActivate = null, params object[] args)
         {
             try
             {
@@ -436,6 +436,8 @@ namespace Pong
         internal OnSequentialActivated m_OnSequentialActivated;
 
         internal int m_sequenceID;
+        // Update calls counted so far for the ByTicks / ByUpdates intervals.
+        internal int m_updates;
 
         public GameQueue()
         {
@@ -470,11 +472,17 @@ namespace Pong
                         // Example: 1.25s gives 0 + 1*1000 + 250 = 1250 ms.
                         returnValue = (currentTime.Subtract(m_startTime).Minutes * 60000) + (currentTime.Subtract(m_startTime).Seconds * 1000) + currentTime.Subtract(m_startTime).Milliseconds >= m_duration;
                         break;
+                    case Shared.Interval.ByTicks:
+                    case Shared.Interval.ByUpdates:
+                        // Counted in QueueManager.Update calls (one per frame, none while paused).
+                        returnValue = ++m_updates >= m_duration;
+                        break;
                 }
                 if (returnValue && m_iterations > 1)
                 {
                     m_iterations--;
                     m_startTime = currentTime;
+                    m_updates = 0;
                 }
                 else if (returnValue)
                 {
@@ -496,6 +504,7 @@ namespace Pong
             {
                 m_State = QueueState.Available;
                 m_sequenceID = 0;
+                m_updates = 0;
             }
             catch (Exception ex)
             {
@@ -535,6 +544,11 @@ namespace Pong
                         break;
                     case Shared.Interval.Milliseconds:
                         returnValue = m_duration - returnValue;
+                        break;
+                    case Shared.Interval.ByTicks:
+                    case Shared.Interval.ByUpdates:
+                        // Updates left, at the game's fixed step each.
+                        returnValue = (m_duration - m_updates) * (int)Game1.mVariables.mGame.TargetElapsedTime.TotalMilliseconds;
                         break;
                 }
                 switch (interval)

@@ -23,7 +23,7 @@ namespace Pong
          /// </summary>
          private float trailParticlesPerSecond = 200;
 
-         private ParticleEmitter2D m_particleEmitter;
+         private TrailEmitter2D m_particleEmitter;
         public RocketTrail(Game1 game, GameComponentCollection Components, int numSmokeEffects, int numFireEffects)
         {
             try
@@ -34,7 +34,7 @@ namespace Pong
                 Components.Add(m_projectileSmokeTrailParticles);
                 m_projectileFireTrailParticles = new ProjectileTrailFireParticleSystem(game, numFireEffects);
                 Components.Add(m_projectileFireTrailParticles);
-                m_particleEmitter = new ParticleEmitter2D(m_projectileFireTrailParticles, m_projectileSmokeTrailParticles, trailParticlesPerSecond, Vector2.Zero);
+                m_particleEmitter = new TrailEmitter2D(m_projectileFireTrailParticles, m_projectileSmokeTrailParticles, trailParticlesPerSecond, Vector2.Zero);
             }
             catch (Exception ex)
             {

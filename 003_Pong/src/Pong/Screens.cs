@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Pong.Fonts;
+using Fonts;
+using EZFX.EZFX2D;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Input;
@@ -68,7 +69,7 @@ namespace Pong
                             }
                             #endregion
 
-                            Shared.mSpriteBatch.Begin(Game1.mVariables.mMenuEffect1.SpriteBlendMode);
+                            Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, Game1.mVariables.mMenuEffect1.SpriteBlendMode.ToBlendState());
 
                             Shared.mSpriteBatch.Draw(Textures.mLucidLogo, Shared.mBounds2D_SafeArea, new Color(Color.White, alpha));
 
@@ -96,7 +97,7 @@ namespace Pong
 
                             #endregion
 
-                            Shared.mSpriteBatch.Begin(Game1.mVariables.mMenuEffect1.SpriteBlendMode);
+                            Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, Game1.mVariables.mMenuEffect1.SpriteBlendMode.ToBlendState());
 
                             Shared.mSpriteBatch.Draw(Textures.mCopyright, Shared.mBounds2D_SafeArea, new Color(Color.White, alpha));
 
@@ -112,7 +113,7 @@ namespace Pong
                         // Each menu draws its particle effect in its own batch, using the blend
                         // mode the effect asks for. The menu is drawn after that batch ends, so it
                         // sits on top of the particles.
-                        Shared.mSpriteBatch.Begin(Game1.mVariables.mMenuEffect1.SpriteBlendMode);
+                        Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, Game1.mVariables.mMenuEffect1.SpriteBlendMode.ToBlendState());
                         Game1.mVariables.mMenuEffect1.Draw(ref Shared.mSpriteBatch);
                         Shared.mSpriteBatch.End();
 
@@ -120,7 +121,7 @@ namespace Pong
                         break;
                     
                     case Enums.GameState.NetworkMenu:
-                        Shared.mSpriteBatch.Begin(Game1.mVariables.mMenuEffect1.SpriteBlendMode);
+                        Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, Game1.mVariables.mMenuEffect1.SpriteBlendMode.ToBlendState());
                         Game1.mVariables.mMenuEffect1.Draw(ref Shared.mSpriteBatch);
                         Shared.mSpriteBatch.End();
 
@@ -128,7 +129,7 @@ namespace Pong
                         break;
 
                     case Enums.GameState.MainMenu:
-                        Shared.mSpriteBatch.Begin(Game1.mVariables.mMenuEffect1.SpriteBlendMode);
+                        Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, Game1.mVariables.mMenuEffect1.SpriteBlendMode.ToBlendState());
                         Game1.mVariables.mMenuEffect1.Draw(ref Shared.mSpriteBatch);
                         Shared.mSpriteBatch.End();
 
@@ -136,7 +137,7 @@ namespace Pong
                         break;
 
                     case Enums.GameState.SidesMenu:
-                        Shared.mSpriteBatch.Begin(Game1.mVariables.mMenuEffect1.SpriteBlendMode);
+                        Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, Game1.mVariables.mMenuEffect1.SpriteBlendMode.ToBlendState());
                         Game1.mVariables.mMenuEffect1.Draw(ref Shared.mSpriteBatch);
                         Shared.mSpriteBatch.End();
 
@@ -144,14 +145,14 @@ namespace Pong
                         break;
 
                     case Enums.GameState.MatchmakingMenu:
-                        Shared.mSpriteBatch.Begin(Game1.mVariables.mMenuEffect1.SpriteBlendMode);
+                        Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, Game1.mVariables.mMenuEffect1.SpriteBlendMode.ToBlendState());
                         Game1.mVariables.mMenuEffect1.Draw(ref Shared.mSpriteBatch);
                         Shared.mSpriteBatch.End();
 
                         Menus.Draw_MatchmakingMenu();
                         break;
                     case Enums.GameState.NetworkMatchTypeMenu:
-                        Shared.mSpriteBatch.Begin(Game1.mVariables.mMenuEffect1.SpriteBlendMode);
+                        Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, Game1.mVariables.mMenuEffect1.SpriteBlendMode.ToBlendState());
                         Game1.mVariables.mMenuEffect1.Draw(ref Shared.mSpriteBatch);
                         Shared.mSpriteBatch.End();
 
@@ -640,7 +641,7 @@ namespace Pong
             {
                 // Each border strip uses the bright image while its bounce queue exists and the
                 // lighter image otherwise, so a wall flashes when a ball hits it.
-                Shared.mSpriteBatch.Begin(SpriteBlendMode.Additive);
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
 
                 // Background Strip
                 #region Draw Top and Bottom Border
@@ -670,7 +671,7 @@ namespace Pong
                 // STOP DRAWING SPRITES
 
 
-                Shared.mSpriteBatch.Begin(Game1.mVariables.mMenuEffect2.SpriteBlendMode);
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, Game1.mVariables.mMenuEffect2.SpriteBlendMode.ToBlendState());
                 Game1.mVariables.mMenuEffect2.Draw(ref Shared.mSpriteBatch);
                 Shared.mSpriteBatch.End();
 
@@ -679,9 +680,8 @@ namespace Pong
                 // SpriteBatch changes the device render states, so the depth test is turned on and
                 // blending is turned off before any 3D drawing. These calls must stay after the
                 // sprite batch ends.
-                Game1.mVariables.graphics.GraphicsDevice.RenderState.DepthBufferEnable = true;
-                Game1.mVariables.graphics.GraphicsDevice.RenderState.AlphaBlendEnable = false;
-                Game1.mVariables.graphics.GraphicsDevice.RenderState.AlphaTestEnable = false;
+                Game1.mVariables.graphics.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
+                Game1.mVariables.graphics.GraphicsDevice.BlendState = BlendState.Opaque;
 
                 Game1.mVariables.mBallManager.Draw3DContent();
                 Game1.mVariables.mPegManager.Draw3DContent();
@@ -694,14 +694,14 @@ namespace Pong
 
                 // This additive batch draws paddle effects after the 3D pass and before the
                 // paddles' normal 2D content, so they show behind it.
-                Shared.mSpriteBatch.Begin(SpriteBlendMode.Additive);
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
 
                 Game1.mVariables.Paddle_Left.Draw2DEffectsBelow2DContent();
                 Game1.mVariables.Paddle_Right.Draw2DEffectsBelow2DContent();
 
                 Shared.mSpriteBatch.End();
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 Game1.mVariables.Paddle_Left.Draw2DContent();
                 Game1.mVariables.Paddle_Right.Draw2DContent();
@@ -755,14 +755,14 @@ namespace Pong
                 Shared.mSpriteBatch.End();
 
 
-                Shared.mSpriteBatch.Begin(SpriteBlendMode.Additive);
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
 
                 Game1.mVariables.Paddle_Left.Draw2DEffectsBelowChargeMeter2DContent();
                 Game1.mVariables.Paddle_Right.Draw2DEffectsBelowChargeMeter2DContent();
 
                 Shared.mSpriteBatch.End();
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
 
                 #region Draw Charge Meter
@@ -844,7 +844,7 @@ namespace Pong
 
                 Shared.mSpriteBatch.End();
 
-                Shared.mSpriteBatch.Begin(SpriteBlendMode.Additive);
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
 
                 Game1.mVariables.Paddle_Left.Draw2DEffects();
                 Game1.mVariables.Paddle_Right.Draw2DEffects();
@@ -883,7 +883,7 @@ namespace Pong
 
                 #endregion
 
-                Shared.mSpriteBatch.Begin(); 
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied); 
 
                 if (Variables.mShowPauseMenu)
                 {
@@ -913,7 +913,7 @@ namespace Pong
                 Vector2 position = Vector2.Zero;
 
                 position = new Vector2(Shared.mBounds2D_Screen.Center.X, Shared.mBounds2D_SafeArea.Top + 5);
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
              
                 // Fill screen with blackness
@@ -921,11 +921,11 @@ namespace Pong
                 
                 Shared.mSpriteBatch.End();
 
-                Shared.mSpriteBatch.Begin(Game1.mVariables.mMenuEffect2.SpriteBlendMode);
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, Game1.mVariables.mMenuEffect2.SpriteBlendMode.ToBlendState());
                 Game1.mVariables.mMenuEffect2.Draw(ref Shared.mSpriteBatch);
                 Shared.mSpriteBatch.End();
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 // Draw Heading 
                 Shared.mSpriteBatch.Draw(Textures.mPongImages, new Rectangle(0, Shared.mBounds2D_Screen.Top + 155, Shared.mBounds2D_Screen.Width, 115),
@@ -1204,7 +1204,7 @@ namespace Pong
             {
                 #region Draw Online Network Score
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 string caption = "";
 
@@ -1264,7 +1264,7 @@ namespace Pong
         {
             try
             {
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 TimeSpan roundTime;
                 string caption = "";
@@ -1309,7 +1309,7 @@ namespace Pong
             try
             {
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 TimeSpan recordTime;
                 string caption = "";
@@ -1429,7 +1429,7 @@ namespace Pong
         {
             try
             {
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 // Fill screen with blackness
                 Shared.mSpriteBatch.Draw(Textures.mPongImages, Shared.mBounds2D_Screen, ImageRectangles.PongImages.WhiteBox, new Color(Color.Black, (byte)255));
@@ -1458,7 +1458,7 @@ namespace Pong
         {
             try
             {
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 // Fill screen with blackness
                 Shared.mSpriteBatch.Draw(Textures.mPongImages, Shared.mBounds2D_Screen, ImageRectangles.PongImages.WhiteBox, new Color(Color.Black, (byte)255));
@@ -1489,7 +1489,7 @@ namespace Pong
             {
                 Vector2 position = new Vector2(Shared.mBounds2D_Screen.Center.X, Shared.mBounds2D_Screen.Center.Y);
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 // Fill screen with blackness
                 Shared.mSpriteBatch.Draw(Textures.mPongImages, Shared.mBounds2D_Screen, ImageRectangles.PongImages.WhiteBox, new Color(Color.Black, (byte)255));
@@ -1516,7 +1516,7 @@ namespace Pong
             {
                 Vector2 position = new Vector2(Shared.mBounds2D_Screen.Center.X, Shared.mBounds2D_Screen.Center.Y);
 
-                Shared.mSpriteBatch.Begin();
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 // Fill screen with blackness
                 Shared.mSpriteBatch.Draw(Textures.mPongImages, Shared.mBounds2D_Screen, ImageRectangles.PongImages.WhiteBox, new Color(Color.Black, (byte)255));

@@ -9,6 +9,8 @@ namespace Pong.Weapons
 {
     public class Weapon : SpriteBase, ISpriteBase
     {
+        public WeaponManagerSettings m_WeaponManagerSettings;
+
         public Weapon(WeaponManagerSettings weaponManagerSettings, WeaponManager manager, SpriteBase owner)
             : base(weaponManagerSettings.m_SpriteSettings, manager, ref owner)
         {
@@ -34,7 +36,7 @@ namespace Pong.Weapons
             {
                 base.HandleCollision(collidedSprite, collidesWith);
 
-                Shared.mCollisionManager.GetSpriteBase(m_AllSpritesIndex_owner, ref owner);
+                Shared.mCollisionManager.GetSpriteBase(m_AllSpritesIndex_owner, out owner);
 
                 // An invulnerable weapon never deactivates on a hit; it only spawns five bursts of
                 // impact particles and restarts the impact sound if it is not already playing.

@@ -3,6 +3,7 @@ using System;
 using SharedCode;
 using SharedCode.Particles2D;
 using SharedCode.Weapons;
+using MinMax = EZFX.SharedCode.MinMax;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -61,6 +62,7 @@ namespace Pong.Weapons {
 
         public WeaponManagerSettings m_WeaponManagerSettings;
 
+        public Weapon[] m_Weapons;
         public Vector3[] m_pivotPositions;
         /// <summary>
         /// Each weapon gets its range tracker, its pool index and its activation timer before
@@ -153,9 +155,9 @@ namespace Pong.Weapons {
             SpriteBase bullet = null;
             SpriteBase owner = null;
             try {
-                Shared.mCollisionManager.GetSpriteBase(AllSpritesIndex_owner, ref bullet);
+                Shared.mCollisionManager.GetSpriteBase(AllSpritesIndex_owner, out bullet);
                 if (bullet.m_SpriteSettings.m_SpriteType == SpriteType.WEAPON) {
-                    Shared.mCollisionManager.GetSpriteBase(bullet.m_AllSpritesIndex_owner, ref owner);
+                    Shared.mCollisionManager.GetSpriteBase(bullet.m_AllSpritesIndex_owner, out owner);
                 }
 
                 // Placing the bullet first lets Center_Cartesian report its own centre, which the
