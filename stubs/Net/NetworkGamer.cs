@@ -17,12 +17,27 @@ namespace Microsoft.Xna.Framework.Net
             IsLocal = isLocal;
         }
 
-        // Unique within the session.
+        // The connection a remote gamer is reached through (null for local gamers).
+        internal SystemLink m_link;
+        internal bool m_isReady;
+
+        // Unique within the session: the host gives every gamer its Id.
         public byte Id { get; private set; }
         public NetworkSession Session { get; private set; }
         public bool IsLocal { get; private set; }
         public bool IsHost { get { return Session.Host == this; } }
-        public bool IsReady { get; set; }
+
+        // A change is sent to the other machines in the session.
+        public bool IsReady
+        {
+            get { return m_isReady; }
+            set
+            {
+                if (m_isReady == value) { return; }
+                m_isReady = value;
+                Session.ReadyChanged(this);
+            }
+        }
         // Zero for gamers on this machine.
         public TimeSpan RoundtripTime { get; internal set; }
     }

@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
+using Microsoft.Xna.Framework.GamerServices;
 
 namespace Microsoft.Xna.Framework.Net
 {
@@ -17,18 +19,51 @@ namespace Microsoft.Xna.Framework.Net
     public class NetworkSessionProperties
     {
         private readonly int?[] m_values = new int?[8];
+        // Set by every change, so the host knows to send the slots again.
+        internal bool m_changed = false;
 
         public int? this[int index]
         {
             get { return m_values[index]; }
-            set { m_values[index] = value; }
+            set { m_values[index] = value; m_changed = true; }
+        }
+
+        // True when every slot the search sets has the same value here.
+        internal bool Matches(NetworkSessionProperties search)
+        {
+            for (int i = 0; i < m_values.Length; i++)
+            {
+                if (search.m_values[i].HasValue && search.m_values[i] != m_values[i]) { return false; }
+            }
+            return true;
+        }
+
+        internal void Write(BinaryWriter writer)
+        {
+            foreach (int? value in m_values)
+            {
+                writer.Write(value.HasValue);
+                writer.Write(value.GetValueOrDefault());
+            }
+        }
+
+        internal void Read(BinaryReader reader)
+        {
+            for (int i = 0; i < m_values.Length; i++)
+            {
+                bool hasValue = reader.ReadBoolean();
+                int value = reader.ReadInt32();
+                m_values[i] = hasValue ? value : (int?)null;
+            }
         }
     }
 
-    // A session that a search found.
+    // A session that a search found, with the local gamers that searched (they are the ones who join).
     public class AvailableNetworkSession
     {
         internal AvailableNetworkSession() { }
+
+        internal List<SignedInGamer> m_localGamers;
 
         public NetworkSessionProperties SessionProperties { get; internal set; }
         public string HostGamertag { get; internal set; }
