@@ -69,7 +69,7 @@ namespace Microsoft.Xna.Framework.Net
         public int PrivateGamerSlots { get; set; }
         public bool AllowHostMigration { get; set; }
         public bool AllowJoinInProgress { get; set; }
-        // True on the machine that created the session.
+        // True on the machine that created the session (or took over from a host that left).
         public bool IsHost { get; private set; }
         public NetworkGamer Host { get; private set; }
 
@@ -133,6 +133,7 @@ namespace Microsoft.Xna.Framework.Net
                     client.Connect(SystemLink.EndPoint);
                     client.ReceiveTimeout = 2000;
                     BinaryReader reader = new BinaryReader(client.GetStream());
+                    // The frame's length and kind (Session), then what a search needs of it.
                     reader.ReadInt32();
                     reader.ReadByte();
                     AvailableNetworkSession session = new AvailableNetworkSession();
@@ -385,6 +386,8 @@ namespace Microsoft.Xna.Framework.Net
                     if (reader.ReadBoolean()) { gamer = new LocalNetworkGamer(this, id, m_joining.Dequeue()); }
                     else { gamer = new NetworkGamer(this, id, gamertag, false); gamer.m_link = link; }
                     gamer.m_isReady = isReady;
+                    // Should this machine become the host, its new Ids follow the host's.
+                    if (id >= m_nextGamerId) { m_nextGamerId = (byte)(id + 1); }
                     AddGamer(gamer);
                     break;
                 case FrameKind.Left:
