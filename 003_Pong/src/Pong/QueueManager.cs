@@ -436,7 +436,7 @@ namespace Pong
         internal OnSequentialActivated m_OnSequentialActivated;
 
         internal int m_sequenceID;
-        // Update calls counted so far for the ByTicks / ByUpdates intervals.
+        // Update calls counted so far for the ByUpdates interval.
         internal int m_updates;
 
         public GameQueue()
@@ -472,7 +472,6 @@ namespace Pong
                         // Example: 1.25s gives 0 + 1*1000 + 250 = 1250 ms.
                         returnValue = (currentTime.Subtract(m_startTime).Minutes * 60000) + (currentTime.Subtract(m_startTime).Seconds * 1000) + currentTime.Subtract(m_startTime).Milliseconds >= m_duration;
                         break;
-                    case Shared.Interval.ByTicks:
                     case Shared.Interval.ByUpdates:
                         // Counted in QueueManager.Update calls (one per frame, none while paused).
                         returnValue = ++m_updates >= m_duration;
@@ -545,7 +544,6 @@ namespace Pong
                     case Shared.Interval.Milliseconds:
                         returnValue = m_duration - returnValue;
                         break;
-                    case Shared.Interval.ByTicks:
                     case Shared.Interval.ByUpdates:
                         // Updates left, at the game's fixed step each.
                         returnValue = (m_duration - m_updates) * (int)Game1.mVariables.mGame.TargetElapsedTime.TotalMilliseconds;
