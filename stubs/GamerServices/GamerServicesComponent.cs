@@ -18,6 +18,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         public override void Update(GameTime gameTime)
         {
             VirtualGamePads.Update();
+            Guide.mVisible = false;
             base.Update(gameTime);
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for the console's XNA Guide (the system overlay): sign-in, marketplace, friends and the
-// memory unit selector. No overlay is ever shown, nothing is sold, the game stays a trial.
+// memory unit selector. Only sign-in shows an overlay, for one frame; nothing is sold, the game stays a trial.
 // SetTrialModeForTest is for the tests alone: the program, its start and its settings never call it.
 using System;
 using Microsoft.Xna.Framework.Storage;
@@ -16,12 +16,15 @@ namespace Microsoft.Xna.Framework.GamerServices
         // Only a test's own call changes the trial state.
         public static void SetTrialModeForTest(bool trialMode) { mTrialMode = trialMode; }
 
-        public static bool IsVisible { get { return false; } }
+        // The sign-in overlay shows from ShowSignIn to the end of that frame (GamerServicesComponent).
+        internal static bool mVisible = false;
+        public static bool IsVisible { get { return mVisible; } }
 
         // Signs in a profile for the lowest pad that has none. No Xbox LIVE profiles exist here, so
         // an online-only sign-in signs in nobody.
         public static void ShowSignIn(int paneCount, bool onlineOnly)
         {
+            mVisible = true;
             if (onlineOnly) { return; }
             for (PlayerIndex index = PlayerIndex.One; index <= PlayerIndex.Four; index++)
             {
