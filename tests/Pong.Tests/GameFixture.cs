@@ -97,13 +97,29 @@ namespace Pong.Tests
             return false;
         }
 
-        /// <summary>Holds the keys of the pads' key table (see VirtualGamePads) for a few frames.</summary>
+        /// <summary>
+        /// From pads at rest, holds the keys of the pads' key table (see VirtualGamePads) until the
+        /// game's pads show them, then releases them. (A slow machine runs several updates per pad
+        /// poll, so a count of frames can miss a press.)
+        /// </summary>
         public void Press(params Keys[] keys)
         {
-            Hold(keys);
-            WaitFrames(4);
             Hold();
-            WaitFrames(4);
+            Assert.True(Until(PadsAtRest, 5));
+            Hold(keys);
+            Assert.True(Until(() => !PadsAtRest(), 5));
+            Hold();
+            Assert.True(Until(PadsAtRest, 5));
+        }
+
+        public static bool PadsAtRest()
+        {
+            return AtRest(GamePad.GetState(PlayerIndex.One)) && AtRest(GamePad.GetState(PlayerIndex.Two));
+        }
+
+        private static bool AtRest(GamePadState s)
+        {
+            return s.Buttons == new GamePadButtons() && s.DPad == new GamePadDPad() && s.ThumbSticks == new GamePadThumbSticks() && s.Triggers == new GamePadTriggers();
         }
 
         public void Hold(params Keys[] keys) { mKeys = keys; }

@@ -20,26 +20,6 @@ namespace Pong.Tests
         private static Paddle Blue { get { return Game1.mVariables.Paddle_Left; } }
         private static Ball TheBall { get { return Game1.mVariables.mBallManager.m_Ball; } }
 
-        private static bool PadsAtRest()
-        {
-            return new[] { PlayerIndex.One, PlayerIndex.Two }.Select(p => GamePad.GetState(p)).All(s => s.Buttons == new GamePadButtons()
-                && s.DPad == new GamePadDPad() && s.ThumbSticks == new GamePadThumbSticks() && s.Triggers == new GamePadTriggers());
-        }
-
-        /// <summary>
-        /// From pads at rest, holds the keys until the game's pads show them, then releases them.
-        /// (A slow machine runs several updates per pad poll, so a count of frames can miss a press.)
-        /// </summary>
-        private void Tap(params Keys[] keys)
-        {
-            mGame.Hold();
-            Assert.True(mGame.Until(PadsAtRest, 5));
-            mGame.Hold(keys);
-            Assert.True(mGame.Until(() => !PadsAtRest(), 5));
-            mGame.Hold();
-            Assert.True(mGame.Until(PadsAtRest, 5));
-        }
-
         /// <summary>Holds the keys until the game shows the condition.</summary>
         private void HoldUntil(System.Func<bool> condition, params Keys[] keys)
         {
@@ -58,19 +38,19 @@ namespace Pong.Tests
             mErrors = mGame.Get(() => Error.mCount);
             Assert.Equal(Enums.GameState.MainMenu, State);
             Assert.Null(Session);
-            while (mGame.Get(() => Menus.mMainMenu_SelectedItem) != Enums.MainMenu.Local) { Tap(Keys.Down); }
-            Tap(Keys.Enter);
+            while (mGame.Get(() => Menus.mMainMenu_SelectedItem) != Enums.MainMenu.Local) { mGame.Press(Keys.Down); }
+            mGame.Press(Keys.Enter);
             Assert.Equal(Enums.GameState.DifficultyMenu, State);
-            for (int i = 0; i < downs; i++) { Tap(Keys.Down); }
-            Tap(Keys.Enter);
+            for (int i = 0; i < downs; i++) { mGame.Press(Keys.Down); }
+            mGame.Press(Keys.Enter);
             Assert.Equal(Enums.GameState.SidesMenu, State);
         }
 
         /// <summary>Pad One takes the blue side and Start opens the local lobby.</summary>
         private void OpenLobby()
         {
-            Tap(Keys.Left);
-            Tap(Keys.P);
+            mGame.Press(Keys.Left);
+            mGame.Press(Keys.P);
             Assert.True(mGame.Until(() => Game1.mNetworkHelper.NetworkSession != null && Game1.mVariables.mGameState == Enums.GameState.GamePlay, 3));
             Assert.Equal(NetworkSessionState.Lobby, Session.SessionState);
             WaitInputHalt();
@@ -79,7 +59,7 @@ namespace Pong.Tests
         /// <summary>Start on pad Two signs its profile in if it has none, then joins with it.</summary>
         private void JoinPadTwo()
         {
-            for (int i = 0; i < 2 && Session.LocalGamers.Count < 2; i++) { Tap(Keys.Tab); mGame.WaitFrames(2); }
+            for (int i = 0; i < 2 && Session.LocalGamers.Count < 2; i++) { mGame.Press(Keys.Tab); mGame.WaitFrames(2); }
             Assert.Equal(2, Session.LocalGamers.Count);
             WaitInputHalt();
         }
@@ -87,7 +67,7 @@ namespace Pong.Tests
         /// <summary>A readies pad One (with `more`, other pads); after the countdown the ball is in play.</summary>
         private void ReadyAndPlay(params Keys[] more)
         {
-            Tap(new[] { Keys.Enter }.Concat(more).ToArray());
+            mGame.Press(new[] { Keys.Enter }.Concat(more).ToArray());
             Assert.True(mGame.Until(() => Game1.mNetworkHelper.NetworkSession.SessionState == NetworkSessionState.Playing, 3));
             Assert.True(mGame.Get(() => Game1.mQueueManager.QueueExists(Enums.GameQueueTarget.StartRound) && Game1.mVariables.mBallManager.ActiveBalls == 0));
             Assert.True(mGame.Until(() => Game1.mVariables.mBallManager.ActiveBalls == 1, 8));
@@ -108,18 +88,18 @@ namespace Pong.Tests
         {
             if (Session.SessionState == NetworkSessionState.Playing)
             {
-                Tap(Keys.P);
-                Tap(Keys.Up);
-                Tap(Keys.Enter);
+                mGame.Press(Keys.P);
+                mGame.Press(Keys.Up);
+                mGame.Press(Keys.Enter);
                 Assert.True(mGame.Until(() => Game1.mNetworkHelper.NetworkSession.SessionState == NetworkSessionState.Lobby, 3));
             }
-            Tap(Keys.P);
-            Tap(Keys.Up);
-            Tap(Keys.Enter);
+            mGame.Press(Keys.P);
+            mGame.Press(Keys.Up);
+            mGame.Press(Keys.Enter);
             Assert.Equal(Enums.GameState.SidesMenu, State);
             Assert.Null(Session);
             WaitInputHalt();
-            Tap(Keys.Back);
+            mGame.Press(Keys.Back);
             Assert.Equal(Enums.GameState.MainMenu, State);
             WaitInputHalt();
             Assert.Equal(mErrors, mGame.Get(() => Error.mCount));
@@ -131,13 +111,13 @@ namespace Pong.Tests
             OpenSidesMenu(1);
             Assert.Equal(Enums.Difficulty.Hard, mGame.Get(() => Menus.mDifficulty_SelectedItem));
             int signedIn = mGame.Get(() => Gamer.SignedInGamers.Count);
-            Tap(Keys.U);
+            mGame.Press(Keys.U);
             Assert.Equal(signedIn + 1, mGame.Get(() => Gamer.SignedInGamers.Count));
             // Pad Two (signed in now or before) takes red, then goes back to not playing.
             System.Func<LocalPlayer> padTwo = () => (LocalPlayer)Gamer.SignedInGamers.First(g => g.PlayerIndex == PlayerIndex.Two).Tag;
-            Tap(Keys.D);
+            mGame.Press(Keys.D);
             Assert.True(mGame.Get(() => padTwo().m_side == Enums.ScreenSide.Right && padTwo().m_IsPlaying));
-            Tap(Keys.A);
+            mGame.Press(Keys.A);
             Assert.True(mGame.Get(() => padTwo().m_side == Enums.ScreenSide.None && !padTwo().m_IsPlaying));
             OpenLobby();
             Assert.Equal(NetworkSessionType.Local, Session.SessionType);
@@ -211,7 +191,7 @@ namespace Pong.Tests
             Assert.True(mGame.Get(() => Blue.IsSupercharged));
             // Supercharged, the cannons cost no energy.
             int shots = mGame.Get(() => Blue.m_Stats_Player[(int)Enums.PlayerStats.ShotsFired]);
-            Tap(Keys.RightShift);
+            mGame.Press(Keys.RightShift);
             Assert.Equal(shots + 1, mGame.Get(() => Blue.m_Stats_Player[(int)Enums.PlayerStats.ShotsFired]));
             Assert.Equal(100f, mGame.Get(() => Blue.m_WeaponEnergy));
 
@@ -262,9 +242,9 @@ namespace Pong.Tests
         {
             OpenSidesMenu(0);
             OpenLobby();
-            Tap(Keys.P);
+            mGame.Press(Keys.P);
             Assert.True(mGame.Get(() => Variables.mShowPauseMenu && Variables.mPaused && Menus.mPauseMenu_SelectedItem == Enums.PauseMenu.Resume));
-            Tap(Keys.Enter);
+            mGame.Press(Keys.Enter);
             Assert.False(mGame.Get(() => Variables.mShowPauseMenu || Variables.mPaused));
 
             // The host's difficulty: Normal -> Hard, also in the session's properties.
@@ -274,24 +254,24 @@ namespace Pong.Tests
             Assert.False(mGame.Get(() => Variables.mShowPauseMenu));
 
             // Controls (Invite Friends is hidden in a local game), then back and close.
-            Tap(Keys.P);
-            Tap(Keys.Down);
-            Tap(Keys.Down);
+            mGame.Press(Keys.P);
+            mGame.Press(Keys.Down);
+            mGame.Press(Keys.Down);
             Assert.Equal(Enums.PauseMenu.Controls, mGame.Get(() => Menus.mPauseMenu_SelectedItem));
-            Tap(Keys.Enter);
+            mGame.Press(Keys.Enter);
             Assert.Equal(Enums.PauseMenuScreen.Controls, mGame.Get(() => Menus.mPauseMenuScreen));
-            Tap(Keys.Back);
+            mGame.Press(Keys.Back);
             Assert.Equal(Enums.PauseMenuScreen.Main, mGame.Get(() => Menus.mPauseMenuScreen));
-            Tap(Keys.Back);
+            mGame.Press(Keys.Back);
             Assert.False(mGame.Get(() => Variables.mShowPauseMenu));
 
             // In the match Start pauses it; End Match returns to the lobby.
             ReadyAndPlay();
-            Tap(Keys.P);
+            mGame.Press(Keys.P);
             Assert.True(mGame.Get(() => Variables.mPaused));
-            Tap(Keys.Up);
+            mGame.Press(Keys.Up);
             Assert.Equal(Enums.PauseMenu.Quit, mGame.Get(() => Menus.mPauseMenu_SelectedItem));
-            Tap(Keys.Enter);
+            mGame.Press(Keys.Enter);
             Assert.True(mGame.Until(() => Game1.mNetworkHelper.NetworkSession.SessionState == NetworkSessionState.Lobby, 3));
             // Exit Lobby leaves the session for the sides menu.
             QuitToMainMenu();
@@ -300,12 +280,12 @@ namespace Pong.Tests
         /// <summary>Lobby menu -> Difficulty -> `moves` down (up when negative) -> A.</summary>
         private void ChangeDifficulty(int moves)
         {
-            Tap(Keys.P);
-            Tap(Keys.Down);
-            Tap(Keys.Enter);
+            mGame.Press(Keys.P);
+            mGame.Press(Keys.Down);
+            mGame.Press(Keys.Enter);
             Assert.Equal(Enums.PauseMenuScreen.Difficulty, mGame.Get(() => Menus.mPauseMenuScreen));
-            for (int i = 0; i < System.Math.Abs(moves); i++) { Tap(moves > 0 ? Keys.Down : Keys.Up); }
-            Tap(Keys.Enter);
+            for (int i = 0; i < System.Math.Abs(moves); i++) { mGame.Press(moves > 0 ? Keys.Down : Keys.Up); }
+            mGame.Press(Keys.Enter);
         }
 
         [Fact]

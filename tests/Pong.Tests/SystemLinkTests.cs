@@ -45,7 +45,7 @@ namespace Pong.Tests
                 // The joining side finds the session and joins it; the host gives it its own Id.
                 NetworkSessionProperties search = new NetworkSessionProperties();
                 search[0] = (int)Enums.SearchProperties.LocalMultiPlayer;
-                AvailableNetworkSession found = Assert.Single(NetworkSession.EndFind(NetworkSession.BeginFind(NetworkSessionType.SystemLink, mGame.Get(() => Gamer.SignedInGamers.ToList()), search, null, null)));
+                AvailableNetworkSession found = Assert.Single(NetworkSession.EndFind(NetworkSession.BeginFind(NetworkSessionType.SystemLink, mGame.Get(() => Gamer.SignedInGamers.Take(1).ToList()), search, null, null)));
                 Assert.Equal(new object[] { "Player1", 1, (int)Enums.ScreenSide.Left, (int)Enums.Difficulty.Normal }, new object[] { found.HostGamertag, found.OpenPublicGamerSlots, found.SessionProperties[3], found.SessionProperties[2] });
                 client = NetworkSession.Join(found);
                 Assert.NotEqual(client.Host.Id, client.LocalGamers[0].Id);
