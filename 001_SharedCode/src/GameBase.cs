@@ -69,6 +69,9 @@ namespace SharedCode {
             // Keeps back buffer contents when render targets are switched, instead of letting them
             // be discarded.
             e.GraphicsDeviceInformation.PresentationParameters.RenderTargetUsage  = RenderTargetUsage.PreserveContents;
+            // With PreferMultiSampling, 32 samples are asked for here; OpenGL drivers refuse that and
+            // no device is created. 4 samples are widely offered.
+            e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount  = 4;
         }
         
         
