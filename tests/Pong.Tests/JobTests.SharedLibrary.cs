@@ -52,7 +52,7 @@ namespace Pong.Tests
             });
             // Up by 120 each 100 ms, held at 200; the wait ends after its 300 ms; down by 100 to 50.
             Assert.Equal(new[] { 0, 120, 200, 200, (int)ScreenFade.FadeState.Waiting, (int)ScreenFade.FadeState.Ended, 100, 50, 50, 50 }, result.Item1);
-            // Each new state is reported on the next Update (the ends before a new start never are).
+            // Each new state is reported on the next Update; an end followed at once by a new start is not.
             Assert.Equal(new[] { ScreenFade.FadeState.FadingIn, ScreenFade.FadeState.Waiting, ScreenFade.FadeState.FadingOut, ScreenFade.FadeState.Ended }, result.Item2);
             Assert.Equal(new Color(255, 0, 0, 50), result.Item3);
             Assert.True(result.Item4);
