@@ -24,6 +24,8 @@ namespace Pong.Tests
         private readonly ConcurrentQueue<Action> mActions = new ConcurrentQueue<Action>();
         private long mFrames;
         private volatile Keys[] mKeys = new Keys[0];
+        /// <summary>Each game state the game has been in, in order, from its first frame.</summary>
+        public readonly System.Collections.Generic.List<Enums.GameState> States = new System.Collections.Generic.List<Enums.GameState>();
 
         public GameFixture()
         {
@@ -52,6 +54,10 @@ namespace Pong.Tests
             public override void Update(GameTime gameTime)
             {
                 Action action;
+                if (mFixture.States.Count == 0 || mFixture.States[mFixture.States.Count - 1] != Game1.mVariables.mGameState)
+                {
+                    lock (mFixture.States) { mFixture.States.Add(Game1.mVariables.mGameState); }
+                }
                 while (mFixture.mActions.TryDequeue(out action)) { action(); }
                 Interlocked.Increment(ref mFixture.mFrames);
             }

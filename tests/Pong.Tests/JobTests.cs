@@ -21,10 +21,9 @@ namespace Pong.Tests
         [Fact]
         public void J01_StartShowsSplashThenCopyrightThenMainMenuWithPadOneSignedIn()
         {
-            Assert.True(mGame.Until(() => Game1.mVariables.mGameState == Enums.GameState.Splash, 5));
-            Assert.Equal(new[] { PlayerIndex.One }, mGame.Get(() => Gamer.SignedInGamers.Select(g => g.PlayerIndex).ToArray()));
-            Assert.True(mGame.Until(() => Game1.mVariables.mGameState == Enums.GameState.Copright, 8));
-            Assert.True(mGame.Until(() => Game1.mVariables.mGameState == Enums.GameState.MainMenu, 8));
+            Assert.True(mGame.Until(() => Game1.mVariables.mGameState == Enums.GameState.MainMenu, 20));
+            Assert.Equal(new[] { Enums.GameState.Splash, Enums.GameState.Copright, Enums.GameState.MainMenu }, mGame.Get(() => mGame.States.GetRange(0, 3).ToArray()));
+            Assert.Equal(PlayerIndex.One, mGame.Get(() => Gamer.SignedInGamers[0].PlayerIndex));
         }
     }
 }

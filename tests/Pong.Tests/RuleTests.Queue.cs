@@ -58,9 +58,9 @@ namespace Pong.Tests
         public void ASequentialEntryWaitsForTheOneBeforeItThenTakesItsFullTime()
         {
             QueueManager queues = new QueueManager(4);
-            queues.AddSequential(Enums.GameQueueTarget.ShowRoundTime, T0, Shared.Interval.ByTicks, 2, 1);
+            queues.AddSequential(Enums.GameQueueTarget.ShowRoundTime, T0, Shared.Interval.ByUpdates, 2, 1);
             queues.AddSequential(Target, T0, Shared.Interval.Milliseconds, 100, 1);
-            // The round time shows for two updates; the next entry's 100 ms start after that.
+            // The first entry lasts two updates; the next entry's 100 ms start after that.
             Assert.Equal("11 01 01 01 00", mGame.Get(() => Pending(queues, new[] { 0, 0, 50, 149, 150 }, Enums.GameQueueTarget.ShowRoundTime, Target)));
         }
 
