@@ -222,8 +222,7 @@ namespace SharedCode
         /// </summary>
         public static Vector2 MoveInCircle(float speed)
         {
-            double angle = mGameTime.TotalGameTime.TotalSeconds * speed;
-            return new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
+            return CalculateVelocityFromAngle(mGameTime.TotalGameTime.TotalSeconds * speed);
         }
     }
 }

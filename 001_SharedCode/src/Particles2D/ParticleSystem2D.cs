@@ -133,8 +133,7 @@ namespace SharedCode.Particles2D
                 int count = Shared.mRandom.Next(m_settings.m_NumParticles.minValue, m_settings.m_NumParticles.maxValue);
                 for (int i = 0; i < count && m_freeParticles.Count > 0; i++)
                 {
-                    float angle = Shared.RandomBetween(0, MathHelper.TwoPi);
-                    Vector2 direction = new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
+                    Vector2 direction = Shared.CalculateVelocityFromAngle(Shared.RandomBetween(0, MathHelper.TwoPi));
                     int stage = PickStage();
                     Particle p;
                     p.Position = where;

@@ -56,12 +56,12 @@ namespace SharedCode.Waypoints
             float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
             Vector2 toWaypoint = mWaypointManager.waypointList.Peek() - mWaypointManager.mOwner.Position_Polar;
             Vector2 velocity = mWaypointManager.mOwner.Velocity_Polar;
-            float goalHeading = (float)Math.Atan2(toWaypoint.Y, toWaypoint.X);
-            float heading = (velocity == Vector2.Zero) ? goalHeading : (float)Math.Atan2(velocity.Y, velocity.X);
+            float goalHeading = (float)Shared.CalculateAngleFromVelocity(toWaypoint);
+            float heading = (velocity == Vector2.Zero) ? goalHeading : (float)Shared.CalculateAngleFromVelocity(velocity);
             float turn = MathHelper.WrapAngle(goalHeading - heading);
             float maxTurn = mWaypointManager.mWaypointListSettings.MaxAngularVelocity * elapsed;
             heading += MathHelper.Clamp(turn, -maxTurn, maxTurn);
-            mWaypointManager.mOwner.Velocity_Polar = new Vector2((float)Math.Cos(heading), (float)Math.Sin(heading));
+            mWaypointManager.mOwner.Velocity_Polar = Shared.CalculateVelocityFromAngle(heading);
 
             float goalSpeed = mWaypointManager.MaxMoveSpeed * Math.Max(0f, (float)Math.Cos(turn));
             float maxDelta = mWaypointManager.MaxMoveSpeedDelta * elapsed;
