@@ -544,10 +544,6 @@ namespace Pong
                     case Shared.Interval.Milliseconds:
                         returnValue = m_duration - returnValue;
                         break;
-                    case Shared.Interval.ByUpdates:
-                        // Updates left, at the game's fixed step each.
-                        returnValue = (m_duration - m_updates) * (int)Game1.mVariables.mGame.TargetElapsedTime.TotalMilliseconds;
-                        break;
                 }
                 switch (interval)
                 {
