@@ -38,8 +38,7 @@ namespace Pong.Tests
             mErrors = mGame.Get(() => Error.mCount);
             Assert.Equal(Enums.GameState.MainMenu, State);
             Assert.Null(Session);
-            while (mGame.Get(() => Menus.mMainMenu_SelectedItem) != Enums.MainMenu.Local) { mGame.Press(Keys.Down); }
-            mGame.Press(Keys.Enter);
+            Choose(() => Menus.mMainMenu_SelectedItem == Enums.MainMenu.Local);
             Assert.Equal(Enums.GameState.DifficultyMenu, State);
             for (int i = 0; i < downs; i++) { mGame.Press(Keys.Down); }
             mGame.Press(Keys.Enter);

@@ -15,8 +15,7 @@ namespace Pong.Tests
         [Fact]
         public void J08_TutorialGoesThroughItsStepsWithAThenReplaysAndExits()
         {
-            while (mGame.Get(() => Menus.mMainMenu_SelectedItem) != Enums.MainMenu.Tutorial) { mGame.Press(Keys.Down); }
-            mGame.Press(Keys.Enter);
+            Choose(() => Menus.mMainMenu_SelectedItem == Enums.MainMenu.Tutorial);
             Assert.Equal(Enums.GameState.SidesMenu, State);
             mGame.Press(Keys.Left);
             mGame.Press(Keys.P);
