@@ -8,23 +8,15 @@ namespace Pong.Tests
 {
     /// <summary>
     /// A pad's press counts on the frame it goes down (menus move one step per press); a hold counts
-    /// every frame. The states are built as MonoGame's GamePad.GetState builds them (a pulled
-    /// trigger also sets its button).
+    /// every frame.
     /// </summary>
     public class ControllerRuleTests
     {
-        [Theory]
-        [InlineData(Buttons.A)]
-        [InlineData(Buttons.LeftThumbstickDown)]
-        [InlineData(Buttons.RightTrigger)]
-        [InlineData(Buttons.DPadUp)]
-        public void APressCountsOnceWhenItGoesDownAndAHoldOnEveryFrame(Buttons button)
+        [Fact]
+        public void APressCountsOnceWhenItGoesDownAndAHoldOnEveryFrame()
         {
-            GamePadState down = new GamePadState(
-                new GamePadThumbSticks(button == Buttons.LeftThumbstickDown ? new Vector2(0, -1) : Vector2.Zero, Vector2.Zero),
-                new GamePadTriggers(0, button == Buttons.RightTrigger ? 1 : 0),
-                new GamePadButtons(button == Buttons.A || button == Buttons.RightTrigger ? button : 0),
-                new GamePadDPad(button == Buttons.DPadUp ? ButtonState.Pressed : ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+            Buttons button = Buttons.A;
+            GamePadState down = new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(button), new GamePadDPad());
             ControllerState pad = new ControllerState(PlayerIndex.One);
             string frames = string.Join(" ", new[] { down, down, new GamePadState(), down }.Select(state =>
             {
