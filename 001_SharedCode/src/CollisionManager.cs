@@ -140,12 +140,11 @@ namespace SharedCode
 				for (int i = 0; i < array.Length; i++)
 				{
 					// Each pair is checked in both orders, so a mutual collision is handled twice
-					// per frame, once from each side. The inner loop also tests a sprite against
-					// itself when its mask includes its own type.
+					// per frame, once from each side. A sprite is never tested against itself.
 					if (array[i].m_SpriteState == SpriteState.Active)
 					for (int j = 0; j < array.Length; j++)
 					{
-						if (array[j].m_SpriteState == SpriteState.Active)
+						if (j != i && array[j].m_SpriteState == SpriteState.Active)
 						{
 							// Bitmask test: the other sprite's type must be fully contained in
 							// this sprite's CollidesWith flags.
@@ -374,10 +373,7 @@ namespace SharedCode
 				foundSprites = m_AllSprites.FindAll(
 					delegate(SpriteBase sprite)
 					{
-						// Requires Active and the given state together, so any state other than
-						// Active always yields an empty list.
-						if (sprite.m_SpriteState == SpriteState.Active &&
-							sprite.GetType().Name == spriteToMatch.GetType().Name &&
+						if (sprite.GetType().Name == spriteToMatch.GetType().Name &&
 							sprite.m_SpriteState == state)
 						{
 							// The source sprite itself is excluded, and only same-named types

@@ -257,10 +257,7 @@ namespace SharedCode
 
 				if (m_currentFadeState == FadeState.Waiting)
 				{
-					// Seconds and Milliseconds are components, not totals, so minutes are dropped:
-					// an elapsed 1:00.5 counts as 500 ms.
-					if (gameTime.TotalGameTime.Subtract(m_lastIncrement).Seconds * 1000 +
-						gameTime.TotalGameTime.Subtract(m_lastIncrement).Milliseconds >= m_millisecondsToWait)
+					if (gameTime.TotalGameTime.Subtract(m_lastIncrement).TotalMilliseconds >= m_millisecondsToWait)
 					{
 						m_currentFadeState = FadeState.Ended;
 					}
@@ -281,9 +278,9 @@ namespace SharedCode
 						if (m_fadeIncrement > 0)
 						{
 							// The sum is computed as int, so the 255 check catches byte overflow,
-							// e.g. 250 + 10 = 260 clamps to 255 instead of wrapping to 4.
+							// e.g. 250 + 10 = 260 stops at the end alpha instead of wrapping to 4.
 							if (m_currentAlpha + m_fadeIncrement > 255)
-								m_currentAlpha = 255;
+								m_currentAlpha = m_endingAlpha;
 							else
 								if (m_currentAlpha + m_fadeIncrement > m_endingAlpha)
 									m_currentAlpha = m_endingAlpha;
@@ -293,10 +290,10 @@ namespace SharedCode
 						else
 							if (m_fadeDecrement > 0)
 							{
-								// Also computed as int, so 5 - 10 = -5 clamps to 0 instead of
-								// wrapping.
+								// Also computed as int, so 5 - 10 = -5 stops at the end alpha
+								// instead of wrapping.
 								if (m_currentAlpha - m_fadeDecrement < 0)
-									m_currentAlpha = 0;
+									m_currentAlpha = m_endingAlpha;
 								else
 									if (m_currentAlpha - m_fadeDecrement < m_endingAlpha)
 										m_currentAlpha = m_endingAlpha;

@@ -417,11 +417,11 @@ namespace SharedCode
         {
             try
             {
-                // The bounds result is discarded, so this call has no effect on activation.
-                // Out-of-bounds sprites still activate.
+                // Unless its settings allow it, a sprite outside the screen's bounds does not
+                // activate.
                 if ((m_SpriteSettings.m_AllowOutOfBoundsActivation == false) && (m_SpriteSettings.m_SpriteType != SpriteType.SceneSprite))
                 {
-                    this.IsSpriteInBounds3D(Shared.mBounds3D_Screen_Cartesian);
+                    if (!this.IsSpriteInBounds3D(Shared.mBounds3D_Screen_Cartesian)) return;
                 }
                 // ActiveChanged fires before health, state and rotation are reset, so handlers
                 // still see the previous values.

@@ -123,9 +123,7 @@ namespace SharedCode
 				if (!this.m_Enabled)
 					return false;
 
-                // A continuous timer keeps its original start time. Once the fuse has passed, it
-                // reports true and raises TimerEnded on every later Update until it is restarted
-                // or reset.
+                // A continuous timer restarts from the time it fired, so it fires once per fuse.
                 if (Shared.SubtractTime(Shared.mGameTime.TotalGameTime, m_startTime) >= m_fuseMilliseconds)
 				{
 					if (this.m_Enabled)
@@ -133,6 +131,10 @@ namespace SharedCode
 						if (m_Continuous == false) //if the timer is not looping... 
 						{
 							this.m_Enabled = false; //disable it
+						}
+						else
+						{
+							this.m_startTime = Shared.mGameTime.TotalGameTime;
 						}
 
 						if (this.TimerEnded != null)

@@ -47,8 +47,12 @@ namespace Pong.Tests
                 Color[] pixels = new Color[16];
                 target.GetData(pixels);
                 bool backToScreen = device.GetRenderTargets().Length == 0;
+                // A wait of a minute or more ends too.
+                ScreenFade minute = new ScreenFade(target, 0, Color.Red);
+                minute.StartWait(J13_At(0), 60000);
+                minute.Update(J13_At(60500));
                 fade.UnloadContent();
-                return Tuple.Create(alphas, reported, fade.CurrentColor, drawingInto.Single().RenderTarget == target && backToScreen, pixels, target.IsDisposed);
+                return Tuple.Create(alphas, reported, fade.CurrentColor, drawingInto.Single().RenderTarget == target && backToScreen, pixels, target.IsDisposed, minute.CurrentState);
             });
             // Up by 120 each 100 ms, held at 200; the wait ends after its 300 ms; down by 100 to 50.
             Assert.Equal(new[] { 0, 120, 200, 200, (int)ScreenFade.FadeState.Waiting, (int)ScreenFade.FadeState.Ended, 100, 50, 50, 50 }, result.Item1);
@@ -58,6 +62,24 @@ namespace Pong.Tests
             Assert.True(result.Item4);
             Assert.All(result.Item5, pixel => Assert.Equal(Color.Black, pixel));
             Assert.True(result.Item6);
+            Assert.Equal(ScreenFade.FadeState.Ended, result.Item7);
+        }
+
+        [Fact]
+        public void J13_AContinuousTimerFiresOncePerFuse()
+        {
+            string fired = mGame.Get(() =>
+            {
+                GameTime gameTime = Shared.mGameTime;
+                try
+                {
+                    SharedCode.Timer timer = new SharedCode.Timer(true);
+                    timer.Start(TimeSpan.Zero, 100);
+                    return string.Join(" ", new[] { 100, 150, 199, 200 }.Select(ms => { Shared.mGameTime = J13_At(ms); return timer.Update() ? 1 : 0; }));
+                }
+                finally { Shared.mGameTime = gameTime; }
+            });
+            Assert.Equal("1 0 0 1", fired);
         }
 
         [Fact]

@@ -54,7 +54,7 @@ namespace Pong.Tests
         }
 
         [Fact]
-        public void TouchingSpritesOfMatchingTypesHurtEachOtherOncePerDelayAndTheSpentOrStrayAreFreed()
+        public void TouchingSpritesOfMatchingTypesHurtEachOtherOncePerDelayTheSpentAreFreedAndTheStrayNeverStart()
         {
             string result = mGame.Get(() =>
             {
@@ -70,16 +70,19 @@ namespace Pong.Tests
                         Make(false, SpriteType.Enemy, SpriteType.Player, 20, 10),          // touches it
                         Make(false, SpriteType.Neutral, SpriteType.Environment, 20, 5),    // touches it, types don't match
                         Make(false, SpriteType.Enemy, SpriteType.Player, 20, 200),         // too far
-                        Make(false, SpriteType.Enemy, SpriteType.Player, 20, 600),         // off the screen
+                        Make(false, SpriteType.Enemy, SpriteType.Player, 20, 600),         // off the screen: not activated
                         Make(true, SpriteType.Enemy, SpriteType.Player, 20, -5),           // touches it, same class
+                        Make(false, SpriteType.Enemy, SpriteType.Enemy, 20, -200),         // alone, its own type in its mask
                     };
                     Func<string> health = () => string.Join(" ", sprites.Select(s => s.m_SpriteState == SpriteState.Active ? s.m_health.ToString() : "-"));
+                    string activated = health();
                     Shared.mCollisionManager.Update();
                     Shared.mCollisionManager.Update();
                     string first = health();
                     Shared.mGameTime = new GameTime(now.TotalGameTime + TimeSpan.FromMilliseconds(16), now.ElapsedGameTime);
                     Shared.mCollisionManager.Update();
-                    return first + " / " + health();
+                    // The lone sprite never collides with itself, so it has no impact.
+                    return activated + " / " + first + " / " + health() + " " + (sprites[6].m_LastImpact == TimeSpan.Zero);
                 }
                 finally
                 {
@@ -87,7 +90,7 @@ namespace Pong.Tests
                     Shared.mGameTime = now;
                 }
             });
-            Assert.Equal("10 25 30 30 - 30 / - 20 30 30 - 30", result);
+            Assert.Equal("30 30 30 30 - 30 30 / 10 25 30 30 - 30 30 / - 20 30 30 - 30 30 True", result);
         }
     }
 }
