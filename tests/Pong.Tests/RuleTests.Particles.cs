@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using EZFX.EZFX2D;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using SharedCode;
 using Xunit;
 
@@ -31,6 +32,25 @@ namespace Pong.Tests
             string[] parts = result.Split(' ');
             Assert.True(int.Parse(parts[0]) > 0, result);
             Assert.Equal(new[] { "True", "0", mGame.Get(() => "" + 2 * Shared.Content.Load<ParticleSettings>(".\\ParticleSettings\\GoalExplosion").m_maxNumParticles) }, parts.Skip(1).ToArray());
+        }
+
+        [Fact]
+        public void AnEmitterInitializedWithATextureDrawsItsParticlesWithIt()
+        {
+            int drawn = mGame.Get(() =>
+            {
+                ParticleSettings settings = Shared.Content.Load<ParticleSettings>(".\\ParticleSettings\\GoalExplosion");
+                Texture2D texture = Shared.Content.Load<Texture2D>(settings.m_TextureFilename);
+                ParticleEmitter2D emitter = new ParticleEmitter2D(settings, 1);
+                emitter.Initialize(ref texture);
+                emitter.AddParticles(new Vector2(500, 300));
+                SpriteBatch batch = Shared.mSpriteBatch;
+                batch.Begin();
+                try { emitter.Draw(ref batch); }
+                finally { batch.End(); }
+                return emitter.ActiveParticles.Count;
+            });
+            Assert.True(drawn > 0);
         }
     }
 }

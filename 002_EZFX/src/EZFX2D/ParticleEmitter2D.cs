@@ -156,7 +156,7 @@ namespace EZFX.EZFX2D
         public void Initialize()
         {
             // Sets up no texture and no origin; Draw(ref SpriteBatch) needs m_instanceTexture,
-            // which only InitializeAndLoadContent loads.
+            // which InitializeAndLoadContent loads and Initialize(ref texture) keeps.
             this.CreateParticles();
         }
         /// <summary>
@@ -164,6 +164,7 @@ namespace EZFX.EZFX2D
         /// </summary>
         public void Initialize(ref Texture2D texture)
         {
+            m_instanceTexture = texture;
             this.CreateParticles();
             // Centres the draw origin on the texture only when the settings left it at zero, so an
             // explicit origin is kept. The division is integer, so a 15-pixel width gives 7, not
@@ -520,17 +521,16 @@ namespace EZFX.EZFX2D
         {
             for (int numInstances = 0; numInstances < instancesPerFrame; numInstances++)
             {
-                // origin is overwritten, so with more than one instance each point is taken from
-                // the previous point, not from the caller's origin, and the pattern drifts.
-                origin = Shared.GetRandomPositionOnCircle(originOffset, origin);
+                // Each instance's point is taken from the caller's origin.
+                Vector2 point = Shared.GetRandomPositionOnCircle(originOffset, origin);
                 // The angle is stepped once per instance and kept between calls, which is what
                 // makes the field turn over time.
                 m_rotationAngle += MathHelper.ToRadians(rotationSpeed);
-                origin = Shared.CalculateDestinationFromOriginForVelocityAndDistance(origin,
+                point = Shared.CalculateDestinationFromOriginForVelocityAndDistance(point,
                     Shared.CalculateVelocityFromAngle(m_rotationAngle), distanceFromOrigin);
 
                 int count = Shared.Random.Next(m_settings.m_minNumParticles, m_settings.m_maxNumParticles);
-                InitParticles(count, origin);
+                InitParticles(count, point);
             }
         }
 
@@ -809,8 +809,8 @@ namespace EZFX.EZFX2D
         /// </summary>
         public virtual void Draw(ref SpriteBatch spriteBatch)
         {
-			// Uses the texture loaded by InitializeAndLoadContent; if only Initialize was called,
-			// this texture is null.
+			// Uses the texture loaded by InitializeAndLoadContent or given to Initialize; if only
+			// Initialize() was called, this texture is null.
 			DrawBase(ref spriteBatch, ref m_instanceTexture);
         }
 
