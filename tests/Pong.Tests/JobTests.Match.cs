@@ -194,6 +194,17 @@ namespace Pong.Tests
             Assert.Equal(shots + 1, mGame.Get(() => Blue.m_Stats_Player[(int)Enums.PlayerStats.ShotsFired]));
             Assert.Equal(100f, mGame.Get(() => Blue.m_WeaponEnergy));
 
+            // A ball at rest against the paddle is deflected where it lies, and play goes on.
+            int deflections = mGame.Get(() => Blue.m_Stats_Player[(int)Enums.PlayerStats.Deflections]);
+            mGame.Do(() =>
+            {
+                Rectangle paddle = Blue.PositionAdjusted_RectanglePolar;
+                TheBall.Position_Polar = new Vector2(paddle.Left, paddle.Center.Y);
+                TheBall.m_velocity_cartesian = Vector3.Zero;
+                TheBall.m_CollisionDetected = false;
+            });
+            Assert.True(mGame.Until(() => Blue.m_Stats_Player[(int)Enums.PlayerStats.Deflections] > deflections, 2));
+
             QuitToMainMenu();
         }
 

@@ -22,6 +22,11 @@ namespace Pong.Tests
             Assert.True(mGame.Until(() => Game1.mNetworkHelper.NetworkSession != null && !Game1.mQueueManager.QueueExists(Enums.GameQueueTarget.HaltButtonInput)));
             mGame.Press(Keys.Enter);
             Assert.True(mGame.Until(() => Menus.mTutorialStep_SelectedItem == Enums.TutorialStep.Welcome));
+            // Start pauses the tutorial behind its pause menu; B resumes it.
+            PressSettled(Keys.P);
+            Assert.True(mGame.Get(() => Variables.mShowPauseMenu && Variables.mPaused));
+            mGame.Press(Keys.Back);
+            Assert.False(mGame.Get(() => Variables.mShowPauseMenu || Variables.mPaused));
 
             Tutorial_RunSteps();
             mGame.Press(Keys.Enter);

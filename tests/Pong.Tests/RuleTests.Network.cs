@@ -64,5 +64,47 @@ namespace Pong.Tests
             });
             Assert.Equal("{X:1 Y:2 Z:3} {X:4 Y:5 Z:6} 0 False 0 10 10", result);
         }
+
+        [Fact]
+        public void TheClientsRoundStartAckStartsTheHostsCountdownAndAMessageThatCannotBeWrittenLeavesNoneToResend()
+        {
+            string result = mGame.Get(() =>
+            {
+                QueueManager gameQueues = Game1.mQueueManager;
+                NetworkSession systemLink = NetworkSession.Create(NetworkSessionType.SystemLink, Gamer.SignedInGamers.Take(1), 2, 0, new NetworkSessionProperties());
+                try
+                {
+                    Game1.mQueueManager = new QueueManager(4);
+                    NetworkHelper helper = new NetworkHelper();
+                    helper.NetworkSession = systemLink;
+                    LocalNetworkGamer host = systemLink.LocalGamers[0];
+                    // The client's answer to ResetMatch carries no fields; the host starts the round.
+                    int errors = Error.mCount;
+                    helper.ClientMessages.Messages.Add(new ClientMessage(NetworkMessage.MessageType.ClientReceivedRoundStart, 0, SendDataOptions.ReliableInOrder));
+                    helper.Client_WriteClientData();
+                    systemLink.Update();
+                    helper.Server_ReadClientData(host, mGame.Game);
+                    string ack = (Error.mCount - errors) + " " + Game1.mQueueManager.QueueExists(Enums.GameQueueTarget.StartRound) + " " + helper.ClientMessages.Messages.Count;
+
+                    // A message the client has no writer for (the host's ResetMatch) fails; the
+                    // impact queued before it goes out once, not again on the next frame.
+                    helper.ClientMessages.Messages.Add(new ClientMessage(NetworkMessage.MessageType.BallImpact, 0, SendDataOptions.Reliable, Vector3.One, Vector3.One));
+                    helper.ClientMessages.Messages.Add(new ClientMessage(NetworkMessage.MessageType.ResetMatch, 0, SendDataOptions.Reliable));
+                    helper.Client_WriteClientData();
+                    helper.Client_WriteClientData();
+                    systemLink.Update();
+                    int packets = 0;
+                    NetworkGamer sender;
+                    for (; host.IsDataAvailable; packets++) { host.ReceiveData(new PacketReader(), out sender); }
+                    return ack + " " + packets + " " + helper.ClientMessages.Messages.Count;
+                }
+                finally
+                {
+                    Game1.mQueueManager = gameQueues;
+                    systemLink.Dispose();
+                }
+            });
+            Assert.Equal("0 True 0 1 0", result);
+        }
     }
 }

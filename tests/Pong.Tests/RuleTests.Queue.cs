@@ -65,6 +65,24 @@ namespace Pong.Tests
         }
 
         [Fact]
+        public void ASequentialEntryAlsoWaitsForAnEntryRunningInALaterSlot()
+        {
+            QueueManager queues = new QueueManager(2);
+            queues.Add(Enums.GameQueueTarget.BounceTop, T0, Shared.Interval.ByUpdates, 1);
+            queues.AddSequential(Enums.GameQueueTarget.ShowRoundTime, T0, Shared.Interval.Milliseconds, 100, 1);
+            // The first slot is over after one update and is free again; the sequential entry in the
+            // second slot then runs, and the next sequential entry gets the first slot.
+            string result = mGame.Get(() =>
+            {
+                string first = Pending(queues, new[] { 0, 0 }, Enums.GameQueueTarget.BounceTop, Enums.GameQueueTarget.ShowRoundTime);
+                queues.AddSequential(Target, T0, Shared.Interval.Milliseconds, 100, 1);
+                return first + " / " + Pending(queues, new[] { 50, 100, 150, 249, 250 }, Enums.GameQueueTarget.ShowRoundTime, Target);
+            });
+            // The later entry starts only once the running one is over, and takes its full 100 ms.
+            Assert.Equal("01 01 / 11 01 01 01 00", result);
+        }
+
+        [Fact]
         public void APauseHoldsTheEntryAndItsCountdownForThePausedSpan()
         {
             var result = mGame.Get(() =>

@@ -13,7 +13,8 @@ namespace Pong.Tests
 {
     /// <summary>
     /// The stats file's rules, beyond the match-end save of job 11: one entry per profile, mode and
-    /// difficulty in one file, and none for the tutorial. The file is put back as it was.
+    /// difficulty in one file, whether the paddle's player is a session's or a signed-in profile, and
+    /// none for the tutorial. The file is put back as it was.
     /// </summary>
     [Collection("Game")]
     public class StatsRuleTests
@@ -41,6 +42,7 @@ namespace Pong.Tests
                 byte[] before = File.Exists(file) ? File.ReadAllBytes(file) : null;
                 NetworkSession session = NetworkSession.Create(NetworkSessionType.Local, Gamer.SignedInGamers.Take(1), 2, 0, new NetworkSessionProperties());
                 PlayerBase gamer = new NetworkPlayer(session.LocalGamers[0]);
+                PlayerBase signedIn = new LocalPlayer(Gamer.SignedInGamers[0]);
                 Action<PlayerBase, Enums.MainMenu, Enums.Difficulty> use = (p, m, d) =>
                 {
                     paddle.m_player = p;
@@ -60,6 +62,7 @@ namespace Pong.Tests
                         Tuple.Create((PlayerBase)null, Enums.MainMenu.Local, Enums.Difficulty.Hard, 200),
                         Tuple.Create((PlayerBase)null, Enums.MainMenu.SystemLink, Enums.Difficulty.Normal, 300),
                         Tuple.Create(gamer, Enums.MainMenu.Local, Enums.Difficulty.Normal, 400),
+                        Tuple.Create(signedIn, Enums.MainMenu.Local, Enums.Difficulty.Easy, 600),
                         Tuple.Create((PlayerBase)null, Enums.MainMenu.Tutorial, Enums.Difficulty.Easy, 500) })
                     {
                         use(entry.Item1, entry.Item2, entry.Item3);
@@ -70,6 +73,7 @@ namespace Pong.Tests
                     doc.Load(file);
                     return string.Join(" ", load(null, Enums.MainMenu.Local, Enums.Difficulty.Normal), load(null, Enums.MainMenu.Local, Enums.Difficulty.Hard),
                         load(null, Enums.MainMenu.SystemLink, Enums.Difficulty.Normal), load(gamer, Enums.MainMenu.Local, Enums.Difficulty.Normal),
+                        load(signedIn, Enums.MainMenu.Local, Enums.Difficulty.Easy),
                         load(null, Enums.MainMenu.Local, Enums.Difficulty.Easy), load(null, Enums.MainMenu.Tutorial, Enums.Difficulty.Easy),
                         doc.DocumentElement.SelectSingleNode("CPU/Local/Normal/MatchesWon").InnerText, doc.DocumentElement.SelectSingleNode("CPU/Local/Normal/MatchesPlayed").InnerText,
                         doc.DocumentElement.SelectSingleNode("CPU/Tutorial") == null);
@@ -87,7 +91,7 @@ namespace Pong.Tests
             // Each entry loads what it saved (in order: the array's index 0 is matches won, 1 matches
             // played); a key never saved loads zeros; the tutorial's stats are neither saved nor loaded.
             Assert.Equal("100,101,102,103,104,105,106,107,108,109 200,201,202,203,204,205,206,207,208,209 300,301,302,303,304,305,306,307,308,309 "
-                + "400,401,402,403,404,405,406,407,408,409 0 -1 100 101 True", result);
+                + "400,401,402,403,404,405,406,407,408,409 600,601,602,603,604,605,606,607,608,609 0 -1 100 101 True", result);
         }
     }
 }

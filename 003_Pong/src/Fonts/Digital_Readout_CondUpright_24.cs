@@ -250,8 +250,9 @@ public class Digital_Readout_CondUpright_24
 	DrawTextToRender(ref characters); 
 	
 	Vector2 offset = MeasureText(text, size, style, XOffsets);
-	// Subtracting the shift undoes the alignment move on the left edge of the returned area.
-	return new Rectangle(minX - (int)difference, minY, (int)offset.X, (int)offset.Y);
+	// The returned area's left edge follows the alignment move: centring moved the glyphs by
+	// -difference, right alignment by +difference.
+	return new Rectangle((align == Align.Right ? minX + (int)difference : minX - (int)difference), minY, (int)offset.X, (int)offset.Y);
 	}
 	/// <summary>
 	/// Sheet cells lie 25 px apart across and 36 px apart down, and each glyph is 12x31. A space is

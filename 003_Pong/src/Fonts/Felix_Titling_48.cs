@@ -295,8 +295,9 @@ namespace Fonts
             // The size comes from MeasureText over the same text, scale and offsets, so layout and
             // measurement must keep the same advance rules.
             Vector2 sizeOfText = MeasureText(text, size, style, XOffsets);
-            // Subtracting offsetX is meant to report the rectangle's X after the alignment shift.
-            return new Rectangle(shortestFirstChar - offsetX, offsetY, (int)sizeOfText.X, (int)sizeOfText.Y);
+            // The rectangle's X follows the alignment shift: centring moved the glyphs by
+            // -offsetX, right alignment by +offsetX.
+            return new Rectangle((align == Align.Right ? shortestFirstChar + offsetX : shortestFirstChar - offsetX), offsetY, (int)sizeOfText.X, (int)sizeOfText.Y);
         }
 
         #endregion

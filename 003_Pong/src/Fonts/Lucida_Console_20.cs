@@ -206,10 +206,10 @@ namespace Fonts
             // never affects what is drawn.
             this.DrawTextToRender(ref characters);
             Vector2 measured = this.MeasureText(text, size, style, XOffsets);
-            // Subtracting offset undoes the centre shift for X. For Right alignment, offset is
-            // negative, so the X value moves further right instead. Width and height come from
-            // MeasureText, not from the glyph extents.
-            return new Rectangle(minX - offset, minY, (int) measured.X, (int) measured.Y);
+            // X follows the alignment shift: centring moved the glyphs by -offset, right
+            // alignment by +offset. Width and height come from MeasureText, not from the glyph
+            // extents.
+            return new Rectangle((align == Align.Right) ? (minX + offset) : (minX - offset), minY, (int) measured.X, (int) measured.Y);
         }
 
         /// <summary>

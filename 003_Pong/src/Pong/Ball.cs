@@ -392,13 +392,13 @@ namespace Pong
                     Game1.mQueueManager.Add(Enums.GameQueueTarget.BounceTop, Shared.mGameTime.TotalGameTime, Shared.Interval.ByUpdates, 100, 1);
                     Game1.mVariables.mBallManager.WallCollision();
                     // Blue for left and red for right; a ball last hit by None shows red and
-                    // credits the right paddle.
+                    // credits no paddle.
                     Game1.mVariables.mBorderColor_Top = (m_LastHitBy == Enums.ScreenSide.Left ? Color.Blue : Color.Red);
                     if (m_LastHitBy == Enums.ScreenSide.Left) 
                     {
                         Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.Stat.WallBounces] += 1;
                     }
-                    else
+                    else if (m_LastHitBy == Enums.ScreenSide.Right)
                     {
                         Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.Stat.WallBounces] += 1;
                     }
@@ -413,7 +413,7 @@ namespace Pong
                     {
                         Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.Stat.WallBounces] += 1;
                     }
-                    else
+                    else if (m_LastHitBy == Enums.ScreenSide.Right)
                     {
                         Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.Stat.WallBounces] += 1;
                     }
@@ -441,9 +441,8 @@ namespace Pong
                         Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.Stat.WallBounces]++;
 
                         // Steps the ball until it leaves the paddle so it is not caught inside on
-                        // the next frame; this loops for as long as the stepping keeps it inside
-                        // the paddle.
-                        while (Shared.IsRectangleInRectangle(PositionRect_Polar, Game1.mVariables.Paddle_Left.PositionAdjusted_RectanglePolar))
+                        // the next frame; a ball at rest is not stepped, as it would never leave.
+                        while (m_velocity_cartesian != Vector3.Zero && Shared.IsRectangleInRectangle(PositionRect_Polar, Game1.mVariables.Paddle_Left.PositionAdjusted_RectanglePolar))
                         {
                             UpdateCartesianPosition(elapsedTime, speed);
                         }
@@ -471,7 +470,7 @@ namespace Pong
                         m_CollisionDetected = true;
 
                         Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.Stat.WallBounces]++;
-                        while (Shared.IsRectangleInRectangle(PositionRect_Polar, Game1.mVariables.Paddle_Right.PositionAdjusted_RectanglePolar))
+                        while (m_velocity_cartesian != Vector3.Zero && Shared.IsRectangleInRectangle(PositionRect_Polar, Game1.mVariables.Paddle_Right.PositionAdjusted_RectanglePolar))
                         {
                             UpdateCartesianPosition(elapsedTime, speed);
                         }

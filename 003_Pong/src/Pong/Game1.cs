@@ -1330,7 +1330,7 @@ namespace Pong
             {
                 if (Variables.mResult_SessionSearch != null)
                 {
-                    NetworkSession.EndFind(Variables.mResult_SessionSearch);
+                    mNetworkHelper.AvailableSessions = NetworkSession.EndFind(Variables.mResult_SessionSearch);
                 }
             }
             catch (Exception ex) { Error.Write_Ex(ex); }

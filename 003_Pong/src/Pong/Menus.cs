@@ -2479,9 +2479,9 @@ namespace Pong
                             {
                                 Variables.mShowPauseMenu = true;
 
-                                // Only local games actually freeze play when the menu opens.
-                                // Networked games keep running behind the menu.
-                                if (mMainMenu_SelectedItem == Enums.MainMenu.Local)
+                                // Only local games and the tutorial actually freeze play when
+                                // the menu opens. Networked games keep running behind the menu.
+                                if (mMainMenu_SelectedItem == Enums.MainMenu.Local || mMainMenu_SelectedItem == Enums.MainMenu.Tutorial)
                                 {
                                     Variables.mPaused = true;
                                 }
@@ -2537,7 +2537,7 @@ namespace Pong
                                 {
                                     Variables.mShowPauseMenu = true;
 
-                                    if (mMainMenu_SelectedItem == Enums.MainMenu.Local)
+                                    if (mMainMenu_SelectedItem == Enums.MainMenu.Local || mMainMenu_SelectedItem == Enums.MainMenu.Tutorial)
                                     {
                                         Variables.mPaused = true;
                                     }

@@ -410,12 +410,14 @@ namespace Pong
                             clientPacketWriter.Write((Vector3)message.m_args[1]);
                             clientPacketWriter.Write((Vector3)message.m_args[2]);
                             break;
-                        // Sends only the type and the footer. Its queued args are not transmitted.
+                        // These send only the type and the footer. Their queued args are not
+                        // transmitted.
                         case NetworkMessage.MessageType.ClientConsoleReady:
+                        case NetworkMessage.MessageType.ClientReceivedRoundStart:
                             break;
                         default:
                             // The exception is caught below, so messages after this one are not
-                            // sent this frame and the queue is not cleared.
+                            // sent, and the queue is cleared there.
                             throw new Exception("Missing implementation for message.m_type: " + message.m_type);
                     }
                     clientPacketWriter.Write((Int16)(0x0F));
@@ -426,12 +428,13 @@ namespace Pong
                     }
                 }
                 // Clearing after the loop relies on SendData having consumed each packet. An
-                // exception skips this line, so the remaining messages are sent again on the next
-                // frame.
+                // exception skips this line and is cleared below, so no message (a goal applied as
+                // it is written) goes out twice.
                 clientMessages.Messages.Clear();
             }
             catch (Exception ex)
             {
+                clientMessages.Messages.Clear();
                 Error.Write_Ex(ex);
             }
         } // end: Client_WriteClientData();
@@ -614,15 +617,15 @@ namespace Pong
                                 // The host queues its own 5-second countdown, and the client
                                 // matches it using the latency sent with this message.
                                 Game1.mQueueManager.Add(Enums.GameQueueTarget.StartRound, Shared.mGameTime.TotalGameTime, Shared.Interval.Seconds, 5, 1);
-                                // The one-way delay is estimated as half the host's round-trip
-                                // time. For example, with a round trip of 120 ms the host sends
-                                // 60, and the client counts down 5000 - 60 = 4940 ms so both
+                                // The one-way delay is estimated as half the round-trip time to
+                                // the client. For example, with a round trip of 120 ms the host
+                                // sends 60, and the client counts down 5000 - 60 = 4940 ms so both
                                 // countdowns end close together.
-                                Int32 latency = (Int32)(networkSession.Host.RoundtripTime.TotalMilliseconds * 0.5);
+                                Int32 latency = (Int32)(clientPlayer.RoundtripTime.TotalMilliseconds * 0.5);
                                 serverPacketWriter.Write(latency);
                                 break;
                             case NetworkMessage.MessageType.ResetMatch:
-                                serverPacketWriter.Write((Int32)(networkSession.Host.RoundtripTime.TotalMilliseconds * 0.5));
+                                serverPacketWriter.Write((Int32)(clientPlayer.RoundtripTime.TotalMilliseconds * 0.5));
                                 // The latency is written first, then the host reinitializes its
                                 // match. The client answers with ClientReceivedRoundStart.
                                 Game1.mVariables.mGame.InitializeMatch(false);
@@ -670,6 +673,7 @@ namespace Pong
             }
             catch (Exception ex)
             {
+                serverMessages.Messages.Clear();
                 Error.Write_Ex(ex);
             }
         } // end: Server_WriteServerData();

@@ -121,9 +121,7 @@ namespace Pong
                     return 0;
 
                 
-                // The Id argument is ignored here and 0 is always stored, so every client message
-                // carries m_Id 0.
-                Messages.Add(new ClientMessage(type, 0, sendDataOptions, args));   
+                Messages.Add(new ClientMessage(type, Id, sendDataOptions, args));   
             }
             catch (Exception ex)
             {

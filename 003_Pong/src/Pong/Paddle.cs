@@ -1623,7 +1623,7 @@ namespace Pong
             try
             {
                 /* if this is not a local player, we don't need to load anything */
-                if (m_player != null && (m_player as NetworkPlayer).m_NetworkGamer.IsLocal == false)
+                if (m_player is NetworkPlayer && (m_player as NetworkPlayer).m_NetworkGamer.IsLocal == false)
                 {
                     return;
                 }
@@ -1692,7 +1692,7 @@ namespace Pong
             try
             {
                 /* if this is not a local player, we don't need to load anything */
-                if (m_player != null && (m_player as NetworkPlayer).m_NetworkGamer.IsLocal == false)
+                if (m_player is NetworkPlayer && (m_player as NetworkPlayer).m_NetworkGamer.IsLocal == false)
                 {
                     return;
                 }

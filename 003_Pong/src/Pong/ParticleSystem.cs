@@ -79,7 +79,7 @@ namespace Pong
         public void SetAcceleration(int min, int max)       { minAcceleration   = min; maxAcceleration  = max; }
         public void SetLifetime(float min, float max)       { minLifetime       = min; maxLifetime      = max; }
         public void SetScale(float min, float max)          { minScale          = min; maxScale         = max; }
-        public void SetScale(int min, int max)              { minNumParticles   = min; maxNumParticles  = max; }
+        public void SetScale(int min, int max)              { minScale          = min; maxScale         = max; }
 
         /// <summary>
         /// Constructs a new particle system.

@@ -156,10 +156,11 @@ namespace Pong
                     Game1.mVariables.mPauseTime = TimeSpan.Zero;
                 }
 
-                // Set once any event is active or any sequential event is waiting its turn. Slots
-                // later in the scan are then held back, so only one sequential event starts per
-                // frame, and only while nothing else runs.
-                bool sequentialActive = false;
+                // Set when any event is active, wherever its slot lies, or once a sequential
+                // event starts or waits its turn in the scan. Slots later in the scan are then
+                // held back, so only one sequential event starts per frame, and only while nothing
+                // else runs.
+                bool sequentialActive = Array.Exists(m_queues, q => q.m_State == GameQueue.QueueState.Active);
                 for (int i = 0; i < m_queues.Length; i++)
                 {
                     switch (m_queues[i].m_State)

@@ -211,10 +211,8 @@ namespace Pong.Weapons {
 
                 int delay;
                 int i;
-                // Elapsed time is rebuilt as Seconds*1000 + Milliseconds. Those are TimeSpan
-                // components, so minutes are dropped: 61.5 s counts as 1500 ms. A zero m_lastFired
-                // means it has never fired.
-                if (bypassFireDelay || m_fireDelay == 0 || m_lastFired == TimeSpan.Zero || (Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).Seconds * 1000 + Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).Milliseconds) >= m_fireDelay) {
+                // A zero m_lastFired means it has never fired.
+                if (bypassFireDelay || m_fireDelay == 0 || m_lastFired == TimeSpan.Zero || Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).TotalMilliseconds >= m_fireDelay) {
                     delay = 0;
                     for (i = 0; i < m_Weapons.Length; i++) {
                         if (m_Weapons[i].m_SpriteState == SpriteState.NULL) {
@@ -252,7 +250,7 @@ namespace Pong.Weapons {
 
                 int delay;
                 int i;
-                if (m_fireDelay == 0 || m_lastFired == TimeSpan.Zero || (Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).Seconds * 1000 + Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).Milliseconds) >= m_fireDelay) {
+                if (m_fireDelay == 0 || m_lastFired == TimeSpan.Zero || Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).TotalMilliseconds >= m_fireDelay) {
                     delay = 0;
                     for (i = 0; i < m_Weapons.Length; i++) {
                         if (m_Weapons[i].m_SpriteState == SpriteState.NULL) {
@@ -291,7 +289,7 @@ namespace Pong.Weapons {
                 int i;
                 int h;
                 int k;
-                if (m_fireDelay == 0 || m_lastFired == TimeSpan.Zero || (Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).Seconds * 1000 + Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).Milliseconds) >= m_fireDelay) {
+                if (m_fireDelay == 0 || m_lastFired == TimeSpan.Zero || Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).TotalMilliseconds >= m_fireDelay) {
                     currentAngle = Shared.CalculateAngleFromVelocity(new Vector2(velocity.X, velocity.Y));
                     // With shotsToFire of zero or less the division and the array break; the catch
                     // logs it and nothing fires.
@@ -343,7 +341,7 @@ namespace Pong.Weapons {
                 int i;
                 int h;
                 int k;
-                if (m_fireDelay == 0 || m_lastFired == TimeSpan.Zero || (Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).Seconds * 1000 + Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).Milliseconds) >= m_fireDelay) {
+                if (m_fireDelay == 0 || m_lastFired == TimeSpan.Zero || Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).TotalMilliseconds >= m_fireDelay) {
                     currentAngle = Shared.CalculateAngleFromVelocity(new Vector2(velocity.X, velocity.Y));
                     angleIncrement = spreadAngle / shotsToFire;
                     shots = new Vector2[shotsToFire];
@@ -393,7 +391,7 @@ namespace Pong.Weapons {
                 Vector2[] shots;
                 int i;
                 int h;
-                if (m_fireDelay == 0 || m_lastFired == TimeSpan.Zero || (Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).Seconds * 1000 + Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).Milliseconds) >= m_fireDelay) {
+                if (m_fireDelay == 0 || m_lastFired == TimeSpan.Zero || Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).TotalMilliseconds >= m_fireDelay) {
                     currentAngle = (float)Shared.CalculateAngleFromVelocity(new Vector2(velocity.X, velocity.Y));
                     angleIncrement = spreadAngle / shotsToFire;
                     currentAngle -= spreadAngle / 2;
@@ -436,8 +434,7 @@ namespace Pong.Weapons {
         }
 
         /// <summary>
-        /// Each shot takes a random angle between the wrapped low and high edges of the spread
-        /// around the aim.
+        /// Each shot takes a random angle within the spread around the aim.
         /// </summary>
         public void FireSpreadRandomized(Vector3 velocity, int shotsToFire, Vector3 offset, MinMax fuseDelay, float rotationZ, float detonationRange, float spreadAngle) {
             try {
@@ -451,12 +448,12 @@ namespace Pong.Weapons {
                 int i;
                 int h;
                 int k;
-                if (m_fireDelay == 0 || m_lastFired == TimeSpan.Zero || (Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).Seconds * 1000 + Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).Milliseconds) >= m_fireDelay) {
+                if (m_fireDelay == 0 || m_lastFired == TimeSpan.Zero || Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).TotalMilliseconds >= m_fireDelay) {
                     currentAngle = Shared.CalculateAngleFromVelocity(new Vector2(velocity.X, velocity.Y));
-                    // Wrapping each edge separately can leave low greater than high when the
-                    // spread crosses the wrap point; RandomBetween gets them as they stand.
+                    // The high edge is taken from the wrapped low edge, so the spread stays one
+                    // unbroken range even where it crosses the wrap point.
                     lowRange = Shared.WrapAngle((float)currentAngle - (spreadAngle / 2));
-                    highRange = Shared.WrapAngle((float)currentAngle + (spreadAngle / 2));
+                    highRange = lowRange + spreadAngle;
                     shots = new Vector2[shotsToFire];
 
                     for (i = 0; i < shots.Length; i++) {
