@@ -428,8 +428,8 @@ namespace Pong
                     }
                 }
                 // Clearing after the loop relies on SendData having consumed each packet. An
-                // exception skips this line and is cleared below, so no message (a goal applied as
-                // it is written) goes out twice.
+                // exception skips this line; the catch below clears the queue instead, so no
+                // message (a goal is applied as it is written) goes out twice.
                 clientMessages.Messages.Clear();
             }
             catch (Exception ex)
