@@ -10,13 +10,13 @@ namespace SharedCode
     /// </summary>
     public class Rumble
     {
-        public enum Internval { Minutes, Seconds, Milliseconds, ByTime = Milliseconds, Long = Milliseconds }
-        public enum OrderType { sequential, asynchronous, ClearAdd = sequential, Insert = asynchronous }
+        public enum Interval { Minutes, Seconds, Milliseconds }
+        public enum OrderType { sequential, asynchronous }
 
         internal PlayerIndex m_index;
         internal Vector2 m_vibration;
         internal TimeSpan m_startTime;
-        internal Internval m_interval;
+        internal Interval m_interval;
         internal int m_duration;
         internal bool m_started;
         internal OrderType m_sequence;
@@ -51,15 +51,15 @@ namespace SharedCode
                 bool conditionMet = false;
                 switch (m_interval)
                 {
-                    case Internval.Minutes:
+                    case Interval.Minutes:
                         conditionMet = (currentTime.Subtract(m_startTime).Minutes >= m_duration);
                         break;
-                    case Internval.Seconds:
+                    case Interval.Seconds:
                         // Elapsed seconds are built from the Minutes and Seconds parts. For
                         // example, 1 minute 30 seconds gives 1*60 + 30 = 90.
                         conditionMet = ((currentTime.Subtract(m_startTime).Minutes * 60) + (currentTime.Subtract(m_startTime).Seconds) >= m_duration);
                         break;
-                    case Internval.Milliseconds:
+                    case Interval.Milliseconds:
                         // Same approach in milliseconds. For example, 1.25 s gives (0*60 + 1)*1000
                         // + 250 = 1250.
                         conditionMet = (((currentTime.Subtract(m_startTime).Minutes * 60) + (currentTime.Subtract(m_startTime).Seconds)) * 1000) + (currentTime.Subtract(m_startTime).Milliseconds) >= m_duration;

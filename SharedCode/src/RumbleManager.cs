@@ -42,7 +42,7 @@ namespace SharedCode
         /// next Update that reaches this Rumble. With no free instance the request is dropped and
         /// only logged.
         /// </summary>
-        public void Add(PlayerIndex index, Vector2 vibration, Rumble.Internval interval, int duration, Rumble.OrderType sequence)
+        public void Add(PlayerIndex index, Vector2 vibration, Rumble.Interval interval, int duration, Rumble.OrderType sequence)
         {
             try
             {

@@ -120,9 +120,9 @@ namespace Pong
                     Game1.mVariables.Paddle_Left.AddPoints(10, m_Ball.Center_Polar);
                     if (Game1.mVariables.Paddle_Left.SignedInGamer != null)
                     {
-                        // ClearAdd replaces any rumble pending for this controller with a
-                        // full-strength one for rumbleMilliseconds (300).
-                        Game1.mVariables.mRumbleManager.Add(Game1.mVariables.Paddle_Left.SignedInGamer.PlayerIndex, new Vector2(1.0f, 1.0f), Rumble.Internval.ByTime, Ball.rumbleMilliseconds, Rumble.OrderType.ClearAdd);
+                        // Queues a full-strength sequential rumble on this controller for
+                        // rumbleMilliseconds (300).
+                        Game1.mVariables.mRumbleManager.Add(Game1.mVariables.Paddle_Left.SignedInGamer.PlayerIndex, new Vector2(1.0f, 1.0f), Rumble.Interval.Milliseconds, Ball.rumbleMilliseconds, Rumble.OrderType.sequential);
                     }
                 }
                 else
@@ -130,7 +130,7 @@ namespace Pong
                     Game1.mVariables.Paddle_Right.AddPoints(10, m_Ball.Center_Polar);
                     if (Game1.mVariables.Paddle_Right.SignedInGamer != null)
                     {
-                        Game1.mVariables.mRumbleManager.Add(Game1.mVariables.Paddle_Right.SignedInGamer.PlayerIndex, new Vector2(1.0f, 1.0f), Rumble.Internval.ByTime, Ball.rumbleMilliseconds, Rumble.OrderType.ClearAdd);
+                        Game1.mVariables.mRumbleManager.Add(Game1.mVariables.Paddle_Right.SignedInGamer.PlayerIndex, new Vector2(1.0f, 1.0f), Rumble.Interval.Milliseconds, Ball.rumbleMilliseconds, Rumble.OrderType.sequential);
                     }
                 }
             }

@@ -334,7 +334,7 @@ namespace Pong
 
                 if (SignedInGamer != null)
                 {
-                    Game1.mVariables.mRumbleManager.Add(SignedInGamer.PlayerIndex, new Vector2(1, 1), Rumble.Internval.Long, 175, Rumble.OrderType.Insert);
+                    Game1.mVariables.mRumbleManager.Add(SignedInGamer.PlayerIndex, new Vector2(1, 1), Rumble.Interval.Milliseconds, 175, Rumble.OrderType.asynchronous);
                 }
 
                 // When the last queued explosion ends, both paddles are sent to recenter and the
@@ -1264,7 +1264,7 @@ namespace Pong
 
                                 if (SignedInGamer != null)
                                 {
-                                    Game1.mVariables.mRumbleManager.Add(SignedInGamer.PlayerIndex, new Vector2(1, 0), Rumble.Internval.Long, 100, Rumble.OrderType.Insert);
+                                    Game1.mVariables.mRumbleManager.Add(SignedInGamer.PlayerIndex, new Vector2(1, 0), Rumble.Interval.Milliseconds, 100, Rumble.OrderType.asynchronous);
                                 }
                                 Game1.mVariables.Paddle_Left.m_Stats_Player[4]++; //shots fired
                                 SendFireBulletMessage(Game1.mVariables.Paddle_Left, args);
@@ -1296,7 +1296,7 @@ namespace Pong
 
                                 if (SignedInGamer != null)
                                 {
-                                    Game1.mVariables.mRumbleManager.Add(SignedInGamer.PlayerIndex, new Vector2(1, 0), Rumble.Internval.Long, 100, Rumble.OrderType.Insert);
+                                    Game1.mVariables.mRumbleManager.Add(SignedInGamer.PlayerIndex, new Vector2(1, 0), Rumble.Interval.Milliseconds, 100, Rumble.OrderType.asynchronous);
                                 }
                                 Game1.mVariables.Paddle_Right.m_Stats_Player[4]++;
                                 SendFireBulletMessage(Game1.mVariables.Paddle_Right, args);
@@ -1433,7 +1433,7 @@ namespace Pong
 
                             if (SignedInGamer != null)
                             {
-                                Game1.mVariables.mRumbleManager.Add(SignedInGamer.PlayerIndex, new Vector2(0, 1), Rumble.Internval.Long, 130, Rumble.OrderType.Insert);
+                                Game1.mVariables.mRumbleManager.Add(SignedInGamer.PlayerIndex, new Vector2(0, 1), Rumble.Interval.Milliseconds, 130, Rumble.OrderType.asynchronous);
                             }
                             Game1.mVariables.Paddle_Left.m_Stats_Player[4]++; //shots fired
                             SendFireBlasterMessage(Game1.mVariables.Paddle_Left, packetArgs);
@@ -1458,7 +1458,7 @@ namespace Pong
 
                             if (SignedInGamer != null)
                             {
-                                Game1.mVariables.mRumbleManager.Add(SignedInGamer.PlayerIndex, new Vector2(0, 1), Rumble.Internval.Long, 130, Rumble.OrderType.Insert);
+                                Game1.mVariables.mRumbleManager.Add(SignedInGamer.PlayerIndex, new Vector2(0, 1), Rumble.Interval.Milliseconds, 130, Rumble.OrderType.asynchronous);
                             }
                             Game1.mVariables.Paddle_Right.m_Stats_Player[4]++; //shots fired
                             SendFireBlasterMessage(Game1.mVariables.Paddle_Right, packetArgs);
