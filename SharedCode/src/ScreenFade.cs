@@ -17,12 +17,12 @@ namespace SharedCode
 	{
 		#region Events
 
-		public delegate void FadeSateChanged_EventHandler(
+		public delegate void FadeStateChanged_EventHandler(
 			ScreenFade sender,
 			FadeState NewState,
 			FadeState LastState,
 			GameTime gameTime);
-		public event FadeSateChanged_EventHandler FadeStateChanged;
+		public event FadeStateChanged_EventHandler FadeStateChanged;
 
 		#endregion
 
@@ -55,7 +55,7 @@ namespace SharedCode
 			get
 			{
 				if (m_currentAlpha > 0)
-					return (((float)m_currentAlpha / 255f));
+					return m_currentAlpha / 255f;
 				else
 					return 0f;
 			}

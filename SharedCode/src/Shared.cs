@@ -148,9 +148,7 @@ namespace SharedCode
         }
         public static void ApplySpeedToVelocity3(ref Vector3 velocity, float speed, out Vector3 result)
         {
-            // velocity and result may be the same variable.
-            Vector3 scaled = velocity * speed;
-            result = scaled;
+            result = velocity * speed;
         }
         public static double CalculateAngleFromVelocity(Vector2 velocity)
         {

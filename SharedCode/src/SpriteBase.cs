@@ -1235,22 +1235,22 @@ namespace SharedCode
                 }
                 if (m_AllSpriteManagerBaseIndex > -1)
                 {
-                    SpriteManagerBase SpriteManagerBase;
-                    Shared.mCollisionManager.GetSpriteManagerBase(m_AllSpriteManagerBaseIndex, out SpriteManagerBase);
+                    SpriteManagerBase manager;
+                    Shared.mCollisionManager.GetSpriteManagerBase(m_AllSpriteManagerBaseIndex, out manager);
                     // The manager's acceleration raises the magnitude of X velocity by increment
                     // per frame in its current direction until it passes m_max. Zero X velocity is
                     // never accelerated. For example, X -5 with increment 1 and max 8 becomes -6.
-                    if (SpriteManagerBase.m_Acceleration.m_increment > 0)
+                    if (manager.m_Acceleration.m_increment > 0)
                     {
                         // Because the check comes before the add, the value can overshoot m_max by
                         // up to one increment.
-                        if ((m_velocity_cartesian.X < 0) && (m_velocity_cartesian.X > -SpriteManagerBase.m_Acceleration.m_max))
+                        if ((m_velocity_cartesian.X < 0) && (m_velocity_cartesian.X > -manager.m_Acceleration.m_max))
                         {
-                            m_velocity_cartesian.X -= SpriteManagerBase.m_Acceleration.m_increment;
+                            m_velocity_cartesian.X -= manager.m_Acceleration.m_increment;
                         }
-                        else if ((m_velocity_cartesian.X > 0) && (m_velocity_cartesian.X < SpriteManagerBase.m_Acceleration.m_max))
+                        else if ((m_velocity_cartesian.X > 0) && (m_velocity_cartesian.X < manager.m_Acceleration.m_max))
                         {
-                            m_velocity_cartesian.X += SpriteManagerBase.m_Acceleration.m_increment;
+                            m_velocity_cartesian.X += manager.m_Acceleration.m_increment;
                         }
                     }
                 }
@@ -1268,22 +1268,22 @@ namespace SharedCode
         {
             try
             {
-                Vector2 k = this.Position_Polar;
+                Vector2 position = this.Position_Polar;
                 if (m_Animation_Deactivate != null)
                 {
                     // The deactivate animation is drawn in every state, so a death animation plays
                     // after the sprite is freed.
-                    m_Animation_Deactivate.Draw2DContent(k, m_rotation.Z,0);
+                    m_Animation_Deactivate.Draw2DContent(position, m_rotation.Z,0);
                 }
                 if (m_SpriteState == SpriteState.Active)
                 {
                     if (m_Animation_Update != null)
                     {
-                        m_Animation_Update.Draw2DContent(k, m_rotation.Z,0);
+                        m_Animation_Update.Draw2DContent(position, m_rotation.Z,0);
                     }
                     if (m_Animation_Activate != null)
                     {
-                        m_Animation_Activate.Draw2DContent(k, m_rotation.Z,0);
+                        m_Animation_Activate.Draw2DContent(position, m_rotation.Z,0);
                     }
                     this.DrawCollisionRectangle();
                 }
@@ -1365,7 +1365,7 @@ namespace SharedCode
                                 // With no texture override, the texture is read from each mesh's
                                 // first effect through the "Texture" parameter, so the shared
                                 // effect draws the mesh with its own texture.
-                                SpriteBase.mBasicEffect.Texture = (Texture2D)model.Meshes[i].Effects[0].Parameters["Texture"].GetValueTexture2D();
+                                SpriteBase.mBasicEffect.Texture = model.Meshes[i].Effects[0].Parameters["Texture"].GetValueTexture2D();
                             }
                             SpriteBase.mBasicEffect.Alpha = m_SpriteSettings.m_BasicEffectSettings.m_Alpha;
                             SpriteBase.mBasicEffect.AmbientLightColor = m_SpriteSettings.m_BasicEffectSettings.m_AmbientLightColor;
@@ -1405,15 +1405,15 @@ namespace SharedCode
                             // Property changes reach the device only when the pass is applied,
                             // so it has to be applied before the draw calls below.
                             SpriteBase.mBasicEffect.CurrentTechnique.Passes[0].Apply();
-                            foreach (ModelMeshPart j in model.Meshes[i].MeshParts)
+                            foreach (ModelMeshPart part in model.Meshes[i].MeshParts)
                             {
                                 // Mesh parts with no primitives are skipped, so no draw call is
                                 // issued for an empty part.
-                                if (j.PrimitiveCount > 0)
+                                if (part.PrimitiveCount > 0)
                                 {
-                                    Shared.mGame.GraphicsDevice.SetVertexBuffer(j.VertexBuffer);
-                                    Shared.mGame.GraphicsDevice.Indices = j.IndexBuffer;
-                                    Shared.mGame.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, j.VertexOffset, j.StartIndex, j.PrimitiveCount);
+                                    Shared.mGame.GraphicsDevice.SetVertexBuffer(part.VertexBuffer);
+                                    Shared.mGame.GraphicsDevice.Indices = part.IndexBuffer;
+                                    Shared.mGame.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, part.VertexOffset, part.StartIndex, part.PrimitiveCount);
                                 }
                             }
                         }
@@ -1518,11 +1518,11 @@ namespace SharedCode
                 {
                     // This reads m_dimensions directly instead of Dimensions, so a sprite whose
                     // dimensions were never cached collides as a zero-radius point.
-                    Vector3 targetPosition = new Vector3((m_position_cartesian.X + (m_dimensions.Width * 0.5f)), (m_position_cartesian.Y - (m_dimensions.Height * 0.5f)), 0);
-                    Vector3 targetTargetPosition = new Vector3((targetSprite.m_position_cartesian.X + (targetSprite.m_dimensions.Width * 0.5f)), (targetSprite.m_position_cartesian.Y - (targetSprite.m_dimensions.Height * 0.5f)), 0);
+                    Vector3 center = new Vector3((m_position_cartesian.X + (m_dimensions.Width * 0.5f)), (m_position_cartesian.Y - (m_dimensions.Height * 0.5f)), 0);
+                    Vector3 targetCenter = new Vector3((targetSprite.m_position_cartesian.X + (targetSprite.m_dimensions.Width * 0.5f)), (targetSprite.m_position_cartesian.Y - (targetSprite.m_dimensions.Height * 0.5f)), 0);
                     // Circle test: the centres must be closer than the sum of half-widths. Height
                     // affects only the centre position.
-                    if (Vector3.Distance(targetPosition, targetTargetPosition) < this.Radius + targetSprite.Radius)
+                    if (Vector3.Distance(center, targetCenter) < this.Radius + targetSprite.Radius)
                     {
                         return true;
                     }

@@ -22,7 +22,7 @@ namespace SharedCode
 		public SpriteSettings m_SpriteSettings;
 
 		public SpriteBase[] m_sprites;
-		public Texture2D m_modelTexure;
+		public Texture2D m_modelTexture;
 		public Model m_model;
 		public InstanceRenderer m_InstanceRenderer;
 
@@ -42,8 +42,8 @@ namespace SharedCode
 
 				// Random.Next excludes maxValue, so each owner gets minValue to maxValue-1 slots;
 				// equal values give an empty pool.
-				int num = Shared.mRandom.Next(m_numFragments.minValue, m_numFragments.maxValue);
-				m_sprites = new SpriteBase[num * numOwners];
+				int fragmentsPerOwner = Shared.mRandom.Next(m_numFragments.minValue, m_numFragments.maxValue);
+				m_sprites = new SpriteBase[fragmentsPerOwner * numOwners];
 
 				for (int i = 0; i < m_sprites.Length; i++)
 				{
@@ -114,24 +114,24 @@ namespace SharedCode
 		{
 			try
 			{
-				int num2 = Shared.mRandom.Next(m_numFragments.minValue, m_numFragments.maxValue);
+				int fragmentsToSpawn = Shared.mRandom.Next(m_numFragments.minValue, m_numFragments.maxValue);
 
 				for (int i = 0; i < m_sprites.Length; i++)
 				{
-					if (m_sprites[i].m_SpriteState == SpriteState.Available && num2 > 0)
+					if (m_sprites[i].m_SpriteState == SpriteState.Available && fragmentsToSpawn > 0)
 					{
 						// Fragment size is 15% to 65% of the owner's X scale, e.g. scale 2 gives
 						// 0.3 to 1.3.
-						float val = Shared.RandomF(owner.m_scale.X * .15f, owner.m_scale.X * .65f);
+						float scale = Shared.RandomF(owner.m_scale.X * .15f, owner.m_scale.X * .65f);
 
 						m_sprites[i].m_position_cartesian = owner.m_position_cartesian;
-						m_sprites[i].m_scale = new Vector3(val);
+						m_sprites[i].m_scale = new Vector3(scale);
 						if (m_InstanceRenderer == null)
 							m_sprites[i].SetCollisionDimensions(m_model);
 						// Damage scales with the owner's scale vector length, e.g. damage 10 at
 						// scale (1,1,1) gives 17 after truncation.
 						m_sprites[i].m_damage =
-							(int)(owner.m_damage * ((float)owner.m_scale.Length()));
+							(int)(owner.m_damage * owner.m_scale.Length());
 						m_sprites[i].m_velocity_cartesian =
 							new Vector3(Shared.RandomF(-m_sprites[i].m_SpriteSettings.m_velocityValue,
 								m_sprites[i].m_SpriteSettings.m_velocityValue),
@@ -141,7 +141,7 @@ namespace SharedCode
 							new Vector3(Shared.RandomF(-.1f, .1f), Shared.RandomF(-.1f, .1f), 0);
 
 						m_sprites[i].m_activateTimer.Start(Shared.mGameTime.TotalGameTime, 5);
-						num2--;
+						fragmentsToSpawn--;
 					}
 				}
 			}

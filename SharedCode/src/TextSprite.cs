@@ -91,7 +91,7 @@ namespace SharedCode
                         int fadeTime = (int)(currentTime - m_startFadeOut);
                         // With the example above, at 750 ms fadeTime is 250 and alpha is 255 -
                         // 127.5, which truncates to 127.
-                        byte newAlpha = (byte)(((float)byte.MaxValue) - (m_fadeIncrement * ((float)fadeTime)));
+                        byte newAlpha = (byte)(byte.MaxValue - (m_fadeIncrement * fadeTime));
                         m_lastFadeIncrement = currentTime;
                         // Byte subtraction is done in int, so this is negative only when the new
                         // alpha would rise. Alpha then goes to 0 and the sprite's life ends.
