@@ -13,10 +13,9 @@ namespace SharedCode
     public static class Shared
     {
         /// <summary>
-        /// Time unit of a QueueManager entry. ByTicks counts clock ticks of one second (the round
-        /// time caption fades over its last 1000 ms); ByUpdates counts Update calls.
+        /// Time unit of a QueueManager entry; ByUpdates counts Update calls.
         /// </summary>
-        public enum Interval { Minutes = 0, Seconds = 1, Milliseconds = 2, TotalMilliseconds = Milliseconds, milli = Milliseconds, Miliseconds = Milliseconds, TotalSeconds = Seconds, seconds = Seconds, ByTicks = Seconds, ByUpdates = 4 }
+        public enum Interval { Minutes = 0, Seconds = 1, Milliseconds = 2, TotalMilliseconds = Milliseconds, TotalSeconds = Seconds, ByUpdates = 4 }
 
         /// <summary>
         /// Rectangle in cartesian space: Top is y and Bottom is y - height, since y grows upward.

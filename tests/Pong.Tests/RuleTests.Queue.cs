@@ -93,12 +93,12 @@ namespace Pong.Tests
                 {
                     QueueManager queues = new QueueManager(2);
                     queues.Add(Target, T0, Shared.Interval.Seconds, 6);
-                    int left = queues.GetQueue(Target).TimeRemaining(At(1500).TotalGameTime, Shared.Interval.milli);
-                    int leftSeconds = queues.GetQueue(Target).TimeRemaining(At(1500).TotalGameTime, Shared.Interval.seconds);
+                    int left = queues.GetQueue(Target).TimeRemaining(At(1500).TotalGameTime, Shared.Interval.Milliseconds);
+                    int leftSeconds = queues.GetQueue(Target).TimeRemaining(At(1500).TotalGameTime, Shared.Interval.Seconds);
                     // Paused at 1.5 s for 4 s.
                     Variables.mPaused = true;
                     Game1.mVariables.mPauseTime = At(1500).TotalGameTime;
-                    int leftWhilePaused = queues.GetQueue(Target).TimeRemaining(At(5500).TotalGameTime, Shared.Interval.milli);
+                    int leftWhilePaused = queues.GetQueue(Target).TimeRemaining(At(5500).TotalGameTime, Shared.Interval.Milliseconds);
                     string whilePaused = Pending(queues, new[] { 5000 }, Target);
                     Variables.mPaused = false;
                     return Tuple.Create(left, leftSeconds, leftWhilePaused, whilePaused + " " + Pending(queues, new[] { 5500, 9999, 10000 }, Target));

@@ -202,7 +202,7 @@ namespace Pong
 
                     // The round time display is queued first and EndRound afterwards at 50
                     // updates, so the time shows before the round ends.
-                    Game1.mQueueManager.AddSequential(Enums.GameQueueTarget.ShowRoundTime, Shared.mGameTime.TotalGameTime, Shared.Interval.ByTicks, 2, 1);
+                    Game1.mQueueManager.AddSequential(Enums.GameQueueTarget.ShowRoundTime, Shared.mGameTime.TotalGameTime, Shared.Interval.Seconds, 2, 1);
                     Game1.mVariables.Paddle_Left.PlayerStats_UpdateRoundTime(roundTime, scoreeSide);
                     Game1.mVariables.Paddle_Right.PlayerStats_UpdateRoundTime(roundTime, scoreeSide);
 

@@ -1810,12 +1810,12 @@ namespace Pong
                         // can show both the old and the new time.
                         Ball.mRoundTime_PersonalBest = m_Stats_Player[9];
                         m_Stats_Player[9] = roundTime;
-                        Game1.mQueueManager.AddSequential(Enums.GameQueueTarget.FastestRoundWon, Shared.mGameTime.TotalGameTime, Shared.Interval.Miliseconds, 2000, 1, PlayRecordBang, SignedInGamer, roundTime, Ball.mRoundTime_PersonalBest);
+                        Game1.mQueueManager.AddSequential(Enums.GameQueueTarget.FastestRoundWon, Shared.mGameTime.TotalGameTime, Shared.Interval.Milliseconds, 2000, 1, PlayRecordBang, SignedInGamer, roundTime, Ball.mRoundTime_PersonalBest);
                     }
                 }
                 if (shortestTimeCheck)
                 {
-                    Game1.mQueueManager.AddSequential(Enums.GameQueueTarget.LongestRoundSurvived, Shared.mGameTime.TotalGameTime, Shared.Interval.Miliseconds, 2000, 1, PlayRecordBang, SignedInGamer, roundTime);
+                    Game1.mQueueManager.AddSequential(Enums.GameQueueTarget.LongestRoundSurvived, Shared.mGameTime.TotalGameTime, Shared.Interval.Milliseconds, 2000, 1, PlayRecordBang, SignedInGamer, roundTime);
                 }
             }
             catch (Exception e)

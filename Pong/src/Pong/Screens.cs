@@ -50,7 +50,7 @@ namespace Pong
                         {
                             #region Setup Variables
 
-                            int timeLeft = Game1.mQueueManager.GetQueue(Enums.GameQueueTarget.SplashToCopyright).TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.milli);
+                            int timeLeft = Game1.mQueueManager.GetQueue(Enums.GameQueueTarget.SplashToCopyright).TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.Milliseconds);
 
                             // Above 4000 ms the logo fades in: alpha = 1 - (timeLeft - 4000) /
                             // 1000, so 4500 ms gives 0.5 and 4000 ms gives full. Below that,
@@ -84,7 +84,7 @@ namespace Pong
 
                             // Same fade timing as the splash: fade in over the second above 4000
                             // ms, hold, then fade out over the last 2000 ms.
-                            int timeLeft = Game1.mQueueManager.GetQueue(Enums.GameQueueTarget.CopyrightToMainMenu).TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.milli);
+                            int timeLeft = Game1.mQueueManager.GetQueue(Enums.GameQueueTarget.CopyrightToMainMenu).TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.Milliseconds);
 
                             if (timeLeft > 4000)
                             {
@@ -779,8 +779,8 @@ namespace Pong
                 // This is the round-start countdown, driven by the StartRound queue.
                 if (Game1.mQueueManager.QueueExists(Enums.GameQueueTarget.StartRound))
                 {
-                    int timeLeft = Game1.mQueueManager.GetQueue(Enums.GameQueueTarget.StartRound).TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.milli);
-                    int timeLeftInSeconds = Game1.mQueueManager.GetQueue(Enums.GameQueueTarget.StartRound).TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.seconds);
+                    int timeLeft = Game1.mQueueManager.GetQueue(Enums.GameQueueTarget.StartRound).TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.Milliseconds);
+                    int timeLeftInSeconds = Game1.mQueueManager.GetQueue(Enums.GameQueueTarget.StartRound).TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.Seconds);
 
                     // The fractional part of the current second sets the fade, so each number
                     // fades out within its second. For example, 2750 ms left gives alpha 0.75.
@@ -830,7 +830,7 @@ namespace Pong
 
                 if (Game1.mQueueManager.QueueExists(Enums.GameQueueTarget.ShowGamerJoined))
                 {
-                    int timeLeft = Game1.mQueueManager.GetQueue(Enums.GameQueueTarget.ShowGamerJoined).TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.milli);
+                    int timeLeft = Game1.mQueueManager.GetQueue(Enums.GameQueueTarget.ShowGamerJoined).TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.Milliseconds);
 
                     float alpha = (timeLeft % 1000) / 1000.0f;
 
@@ -1141,7 +1141,7 @@ namespace Pong
 
                 if (Game1.mQueueManager.QueueExists(Enums.GameQueueTarget.ShowGamerJoined))
                 {
-                    int timeLeft = Game1.mQueueManager.GetQueue(Enums.GameQueueTarget.ShowGamerJoined).TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.milli);
+                    int timeLeft = Game1.mQueueManager.GetQueue(Enums.GameQueueTarget.ShowGamerJoined).TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.Milliseconds);
 
                     float alpha = (timeLeft % 1000) / 1000.0f;
 
@@ -1236,7 +1236,7 @@ namespace Pong
                 // Draw Round Winner
                 float alpha = 1.0f;
 
-                int timeLeft = Game1.mQueueManager.GetQueue(Enums.GameQueueTarget.ShowMatchWinner).TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.milli);
+                int timeLeft = Game1.mQueueManager.GetQueue(Enums.GameQueueTarget.ShowMatchWinner).TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.Milliseconds);
 
                 // The caption stays fully opaque and fades only in the last second, for example
                 // 400 ms left gives alpha 0.4.
@@ -1274,7 +1274,7 @@ namespace Pong
 
                 if (queue != null)
                 {
-                    int timeLeft = queue.TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.milli);
+                    int timeLeft = queue.TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.Milliseconds);
                     // Alpha is timeLeft / 1000, so the caption is held at full until the last
                     // second and then fades, for example 300 ms gives 0.3.
                     float alpha = timeLeft / 1000f;
@@ -1338,7 +1338,7 @@ namespace Pong
                     {
                         SignedInGamer gamerWithRecord = queue.m_args[0] as SignedInGamer;
 
-                        int timeLeft = queue.TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.milli);
+                        int timeLeft = queue.TimeRemaining(Shared.mGameTime.TotalGameTime, Shared.Interval.Milliseconds);
                         // The caption is held at full until the last second of the queue and then
                         // fades linearly.
                         float alpha = timeLeft / 1000f;
