@@ -30,23 +30,16 @@ namespace SharedCode
         SceneSprite = 8,
         Neutral = 16,
         Asteroid = 32,
-        SPRITE_TYPE_ROCK = Asteroid,
         WEAPON = 64,
     }
 
     /// <summary>
-    /// Life cycle of a sprite. The zero value is the free state, so a new sprite is free; NULL,
-    /// Inactive and ACTIVE_JUST_SPAWNED (the state a reset peg waits in before it is started) name
-    /// that same free state. both_sprite_and_manager names Active.
+    /// Life cycle of a sprite. The zero value is the free state, so a new sprite is free.
     /// </summary>
     public enum SpriteState
     {
         Available = 0,
-        NULL = Available,
-        Inactive = Available,
-        ACTIVE_JUST_SPAWNED = Available,
         Active = 1,
-        both_sprite_and_manager = Active,
         Dead = 2,
         Queued = 3,
     }

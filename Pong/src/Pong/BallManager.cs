@@ -353,7 +353,7 @@ namespace Pong
             {
                 // Inactive and re-centred with LastHitBy None, so a later Activate starts from a
                 // clean state.
-                m_Ball.m_SpriteState = SpriteState.Inactive;
+                m_Ball.m_SpriteState = SpriteState.Available;
                 m_Ball.m_activateTimer.Reset();
                 m_Ball.ReCenterBall();
                 m_Ball.m_LastHitBy = Enums.ScreenSide.None;

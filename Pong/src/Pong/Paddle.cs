@@ -255,7 +255,7 @@ namespace Pong
         {
             try
             {
-                m_SpriteState = SpriteState.Inactive;
+                m_SpriteState = SpriteState.Available;
                 m_activateTimer.Reset();
                 mBulletManager_Top.ResetSpriteState();
                 mBulletManager_Bottom.ResetSpriteState();

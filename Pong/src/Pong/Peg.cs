@@ -36,7 +36,7 @@ namespace Pong {
         /// Only sets the state; position and health are left as they were.
         /// </summary>
         public void Reset() {
-            m_SpriteState = SpriteState.ACTIVE_JUST_SPAWNED;
+            m_SpriteState = SpriteState.Available;
         }
         public void Start(Vector3 position) {
             m_position_cartesian = position;

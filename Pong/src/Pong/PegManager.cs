@@ -56,7 +56,7 @@ namespace Pong
             {
                 foreach (Peg peg in m_Pegs)
                 {
-                    if (peg.m_SpriteState == SpriteState.Inactive)
+                    if (peg.m_SpriteState == SpriteState.Available)
                     {
                         peg.Start(GetNextPegLocation());
                         break;
@@ -231,7 +231,7 @@ namespace Pong
             }
         }
         /// <summary>
-        /// Returns every peg to Inactive so Add can hand each one out again. Each peg's activate
+        /// Returns every peg to Available so Add can hand each one out again. Each peg's activate
         /// timer is reset before the peg's own Reset.
         /// </summary>
         public void ResetSpriteState()
@@ -240,7 +240,7 @@ namespace Pong
             {
                 for (int i = 0; i < this.m_Pegs.Length; i++)
                 {
-                    this.m_Pegs[i].m_SpriteState = SpriteState.Inactive;
+                    this.m_Pegs[i].m_SpriteState = SpriteState.Available;
                     this.m_Pegs[i].m_activateTimer.Reset();
                     this.m_Pegs[i].Reset();
                 }

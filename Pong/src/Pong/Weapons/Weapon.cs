@@ -32,7 +32,7 @@ namespace Pong.Weapons
 
             // Hits from the same sprite type, from rocks or from other weapons are ignored
             // entirely, so weapons pass through each other and through rocks.
-            if (collidedSprite.m_SpriteSettings.m_SpriteType != m_SpriteSettings.m_SpriteType && collidedSprite.m_SpriteSettings.m_SpriteType != SpriteType.SPRITE_TYPE_ROCK && !collidedSprite.m_SpriteSettings.m_isWeapon)
+            if (collidedSprite.m_SpriteSettings.m_SpriteType != m_SpriteSettings.m_SpriteType && collidedSprite.m_SpriteSettings.m_SpriteType != SpriteType.Asteroid && !collidedSprite.m_SpriteSettings.m_isWeapon)
             {
                 base.HandleCollision(collidedSprite, collidesWith);
 
@@ -104,7 +104,7 @@ namespace Pong.Weapons
             {
                 // A weapon is drawn only while both the sprite and its manager are active and a
                 // model is present.
-                if (this.m_SpriteState == SpriteState.both_sprite_and_manager && model != null)
+                if (this.m_SpriteState == SpriteState.Active && model != null)
                 {
                     // The colour from the settings is copied every frame, so any change made to
                     // m_diffuseColor elsewhere is undone before drawing.

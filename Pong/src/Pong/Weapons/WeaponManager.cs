@@ -107,7 +107,7 @@ namespace Pong.Weapons {
                 int count = 0;
                 try {
                     for (int i = 0; i < m_Weapons.Length; i++) {
-                        if (m_Weapons[i].m_SpriteState != SpriteState.NULL) {
+                        if (m_Weapons[i].m_SpriteState != SpriteState.Available) {
                             count++;
                         }
                     }
@@ -125,7 +125,7 @@ namespace Pong.Weapons {
                 int count = 0;
                 try {
                     for (int i = 0; i < m_Weapons.Length; i++) {
-                        if (m_Weapons[i].m_SpriteState == SpriteState.NULL) {
+                        if (m_Weapons[i].m_SpriteState == SpriteState.Available) {
                             count++;
                         }
                     }
@@ -215,7 +215,7 @@ namespace Pong.Weapons {
                 if (bypassFireDelay || m_fireDelay == 0 || m_lastFired == TimeSpan.Zero || Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).TotalMilliseconds >= m_fireDelay) {
                     delay = 0;
                     for (i = 0; i < m_Weapons.Length; i++) {
-                        if (m_Weapons[i].m_SpriteState == SpriteState.NULL) {
+                        if (m_Weapons[i].m_SpriteState == SpriteState.Available) {
                             m_Weapons[i].m_velocity_cartesian = velocity;
                             m_Weapons[i].m_activateTimer.Start(Shared.mGameTime.TotalGameTime, delay, offset);
                             m_Weapons[i].m_rotation = new Vector3(0, 0, rotationZ);
@@ -253,7 +253,7 @@ namespace Pong.Weapons {
                 if (m_fireDelay == 0 || m_lastFired == TimeSpan.Zero || Shared.mGameTime.TotalGameTime.Subtract(m_lastFired).TotalMilliseconds >= m_fireDelay) {
                     delay = 0;
                     for (i = 0; i < m_Weapons.Length; i++) {
-                        if (m_Weapons[i].m_SpriteState == SpriteState.NULL) {
+                        if (m_Weapons[i].m_SpriteState == SpriteState.Available) {
                             angle = Shared.RandomF(0, MathHelper.TwoPi * circlePercentage);
                             m_Weapons[i].m_velocity_cartesian = new Vector3(Shared.CalculateVelocityFromAngle(angle), 0) * speed;
                             m_Weapons[i].m_activateTimer.Start(Shared.mGameTime.TotalGameTime, delay, offset);
@@ -305,7 +305,7 @@ namespace Pong.Weapons {
                     delay = 0;
                     h = 0;
                     for (k = 0; k < m_Weapons.Length; k++) {
-                        if (m_Weapons[k].m_SpriteState == SpriteState.NULL) {
+                        if (m_Weapons[k].m_SpriteState == SpriteState.Available) {
                             m_Weapons[k].m_velocity_cartesian = new Vector3(shots[h], 0);
                             m_Weapons[k].m_activateTimer.Start(Shared.mGameTime.TotalGameTime, delay, offset);
                             m_Weapons[k].m_rotation = new Vector3(0, 0, rotationZ);
@@ -355,7 +355,7 @@ namespace Pong.Weapons {
                     delay = 0;
                     h = 0;
                     for (k = 0; k < m_Weapons.Length; k++) {
-                        if (m_Weapons[k].m_SpriteState == SpriteState.NULL) {
+                        if (m_Weapons[k].m_SpriteState == SpriteState.Available) {
                             m_Weapons[k].m_velocity_cartesian = new Vector3(shots[h], 0);
                             m_Weapons[k].m_activateTimer.Start(Shared.mGameTime.TotalGameTime, delay, offset);
                             m_Weapons[k].m_rotation = new Vector3(0, 0, rotationZ);
@@ -407,7 +407,7 @@ namespace Pong.Weapons {
 
                     delay = 0;
                     for (h = 0; h < m_Weapons.Length; h++) {
-                        if (m_Weapons[h].m_SpriteState == SpriteState.NULL) {
+                        if (m_Weapons[h].m_SpriteState == SpriteState.Available) {
                             // Here delay counts shots launched and indexes the shot array; it is
                             // not a time.
                             m_Weapons[h].m_velocity_cartesian = new Vector3(shots[delay], 0);
@@ -464,7 +464,7 @@ namespace Pong.Weapons {
                     delay = 0;
                     h = 0;
                     for (k = 0; k < m_Weapons.Length; k++) {
-                        if (m_Weapons[k].m_SpriteState == SpriteState.NULL) {
+                        if (m_Weapons[k].m_SpriteState == SpriteState.Available) {
                             m_Weapons[k].m_velocity_cartesian = new Vector3(shots[h], 0);
                             m_Weapons[k].m_activateTimer.Start(Shared.mGameTime.TotalGameTime, delay, offset);
                             m_Weapons[k].m_rotation = new Vector3(0, 0, rotationZ);
@@ -648,7 +648,7 @@ namespace Pong.Weapons {
         public void ResetSpriteState() {
             try {
                 for (int i = 0; i < m_Weapons.Length; i++) {
-                    m_Weapons[i].m_SpriteState = SpriteState.NULL;
+                    m_Weapons[i].m_SpriteState = SpriteState.Available;
                     m_Weapons[i].m_activateTimer.Reset();
                     m_Weapons[i].ResetWeapons();
                 }
