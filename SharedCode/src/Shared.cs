@@ -116,10 +116,6 @@ namespace SharedCode
         {
             return min + (float)mRandom.NextDouble() * (max - min);
         }
-        public static float RandomBetween(float min, float max)
-        {
-            return RandomF(min, max);
-        }
         public static float WrapAngle(float radians)
         {
             return MathHelper.WrapAngle(radians);

@@ -212,11 +212,11 @@ namespace Pong
             {
                 Vector2 direction = PickRandomDirection();
 
-                float speed = Shared.RandomBetween(minInitialSpeed, maxInitialSpeed);
-                float acceleration = Shared.RandomBetween(minAcceleration, maxAcceleration);
-                float lifetime = Shared.RandomBetween(minLifetime, maxLifetime);
-                float scale = Shared.RandomBetween(minScale, maxScale);
-                float rotationSpeed = Shared.RandomBetween(minRotationSpeed, maxRotationSpeed);
+                float speed = Shared.RandomF(minInitialSpeed, maxInitialSpeed);
+                float acceleration = Shared.RandomF(minAcceleration, maxAcceleration);
+                float lifetime = Shared.RandomF(minLifetime, maxLifetime);
+                float scale = Shared.RandomF(minScale, maxScale);
+                float rotationSpeed = Shared.RandomF(minRotationSpeed, maxRotationSpeed);
 
                 // Velocity and acceleration share one direction, so a negative acceleration slows
                 // the particle along its path.
@@ -236,7 +236,7 @@ namespace Pong
             try
             {
                 // Gives a unit-length vector at a random angle.
-                float angle = Shared.RandomBetween(0, MathHelper.TwoPi);
+                float angle = Shared.RandomF(0, MathHelper.TwoPi);
 
                 return new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
             }

@@ -133,16 +133,16 @@ namespace SharedCode.Particles2D
                 int count = Shared.mRandom.Next(m_settings.m_NumParticles.minValue, m_settings.m_NumParticles.maxValue);
                 for (int i = 0; i < count && m_freeParticles.Count > 0; i++)
                 {
-                    Vector2 direction = Shared.CalculateVelocityFromAngle(Shared.RandomBetween(0, MathHelper.TwoPi));
+                    Vector2 direction = Shared.CalculateVelocityFromAngle(Shared.RandomF(0, MathHelper.TwoPi));
                     int stage = PickStage();
                     Particle p;
                     p.Position = where;
-                    p.Velocity = direction * Shared.RandomBetween(m_settings.m_InitialSpeed.minValue, m_settings.m_InitialSpeed.maxValue);
-                    p.Acceleration = direction * Shared.RandomBetween(m_settings.m_Acceleration.minValue, m_settings.m_Acceleration.maxValue);
-                    p.Lifetime = Shared.RandomBetween(m_settings.m_LifeRange.minValue, m_settings.m_LifeRange.maxValue) / 1000f;
+                    p.Velocity = direction * Shared.RandomF(m_settings.m_InitialSpeed.minValue, m_settings.m_InitialSpeed.maxValue);
+                    p.Acceleration = direction * Shared.RandomF(m_settings.m_Acceleration.minValue, m_settings.m_Acceleration.maxValue);
+                    p.Lifetime = Shared.RandomF(m_settings.m_LifeRange.minValue, m_settings.m_LifeRange.maxValue) / 1000f;
                     p.TimeSinceStart = 0;
-                    p.Scale = Shared.RandomBetween(m_stages[stage].m_Scale.minValue, m_stages[stage].m_Scale.maxValue);
-                    p.Rotation = Shared.RandomBetween(0, MathHelper.TwoPi);
+                    p.Scale = Shared.RandomF(m_stages[stage].m_Scale.minValue, m_stages[stage].m_Scale.maxValue);
+                    p.Rotation = Shared.RandomF(0, MathHelper.TwoPi);
                     p.Stage = stage;
                     p.Active = true;
                     m_particles[m_freeParticles.Dequeue()] = p;

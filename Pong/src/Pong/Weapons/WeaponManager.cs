@@ -458,7 +458,7 @@ namespace Pong.Weapons {
 
                     for (i = 0; i < shots.Length; i++) {
                         ref Vector2 shotVel = ref shots[i];
-                        shotVel = Shared.CalculateVelocityFromAngle(Shared.RandomBetween(lowRange, highRange)) * velocity.Length();
+                        shotVel = Shared.CalculateVelocityFromAngle(Shared.RandomF(lowRange, highRange)) * velocity.Length();
                     }
 
                     delay = 0;
