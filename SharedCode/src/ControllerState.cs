@@ -10,15 +10,6 @@ namespace SharedCode
     /// </summary>
     public class ControllerState
     {
-        /// <summary>
-        /// The stick positions of a pad state.
-        /// </summary>
-        public struct State
-        {
-            public Vector2 ThumbSticks_Left;
-            public Vector2 ThumbSticks_Right;
-        }
-
         PlayerIndex m_playerIndex;
         GamePadState m_current;
         GamePadState m_last;
@@ -38,15 +29,9 @@ namespace SharedCode
         {
             get { return m_playerIndex; }
         }
-        public State CurrentState
+        public GamePadState CurrentState
         {
-            get
-            {
-                State state;
-                state.ThumbSticks_Left = m_current.ThumbSticks.Left;
-                state.ThumbSticks_Right = m_current.ThumbSticks.Right;
-                return state;
-            }
+            get { return m_current; }
         }
 
         public void SetState_Current()

@@ -431,7 +431,7 @@ namespace Pong
                         {
                             // The hitting player's stick Y adds spin; a CPU paddle has no stick
                             // and adds none.
-                            m_velocity_cartesian.Y += Game1.mVariables.Paddle_Left.m_player.m_ControllerState.CurrentState.ThumbSticks_Left.Y * bounceAdjustment;
+                            m_velocity_cartesian.Y += Game1.mVariables.Paddle_Left.m_player.m_ControllerState.CurrentState.ThumbSticks.Left.Y * bounceAdjustment;
                         }
                         m_LastHitBy = Enums.ScreenSide.Left;
                         m_CollisionDetected = true;
@@ -464,7 +464,7 @@ namespace Pong
                         // add bonus value of paddle's last movement
                         if (Game1.mVariables.Paddle_Right.m_player != null)
                         {
-                            m_velocity_cartesian.Y += Game1.mVariables.Paddle_Right.m_player.m_ControllerState.CurrentState.ThumbSticks_Left.Y * bounceAdjustment;
+                            m_velocity_cartesian.Y += Game1.mVariables.Paddle_Right.m_player.m_ControllerState.CurrentState.ThumbSticks.Left.Y * bounceAdjustment;
                         }
                         m_LastHitBy = Enums.ScreenSide.Right;
                         m_CollisionDetected = true;

@@ -636,7 +636,7 @@ namespace Pong
 
                 // With the right stick at rest, the crosshair returns to midscreen at the paddle's
                 // height.
-                if (cState.CurrentState.ThumbSticks_Right == Vector2.Zero)
+                if (cState.CurrentState.ThumbSticks.Right == Vector2.Zero)
                 {
                     if (m_side == Enums.ScreenSide.Left)
                     {
@@ -649,7 +649,7 @@ namespace Pong
                 }
                 else
                 {
-                    targetPosition = Vector2.Add(m_crosshairTarget, new Vector2(cState.CurrentState.ThumbSticks_Right.X * mCrosshairSpeed, -cState.CurrentState.ThumbSticks_Right.Y * mCrosshairSpeed));
+                    targetPosition = Vector2.Add(m_crosshairTarget, new Vector2(cState.CurrentState.ThumbSticks.Right.X * mCrosshairSpeed, -cState.CurrentState.ThumbSticks.Right.Y * mCrosshairSpeed));
                 }
 
                 if (m_side == Enums.ScreenSide.Left)
