@@ -32,7 +32,7 @@ namespace EZFX.EZFX2D
 
         ParticleSettings m_settings;
 
-        public bool Initalized { get { return m_Initialized; } }
+        public bool Initialized { get { return m_Initialized; } }
         public ParticleSettings Settings { get { return m_settings; } }
         public SpriteBlendMode SpriteBlendMode { get { return m_settings.m_SpriteBlendMode; } }
 
@@ -212,7 +212,7 @@ namespace EZFX.EZFX2D
         private void InitParticles(int numParticles, Vector2 where)
         {
             // Checks only that the pool exists, not that a texture was loaded.
-            if (!this.Initalized)
+            if (!this.Initialized)
             {
                 throw new Exception("Initalize and LoadContent must be called prior to calling this method.");
             }
