@@ -22,7 +22,7 @@ namespace Pong.Tests
         public void J01_StartShowsSplashThenCopyrightThenMainMenuWithPadOneSignedIn()
         {
             Assert.True(mGame.Until(() => Game1.mVariables.mGameState == Enums.GameState.MainMenu, 20));
-            Assert.Equal(new[] { Enums.GameState.Splash, Enums.GameState.Copright, Enums.GameState.MainMenu }, mGame.Get(() => mGame.States.GetRange(0, 3).ToArray()));
+            Assert.Equal(new[] { Enums.GameState.Splash, Enums.GameState.Copyright, Enums.GameState.MainMenu }, mGame.Get(() => mGame.States.GetRange(0, 3).ToArray()));
             Assert.Equal(PlayerIndex.One, mGame.Get(() => Gamer.SignedInGamers[0].PlayerIndex));
         }
     }

@@ -34,7 +34,7 @@ namespace Pong.Tests
                     // host; here the host is the sender too, so it receives and reads it back.
                     NetworkHelper helper = new NetworkHelper();
                     helper.NetworkSession = systemLink;
-                    helper.ClientMessages.Messages.Add(new ClientMessage(NetworkMessage.MessageType.Ball_Impact, 0, SendDataOptions.Reliable, new Vector3(1, 2, 3), new Vector3(4, 5, 6)));
+                    helper.ClientMessages.Messages.Add(new ClientMessage(NetworkMessage.MessageType.BallImpact, 0, SendDataOptions.Reliable, new Vector3(1, 2, 3), new Vector3(4, 5, 6)));
                     helper.Client_WriteClientData();
                     systemLink.Update();
                     int errors = Error.mCount;

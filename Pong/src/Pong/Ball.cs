@@ -84,14 +84,14 @@ namespace Pong
                     if (Game1.mNetworkHelper.NetworkSession.IsHost)
                     {
                         Game1.mNetworkHelper.ServerMessages.Add(
-                            NetworkMessage.MessageType.Ball_Impact,
+                            NetworkMessage.MessageType.BallImpact,
                             Microsoft.Xna.Framework.Net.SendDataOptions.ReliableInOrder,
                             m_position_cartesian, m_velocity_cartesian);
                     }
                     else
                     {
                         Game1.mNetworkHelper.ClientMessages.Add(
-                            NetworkMessage.MessageType.Ball_Impact, 0,
+                            NetworkMessage.MessageType.BallImpact, 0,
                             Microsoft.Xna.Framework.Net.SendDataOptions.ReliableInOrder,
                             m_position_cartesian, m_velocity_cartesian);
                     }
@@ -128,11 +128,11 @@ namespace Pong
                         // Assumes the weapon's owner is a Paddle; any other owner gives null here,
                         // which the catch below only logs.
                         Paddle collidedPaddle = (weaponSpriteManagerBase as Weapons.WeaponManager).m_WeaponOwner as Paddle;
-                        collidedPaddle.m_Stats_Player[(int)Enums.Stat.BallContact]++;
+                        collidedPaddle.m_Stats_Player[(int)Enums.PlayerStats.ShotsHit]++;
                         m_LastHitBy = collidedPaddle.m_side;
 
                         // Velocity is applied and sent only for a CPU paddle (no m_player) or a
-                        // local signed-in one; a remote player's hit arrives as a Ball_Impact
+                        // local signed-in one; a remote player's hit arrives as a BallImpact
                         // message instead, so it is not applied twice.
                         if (collidedPaddle.m_player == null || collidedPaddle.SignedInGamer != null)
                         {
@@ -339,7 +339,7 @@ namespace Pong
                             if (Game1.mNetworkHelper.NetworkSession.IsHost)
                             {
                                 Game1.mNetworkHelper.ServerMessages.Add(
-                                NetworkMessage.MessageType.Ball_GoalScored,
+                                NetworkMessage.MessageType.PlayerScored,
                                 Microsoft.Xna.Framework.Net.SendDataOptions.ReliableInOrder,
                                 Enums.ScreenSide.Left, roundTime);
                             }
@@ -348,7 +348,7 @@ namespace Pong
                                 // A client sends as its first local gamer, so there must be at
                                 // least one.
                                 Game1.mNetworkHelper.ClientMessages.Add(
-                                    NetworkMessage.MessageType.Ball_GoalScored, Game1.mNetworkHelper.NetworkSession.LocalGamers[0].Id,
+                                    NetworkMessage.MessageType.PlayerScored, Game1.mNetworkHelper.NetworkSession.LocalGamers[0].Id,
                                     Microsoft.Xna.Framework.Net.SendDataOptions.ReliableInOrder,
                     Enums.ScreenSide.Left, roundTime);
                             }
@@ -369,14 +369,14 @@ namespace Pong
                             if (Game1.mNetworkHelper.NetworkSession.IsHost)
                             {
                                 Game1.mNetworkHelper.ServerMessages.Add(
-                                NetworkMessage.MessageType.Ball_GoalScored,
+                                NetworkMessage.MessageType.PlayerScored,
                                 Microsoft.Xna.Framework.Net.SendDataOptions.ReliableInOrder,
                                 Enums.ScreenSide.Right, roundTime);
                             }
                             else
                             {
                                 Game1.mNetworkHelper.ClientMessages.Add(
-                                    NetworkMessage.MessageType.Ball_GoalScored, Game1.mNetworkHelper.NetworkSession.LocalGamers[0].Id,
+                                    NetworkMessage.MessageType.PlayerScored, Game1.mNetworkHelper.NetworkSession.LocalGamers[0].Id,
                                     Microsoft.Xna.Framework.Net.SendDataOptions.ReliableInOrder,
                                     Enums.ScreenSide.Right, roundTime);
                             }
@@ -396,11 +396,11 @@ namespace Pong
                     Game1.mVariables.mBorderColor_Top = (m_LastHitBy == Enums.ScreenSide.Left ? Color.Blue : Color.Red);
                     if (m_LastHitBy == Enums.ScreenSide.Left) 
                     {
-                        Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.Stat.WallBounces] += 1;
+                        Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.PlayerStats.Deflections] += 1;
                     }
                     else if (m_LastHitBy == Enums.ScreenSide.Right)
                     {
-                        Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.Stat.WallBounces] += 1;
+                        Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.PlayerStats.Deflections] += 1;
                     }
                 }
                 else if (nextPositionRect.Bottom >= Game1.mVariables.mSpriteBounds.Bottom - mBoundsPadding)
@@ -411,11 +411,11 @@ namespace Pong
                     Game1.mVariables.mBorderColor_Bottom = (m_LastHitBy == Enums.ScreenSide.Left ? Color.Blue : Color.Red);
                     if (m_LastHitBy == Enums.ScreenSide.Left)
                     {
-                        Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.Stat.WallBounces] += 1;
+                        Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.PlayerStats.Deflections] += 1;
                     }
                     else if (m_LastHitBy == Enums.ScreenSide.Right)
                     {
-                        Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.Stat.WallBounces] += 1;
+                        Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.PlayerStats.Deflections] += 1;
                     }
                 }
                 else if (CollidingWithPaddle(nextPositionRect, Game1.mVariables.Paddle_Left))
@@ -436,9 +436,9 @@ namespace Pong
                         m_LastHitBy = Enums.ScreenSide.Left;
                         m_CollisionDetected = true;
 
-                        // This paddle hit adds to the WallBounces stat, the same stat that wall
+                        // This paddle hit adds to the Deflections stat, the same stat that wall
                         // bounces use.
-                        Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.Stat.WallBounces]++;
+                        Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.PlayerStats.Deflections]++;
 
                         // Steps the ball until it leaves the paddle so it is not caught inside on
                         // the next frame; a ball at rest is not stepped, as it would never leave.
@@ -469,7 +469,7 @@ namespace Pong
                         m_LastHitBy = Enums.ScreenSide.Right;
                         m_CollisionDetected = true;
 
-                        Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.Stat.WallBounces]++;
+                        Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.PlayerStats.Deflections]++;
                         while (m_velocity_cartesian != Vector3.Zero && Shared.IsRectangleInRectangle(PositionRect_Polar, Game1.mVariables.Paddle_Right.PositionAdjusted_RectanglePolar))
                         {
                             UpdateCartesianPosition(elapsedTime, speed);

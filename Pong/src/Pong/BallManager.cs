@@ -97,14 +97,14 @@ namespace Pong
                     if (Game1.mNetworkHelper.NetworkSession.IsHost)
                     {
                         Game1.mNetworkHelper.ServerMessages.Add(
-                            NetworkMessage.MessageType.Ball_PlayerCollision,
+                            NetworkMessage.MessageType.SendPlayerCollision,
                             Microsoft.Xna.Framework.Net.SendDataOptions.ReliableInOrder,
                             side, m_Ball.m_position_cartesian, m_Ball.m_velocity_cartesian);
                     }
                     else
                     {
                         Game1.mNetworkHelper.ClientMessages.Add(
-                            NetworkMessage.MessageType.Ball_PlayerCollision, 0,
+                            NetworkMessage.MessageType.SendPlayerCollision, 0,
                             Microsoft.Xna.Framework.Net.SendDataOptions.ReliableInOrder,
                             side, m_Ball.m_position_cartesian, m_Ball.m_velocity_cartesian);
                     }
@@ -156,7 +156,7 @@ namespace Pong
                     // shared emitter settings for every later burst.
                     mGoalExplosion.Settings.m_GravityX[0].Y = directionY;
                     Game1.mVariables.Paddle_Right.m_goals++;
-                    Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.Stat.Goals]++;
+                    Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.PlayerStats.RoundsWon]++;
                     Game1.mVariables.Paddle_Right.AddPoints(100, m_Ball.Center_Polar);
                     Game1.mVariables.Paddle_Left.m_ExplosionsToDisplay = ExplosionsToDisplay;
                 }
@@ -164,7 +164,7 @@ namespace Pong
                 {
                     mGoalExplosion.Settings.m_GravityX[0].Y = -directionY;
                     Game1.mVariables.Paddle_Left.m_goals++;
-                    Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.Stat.Goals]++;
+                    Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.PlayerStats.RoundsWon]++;
                     Game1.mVariables.Paddle_Left.AddPoints(100, m_Ball.Center_Polar);
                     Game1.mVariables.Paddle_Right.m_ExplosionsToDisplay = ExplosionsToDisplay;
                 }
@@ -408,8 +408,8 @@ namespace Pong
                 m_Ball.Activate();
                 Game1.mVariables.Paddle_Left.ResetPlayer();
                 Game1.mVariables.Paddle_Right.ResetPlayer();
-                Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.Stat.Spawned]++;
-                Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.Stat.Spawned]++;
+                Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.PlayerStats.RoundsPlayed]++;
+                Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.PlayerStats.RoundsPlayed]++;
                 Ball.mRoundTime_ThisRound = 0;
                 // The personal best shown alongside the round time is cleared on every spawn as
                 // well.

@@ -24,17 +24,14 @@ namespace Pong
             ShowRoundTime,
             ShowNewRecord_FastestWin,
             ShowNewRecord_LongestRound,
-            EndRound,
-            // Names Paddle queues the new-record captions under; Screens draws them as these.
-            FastestRoundWon = ShowNewRecord_FastestWin,
-            LongestRoundSurvived = ShowNewRecord_LongestRound
+            EndRound
         }
 
         public enum GameState
         {
             Initialize,
             Splash,
-            Copright,
+            Copyright,
             MainMenu,
             CreditsScreen,
             DifficultyMenu,
@@ -83,7 +80,7 @@ namespace Pong
         public enum NetworkMatchTypeMenu
         {
             Public,
-            IniviteOnly,
+            InviteOnly,
             NetworkMenu 
         }
 
@@ -140,20 +137,7 @@ namespace Pong
             /// Length is the count of stats above it (10 here, members 0 to 9) and sizes arrays
             /// indexed by this enum, so new stats must go before it.
             /// </summary>
-            Length, //leave at end of enum or index returns wrong
-            // Alias with an explicit value, so Length keeps its count.
-            GamesPlayed = MatchesPlayed
-        }
-
-        /// <summary>
-        /// Names the ball code counts under; each indexes the same stats array as PlayerStats.
-        /// </summary>
-        public enum Stat
-        {
-            Goals = PlayerStats.RoundsWon,
-            Spawned = PlayerStats.RoundsPlayed,
-            BallContact = PlayerStats.ShotsHit,
-            WallBounces = PlayerStats.Deflections
+            Length //leave at end of enum or index returns wrong
         }
 
         public enum SearchProperties
@@ -223,8 +207,7 @@ namespace Pong
             Supercharged_Explanation3,
             Supercharged_Explanation4,
             Supercharged,
-            Finished,
-            Null = None
+            Finished
         }
     }
 }

@@ -261,7 +261,7 @@ namespace Pong
                 mVariables.Paddle_Left.ResetPlayer();
                 mVariables.Paddle_Right.ResetPlayer();
 
-                Textures.LoadConent();
+                Textures.LoadContent();
 
                 mVariables.mRefraction.LoadContent();
                 mVariables.mNormalMapping.LoadContent();
@@ -396,7 +396,7 @@ namespace Pong
 
                                             break;
                                         }
-                                    case Enums.GameState.Copright:
+                                    case Enums.GameState.Copyright:
                                         {
                                             if (!mQueueManager.QueueExists(Enums.GameQueueTarget.CopyrightToMainMenu))
                                             {
@@ -956,7 +956,7 @@ namespace Pong
                 {
                     if (mNetworkHelper.NetworkSession.IsHost)
                     {
-                        mNetworkHelper.ServerMessages.Add(NetworkMessage.MessageType.ServerStartCountDown, SendDataOptions.ReliableInOrder);
+                        mNetworkHelper.ServerMessages.Add(NetworkMessage.MessageType.QueueCountdown, SendDataOptions.ReliableInOrder);
                     }
                 }
 
@@ -1153,7 +1153,7 @@ namespace Pong
                 mNetworkHelper.NetworkSession.AllowHostMigration = true;
                 mNetworkHelper.NetworkSession.AllowJoinInProgress = true;
                 
-                if (Menus.mNetworkMatchTypeMenu_SelectedItem == Enums.NetworkMatchTypeMenu.IniviteOnly)
+                if (Menus.mNetworkMatchTypeMenu_SelectedItem == Enums.NetworkMatchTypeMenu.InviteOnly)
                 {
                     // Invite-only matches reserve the one non-host slot as private.
                     mNetworkHelper.NetworkSession.PrivateGamerSlots = 1;
@@ -1559,8 +1559,8 @@ namespace Pong
                 {
                     mVariables.mGame.Round_QueueCountdown();
 
-                    mVariables.Paddle_Left.m_Stats_Player[(int)Enums.PlayerStats.GamesPlayed]++;
-                    mVariables.Paddle_Right.m_Stats_Player[(int)Enums.PlayerStats.GamesPlayed]++;
+                    mVariables.Paddle_Left.m_Stats_Player[(int)Enums.PlayerStats.MatchesPlayed]++;
+                    mVariables.Paddle_Right.m_Stats_Player[(int)Enums.PlayerStats.MatchesPlayed]++;
                     mVariables.Paddle_Left.IconBox_ActiveAnimation();
                     mVariables.Paddle_Right.IconBox_ActiveAnimation();
                     mVariables.Paddle_Left.ReCenterPlayer();
@@ -1648,7 +1648,7 @@ namespace Pong
 
                 if (!mNetworkHelper.NetworkSession.IsHost)
                 {
-                    mNetworkHelper.ClientMessages.Add(NetworkMessage.MessageType.SendStatsToHost, mNetworkHelper.NetworkSession.LocalGamers[0].Id, SendDataOptions.Reliable,
+                    mNetworkHelper.ClientMessages.Add(NetworkMessage.MessageType.PlayerStats_SendClientStatsToServer, mNetworkHelper.NetworkSession.LocalGamers[0].Id, SendDataOptions.Reliable,
                         (mNetworkHelper.NetworkSession.LocalGamers[0].Tag as NetworkPlayer).Paddle.m_Stats_Player);
                 }
 

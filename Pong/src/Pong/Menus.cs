@@ -469,7 +469,7 @@ namespace Pong
                 Draw_MainMenuItem(_pos, _text, mNetworkMatchTypeMenu_SelectedItem == Enums.NetworkMatchTypeMenu.Public ? Color.Yellow : Color.White);
                 _pos.Y += _ySpacing;
                 _text = "Invite Only";
-                Draw_MainMenuItem(_pos, _text, mNetworkMatchTypeMenu_SelectedItem == Enums.NetworkMatchTypeMenu.IniviteOnly ? Color.Yellow : Color.White);
+                Draw_MainMenuItem(_pos, _text, mNetworkMatchTypeMenu_SelectedItem == Enums.NetworkMatchTypeMenu.InviteOnly ? Color.Yellow : Color.White);
                 _pos.Y += _ySpacing;
                 _text = "Back";
                 Draw_MainMenuItem(_pos, _text, mNetworkMatchTypeMenu_SelectedItem == Enums.NetworkMatchTypeMenu.NetworkMenu ? Color.Yellow : Color.White);
@@ -518,7 +518,7 @@ namespace Pong
                     switch (mNetworkMatchTypeMenu_SelectedItem)
                     {
                         case Enums.NetworkMatchTypeMenu.Public:
-                        case Enums.NetworkMatchTypeMenu.IniviteOnly:
+                        case Enums.NetworkMatchTypeMenu.InviteOnly:
                             Game1.mVariables.mGameState = Enums.GameState.DifficultyMenu;
                             game.ResetLocalPlayersPlaying();
                             break;
@@ -2335,7 +2335,7 @@ namespace Pong
                             // the matchmaking list reads the difficulty from that slot.
                             if (Game1.mNetworkHelper.NetworkSession.IsHost && Game1.mNetworkHelper.NetworkSession.SessionType != NetworkSessionType.Local)
                             {
-                                Game1.mNetworkHelper.ServerMessages.Add(NetworkMessage.MessageType.Difficulty, SendDataOptions.Reliable);
+                                Game1.mNetworkHelper.ServerMessages.Add(NetworkMessage.MessageType.SendDifficultyToClient, SendDataOptions.Reliable);
                             }
                             Game1.mNetworkHelper.NetworkSession.SessionProperties[2] = (int)mDifficulty_SelectedItem;
                             // Both paddles reload their stats so the new difficulty takes effect

@@ -173,17 +173,8 @@ namespace Pong
             /// Keep EndTag last so it stays the highest value and marks the end of a block of
             /// messages.
             /// </summary>
-            EndTag,
+            EndTag
             //EndTag is a flag at the end of the command list that tells Game1 that a block of messages has ended
-
-            // Names some senders use for the messages above: same values, after EndTag so it is
-            // not renumbered.
-            Ball_Impact = BallImpact,
-            Ball_GoalScored = PlayerScored,
-            Ball_PlayerCollision = SendPlayerCollision,
-            SendStatsToHost = PlayerStats_SendClientStatsToServer,
-            ServerStartCountDown = QueueCountdown,
-            Difficulty = SendDifficultyToClient
         }
 
         public MessageType m_type;

@@ -1584,7 +1584,7 @@ namespace Pong
                 {
                     m_ActivateIconBoxAnimation = false;
                     this.m_IconBoxPosition = IconBox_TargetPosition;
-                    if (Menus.mMainMenu_SelectedItem == Enums.MainMenu.Tutorial && Menus.mTutorialStep_SelectedItem == Enums.TutorialStep.Null)
+                    if (Menus.mMainMenu_SelectedItem == Enums.MainMenu.Tutorial && Menus.mTutorialStep_SelectedItem == Enums.TutorialStep.None)
                     {
                         Menus.Tutorial_SetStep(Enums.TutorialStep.Welcome);
                     }
@@ -1808,14 +1808,14 @@ namespace Pong
                     {
                         // The old best is stored before it is overwritten, so the record message
                         // can show both the old and the new time.
-                        Ball.mRoundTime_PersonalBest = m_Stats_Player[9];
-                        m_Stats_Player[9] = roundTime;
-                        Game1.mQueueManager.AddSequential(Enums.GameQueueTarget.FastestRoundWon, Shared.mGameTime.TotalGameTime, Shared.Interval.Milliseconds, 2000, 1, PlayRecordBang, SignedInGamer, roundTime, Ball.mRoundTime_PersonalBest);
+                        Ball.mRoundTime_PersonalBest = m_Stats_Player[(int)Enums.PlayerStats.FastestRoundwon];
+                        m_Stats_Player[(int)Enums.PlayerStats.FastestRoundwon] = roundTime;
+                        Game1.mQueueManager.AddSequential(Enums.GameQueueTarget.ShowNewRecord_FastestWin, Shared.mGameTime.TotalGameTime, Shared.Interval.Milliseconds, 2000, 1, PlayRecordBang, SignedInGamer, roundTime, Ball.mRoundTime_PersonalBest);
                     }
                 }
                 if (shortestTimeCheck)
                 {
-                    Game1.mQueueManager.AddSequential(Enums.GameQueueTarget.LongestRoundSurvived, Shared.mGameTime.TotalGameTime, Shared.Interval.Milliseconds, 2000, 1, PlayRecordBang, SignedInGamer, roundTime);
+                    Game1.mQueueManager.AddSequential(Enums.GameQueueTarget.ShowNewRecord_LongestRound, Shared.mGameTime.TotalGameTime, Shared.Interval.Milliseconds, 2000, 1, PlayRecordBang, SignedInGamer, roundTime);
                 }
             }
             catch (Exception e)

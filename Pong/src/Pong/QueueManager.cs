@@ -205,7 +205,7 @@ namespace Pong
                         switch (m_queues[i].m_target)
                         {
                             case Enums.GameQueueTarget.SplashToCopyright:
-                                Game1.mVariables.mGameState = Enums.GameState.Copright;
+                                Game1.mVariables.mGameState = Enums.GameState.Copyright;
                                 break;
                             case Enums.GameQueueTarget.CopyrightToMainMenu:
                                 Game1.mVariables.mGameState = Enums.GameState.MainMenu;

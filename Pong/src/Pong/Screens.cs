@@ -77,7 +77,7 @@ namespace Pong
                         }
                         break;
 
-                    case Enums.GameState.Copright:
+                    case Enums.GameState.Copyright:
                         if (Game1.mQueueManager.QueueExists(Enums.GameQueueTarget.CopyrightToMainMenu))
                         {
                             #region Setup Variables
@@ -302,7 +302,7 @@ namespace Pong
                         // Nothing Here
                         break;
 
-                    case Enums.GameState.Copright:
+                    case Enums.GameState.Copyright:
                         // Nothing Here
                         break;
 

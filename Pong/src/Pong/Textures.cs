@@ -33,7 +33,7 @@ namespace Pong
         /// This loads every texture from the shared content manager, and it must run before
         /// anything draws these static fields.
         /// </summary>
-        public static void LoadConent()
+        public static void LoadContent()
         {
             // All loads share one try block, so a failed load leaves that field and every later
             // one null while the error is only logged.
