@@ -487,7 +487,7 @@ namespace Pong
                             Game1.mVariables.mBallManager.m_Ball.GoalScored(playerSide, points);
                             break;
                         case NetworkMessage.MessageType.PlayerStats_SendClientStatsToServer:
-                            Int32[] arrayInput = new Int32[10];
+                            Int32[] arrayInput = new Int32[(int)Enums.PlayerStats.Length];
                             arrayInput[1] = clientPacketReader.ReadInt32();
                             arrayInput[0] = clientPacketReader.ReadInt32();
                             arrayInput[3] = clientPacketReader.ReadInt32();
@@ -736,7 +736,7 @@ namespace Pong
                             clientMessages.Add(NetworkMessage.MessageType.ClientReceivedRoundStart, 0, SendDataOptions.ReliableInOrder);
                             break;
                         case NetworkMessage.MessageType.PlayerStats_SendServerStatsToClient:
-                            Int32[] arrayInput = new Int32[10];
+                            Int32[] arrayInput = new Int32[(int)Enums.PlayerStats.Length];
                             arrayInput[1] = serverPacketReader.ReadInt32();
                             arrayInput[0] = serverPacketReader.ReadInt32();
                             arrayInput[3] = serverPacketReader.ReadInt32();

@@ -44,7 +44,7 @@ namespace Pong
         ParticleEmitter2D m_explosionEmitter_Fire;
         ParticleEmitter2D m_explosionEmitter_Smoke;
         /* round wins and losses, plus additional stats */
-        public Int32[] m_Stats_Player = new Int32[10];
+        public Int32[] m_Stats_Player = new Int32[(int)Enums.PlayerStats.Length];
         private SoundEffect m_SoundEffect_Explosion;
         private SoundEffect m_SoundEffect_TriggerClick;
         bool m_recenterPaddle;
@@ -1266,7 +1266,7 @@ namespace Pong
                                 {
                                     Game1.mVariables.mRumbleManager.Add(SignedInGamer.PlayerIndex, new Vector2(1, 0), Rumble.Interval.Milliseconds, 100, Rumble.OrderType.asynchronous);
                                 }
-                                Game1.mVariables.Paddle_Left.m_Stats_Player[4]++; //shots fired
+                                Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.PlayerStats.ShotsFired]++;
                                 SendFireBulletMessage(Game1.mVariables.Paddle_Left, args);
                             }
                             break;
@@ -1298,7 +1298,7 @@ namespace Pong
                                 {
                                     Game1.mVariables.mRumbleManager.Add(SignedInGamer.PlayerIndex, new Vector2(1, 0), Rumble.Interval.Milliseconds, 100, Rumble.OrderType.asynchronous);
                                 }
-                                Game1.mVariables.Paddle_Right.m_Stats_Player[4]++;
+                                Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.PlayerStats.ShotsFired]++;
                                 SendFireBulletMessage(Game1.mVariables.Paddle_Right, args);
                             }
                             break;
@@ -1348,10 +1348,10 @@ namespace Pong
                 switch (m_side)
                 {
                     case Enums.ScreenSide.Left:
-                        Game1.mVariables.Paddle_Left.m_Stats_Player[4]++; //shots fired
+                        Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.PlayerStats.ShotsFired]++;
                         break;
                     case Enums.ScreenSide.Right:
-                        Game1.mVariables.Paddle_Right.m_Stats_Player[4]++; //shots fired
+                        Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.PlayerStats.ShotsFired]++;
                         break;
                     default:
                         break;
@@ -1435,7 +1435,7 @@ namespace Pong
                             {
                                 Game1.mVariables.mRumbleManager.Add(SignedInGamer.PlayerIndex, new Vector2(0, 1), Rumble.Interval.Milliseconds, 130, Rumble.OrderType.asynchronous);
                             }
-                            Game1.mVariables.Paddle_Left.m_Stats_Player[4]++; //shots fired
+                            Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.PlayerStats.ShotsFired]++;
                             SendFireBlasterMessage(Game1.mVariables.Paddle_Left, packetArgs);
                         }
                         break;
@@ -1460,7 +1460,7 @@ namespace Pong
                             {
                                 Game1.mVariables.mRumbleManager.Add(SignedInGamer.PlayerIndex, new Vector2(0, 1), Rumble.Interval.Milliseconds, 130, Rumble.OrderType.asynchronous);
                             }
-                            Game1.mVariables.Paddle_Right.m_Stats_Player[4]++; //shots fired
+                            Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.PlayerStats.ShotsFired]++;
                             SendFireBlasterMessage(Game1.mVariables.Paddle_Right, packetArgs);
                         }
                         break;
@@ -1508,10 +1508,10 @@ namespace Pong
                 switch (m_side)
                 {
                     case Enums.ScreenSide.Left:
-                        Game1.mVariables.Paddle_Left.m_Stats_Player[4]++; //shots fired
+                        Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.PlayerStats.ShotsFired]++;
                         break;
                     case Enums.ScreenSide.Right:
-                        Game1.mVariables.Paddle_Right.m_Stats_Player[4]++; //shots fired
+                        Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.PlayerStats.ShotsFired]++;
                         break;
                     default:
                         break;
@@ -1652,20 +1652,20 @@ namespace Pong
                         // The XML order and the array index order differ. Index 0 is matches won,
                         // 1 matches played, 2 rounds won, 3 rounds played, then 4 to 9 follow the
                         // XML order. Save uses the same mapping.
-                        m_Stats_Player[1] = Int32.Parse(statsNode.SelectSingleNode("MatchesPlayed").InnerText);
-                        m_Stats_Player[0] = Int32.Parse(statsNode.SelectSingleNode("MatchesWon").InnerText);
-                        m_Stats_Player[3] = Int32.Parse(statsNode.SelectSingleNode("RoundsPlayed").InnerText);
-                        m_Stats_Player[2] = Int32.Parse(statsNode.SelectSingleNode("RoundsWon").InnerText);
-                        m_Stats_Player[4] = Int32.Parse(statsNode.SelectSingleNode("ShotsFired").InnerText);
-                        m_Stats_Player[5] = Int32.Parse(statsNode.SelectSingleNode("ShotsHit").InnerText);
-                        m_Stats_Player[6] = Int32.Parse(statsNode.SelectSingleNode("Deflections").InnerText);
-                        m_Stats_Player[7] = Int32.Parse(statsNode.SelectSingleNode("Score").InnerText);
-                        m_Stats_Player[8] = Int32.Parse(statsNode.SelectSingleNode("LongestRoundSurvived").InnerText);
-                        m_Stats_Player[9] = Int32.Parse(statsNode.SelectSingleNode("FastestRoundwon").InnerText);
+                        m_Stats_Player[(int)Enums.PlayerStats.MatchesPlayed] = Int32.Parse(statsNode.SelectSingleNode("MatchesPlayed").InnerText);
+                        m_Stats_Player[(int)Enums.PlayerStats.MatchesWon] = Int32.Parse(statsNode.SelectSingleNode("MatchesWon").InnerText);
+                        m_Stats_Player[(int)Enums.PlayerStats.RoundsPlayed] = Int32.Parse(statsNode.SelectSingleNode("RoundsPlayed").InnerText);
+                        m_Stats_Player[(int)Enums.PlayerStats.RoundsWon] = Int32.Parse(statsNode.SelectSingleNode("RoundsWon").InnerText);
+                        m_Stats_Player[(int)Enums.PlayerStats.ShotsFired] = Int32.Parse(statsNode.SelectSingleNode("ShotsFired").InnerText);
+                        m_Stats_Player[(int)Enums.PlayerStats.ShotsHit] = Int32.Parse(statsNode.SelectSingleNode("ShotsHit").InnerText);
+                        m_Stats_Player[(int)Enums.PlayerStats.Deflections] = Int32.Parse(statsNode.SelectSingleNode("Deflections").InnerText);
+                        m_Stats_Player[(int)Enums.PlayerStats.Score] = Int32.Parse(statsNode.SelectSingleNode("Score").InnerText);
+                        m_Stats_Player[(int)Enums.PlayerStats.LongestRoundSurvived] = Int32.Parse(statsNode.SelectSingleNode("LongestRoundSurvived").InnerText);
+                        m_Stats_Player[(int)Enums.PlayerStats.FastestRoundwon] = Int32.Parse(statsNode.SelectSingleNode("FastestRoundwon").InnerText);
                     }
                     else
                     {
-                        m_Stats_Player = new Int32[10];
+                        m_Stats_Player = new Int32[(int)Enums.PlayerStats.Length];
                     }
                 }
             }
@@ -1728,31 +1728,31 @@ namespace Pong
                 // rather than merged.
                 if (statsNode != null && statsNode.ChildNodes.Count == 10)
                 {
-                    statsNode.SelectSingleNode("MatchesPlayed").InnerText = m_Stats_Player[1].ToString();
-                    statsNode.SelectSingleNode("MatchesWon").InnerText = m_Stats_Player[0].ToString();
-                    statsNode.SelectSingleNode("RoundsPlayed").InnerText = m_Stats_Player[3].ToString();
-                    statsNode.SelectSingleNode("RoundsWon").InnerText = m_Stats_Player[2].ToString();
-                    statsNode.SelectSingleNode("ShotsFired").InnerText = m_Stats_Player[4].ToString();
-                    statsNode.SelectSingleNode("ShotsHit").InnerText = m_Stats_Player[5].ToString();
-                    statsNode.SelectSingleNode("Deflections").InnerText = m_Stats_Player[6].ToString();
-                    statsNode.SelectSingleNode("Score").InnerText = m_Stats_Player[7].ToString();
-                    statsNode.SelectSingleNode("LongestRoundSurvived").InnerText = m_Stats_Player[8].ToString();
-                    statsNode.SelectSingleNode("FastestRoundwon").InnerText = m_Stats_Player[9].ToString();
+                    statsNode.SelectSingleNode("MatchesPlayed").InnerText = m_Stats_Player[(int)Enums.PlayerStats.MatchesPlayed].ToString();
+                    statsNode.SelectSingleNode("MatchesWon").InnerText = m_Stats_Player[(int)Enums.PlayerStats.MatchesWon].ToString();
+                    statsNode.SelectSingleNode("RoundsPlayed").InnerText = m_Stats_Player[(int)Enums.PlayerStats.RoundsPlayed].ToString();
+                    statsNode.SelectSingleNode("RoundsWon").InnerText = m_Stats_Player[(int)Enums.PlayerStats.RoundsWon].ToString();
+                    statsNode.SelectSingleNode("ShotsFired").InnerText = m_Stats_Player[(int)Enums.PlayerStats.ShotsFired].ToString();
+                    statsNode.SelectSingleNode("ShotsHit").InnerText = m_Stats_Player[(int)Enums.PlayerStats.ShotsHit].ToString();
+                    statsNode.SelectSingleNode("Deflections").InnerText = m_Stats_Player[(int)Enums.PlayerStats.Deflections].ToString();
+                    statsNode.SelectSingleNode("Score").InnerText = m_Stats_Player[(int)Enums.PlayerStats.Score].ToString();
+                    statsNode.SelectSingleNode("LongestRoundSurvived").InnerText = m_Stats_Player[(int)Enums.PlayerStats.LongestRoundSurvived].ToString();
+                    statsNode.SelectSingleNode("FastestRoundwon").InnerText = m_Stats_Player[(int)Enums.PlayerStats.FastestRoundwon].ToString();
                 }
                 else
                 {
                     statsNode = AppendElementsRecursively(ref doc, PlayerStats_ProfilePath);
                     statsNode.InnerXml = "<MatchesPlayed/><MatchesWon/><RoundsPlayed/><RoundsWon/><ShotsFired/><ShotsHit/><Deflections/><Score/><LongestRoundSurvived/><FastestRoundwon/>";
-                    statsNode.SelectSingleNode("MatchesPlayed").InnerText = m_Stats_Player[1].ToString();
-                    statsNode.SelectSingleNode("MatchesWon").InnerText = m_Stats_Player[0].ToString();
-                    statsNode.SelectSingleNode("RoundsPlayed").InnerText = m_Stats_Player[3].ToString();
-                    statsNode.SelectSingleNode("RoundsWon").InnerText = m_Stats_Player[2].ToString();
-                    statsNode.SelectSingleNode("ShotsFired").InnerText = m_Stats_Player[4].ToString();
-                    statsNode.SelectSingleNode("ShotsHit").InnerText = m_Stats_Player[5].ToString();
-                    statsNode.SelectSingleNode("Deflections").InnerText = m_Stats_Player[6].ToString();
-                    statsNode.SelectSingleNode("Score").InnerText = m_Stats_Player[7].ToString();
-                    statsNode.SelectSingleNode("LongestRoundSurvived").InnerText = m_Stats_Player[8].ToString();
-                    statsNode.SelectSingleNode("FastestRoundwon").InnerText = m_Stats_Player[9].ToString();
+                    statsNode.SelectSingleNode("MatchesPlayed").InnerText = m_Stats_Player[(int)Enums.PlayerStats.MatchesPlayed].ToString();
+                    statsNode.SelectSingleNode("MatchesWon").InnerText = m_Stats_Player[(int)Enums.PlayerStats.MatchesWon].ToString();
+                    statsNode.SelectSingleNode("RoundsPlayed").InnerText = m_Stats_Player[(int)Enums.PlayerStats.RoundsPlayed].ToString();
+                    statsNode.SelectSingleNode("RoundsWon").InnerText = m_Stats_Player[(int)Enums.PlayerStats.RoundsWon].ToString();
+                    statsNode.SelectSingleNode("ShotsFired").InnerText = m_Stats_Player[(int)Enums.PlayerStats.ShotsFired].ToString();
+                    statsNode.SelectSingleNode("ShotsHit").InnerText = m_Stats_Player[(int)Enums.PlayerStats.ShotsHit].ToString();
+                    statsNode.SelectSingleNode("Deflections").InnerText = m_Stats_Player[(int)Enums.PlayerStats.Deflections].ToString();
+                    statsNode.SelectSingleNode("Score").InnerText = m_Stats_Player[(int)Enums.PlayerStats.Score].ToString();
+                    statsNode.SelectSingleNode("LongestRoundSurvived").InnerText = m_Stats_Player[(int)Enums.PlayerStats.LongestRoundSurvived].ToString();
+                    statsNode.SelectSingleNode("FastestRoundwon").InnerText = m_Stats_Player[(int)Enums.PlayerStats.FastestRoundwon].ToString();
                 }
 
                 if (doc.DocumentElement.SelectSingleNode(PlayerStats_ProfilePath).ChildNodes.Count == 10)
@@ -1794,17 +1794,17 @@ namespace Pong
             try
             {
                 //this is the longest round this player has survived as the scorer
-                Boolean shortestTimeCheck = false;
+                Boolean newLongestRound = false;
                 // The longest round survived is kept regardless of who scored. The fastest round
                 // is kept only when the other side scored. Zero means no record yet.
-                if (roundTime > m_Stats_Player[8])
+                if (roundTime > m_Stats_Player[(int)Enums.PlayerStats.LongestRoundSurvived])
                 {
-                    m_Stats_Player[8] = roundTime;
-                    shortestTimeCheck = true;
+                    m_Stats_Player[(int)Enums.PlayerStats.LongestRoundSurvived] = roundTime;
+                    newLongestRound = true;
                 }
                 if (scoreeSide != this.m_side)
                 {
-                    if (m_Stats_Player[9] == 0 || roundTime < m_Stats_Player[9])
+                    if (m_Stats_Player[(int)Enums.PlayerStats.FastestRoundwon] == 0 || roundTime < m_Stats_Player[(int)Enums.PlayerStats.FastestRoundwon])
                     {
                         // The old best is stored before it is overwritten, so the record message
                         // can show both the old and the new time.
@@ -1813,7 +1813,7 @@ namespace Pong
                         Game1.mQueueManager.AddSequential(Enums.GameQueueTarget.ShowNewRecord_FastestWin, Shared.mGameTime.TotalGameTime, Shared.Interval.Milliseconds, 2000, 1, PlayRecordBang, SignedInGamer, roundTime, Ball.mRoundTime_PersonalBest);
                     }
                 }
-                if (shortestTimeCheck)
+                if (newLongestRound)
                 {
                     Game1.mQueueManager.AddSequential(Enums.GameQueueTarget.ShowNewRecord_LongestRound, Shared.mGameTime.TotalGameTime, Shared.Interval.Milliseconds, 2000, 1, PlayRecordBang, SignedInGamer, roundTime);
                 }

@@ -226,12 +226,12 @@ namespace Pong
                                 // other outcome starts the countdown to the next round.
                                 if (Game1.mVariables.Paddle_Left.m_goals >= Variables.mGoalsPerRound)
                                 {
-                                    Game1.mVariables.Paddle_Left.m_Stats_Player[0]++;
+                                    Game1.mVariables.Paddle_Left.m_Stats_Player[(int)Enums.PlayerStats.MatchesWon]++;
                                     Game1.mQueueManager.Add(Enums.GameQueueTarget.ShowMatchWinner, Shared.mGameTime.TotalGameTime, Shared.Interval.Seconds, 3, 1);
                                 }
                                 else if (Game1.mVariables.Paddle_Right.m_goals >= Variables.mGoalsPerRound)
                                 {
-                                    Game1.mVariables.Paddle_Right.m_Stats_Player[0]++;
+                                    Game1.mVariables.Paddle_Right.m_Stats_Player[(int)Enums.PlayerStats.MatchesWon]++;
                                     Game1.mQueueManager.Add(Enums.GameQueueTarget.ShowMatchWinner, Shared.mGameTime.TotalGameTime, Shared.Interval.Seconds, 3, 1);
                                 }
                                 else

@@ -421,7 +421,7 @@ namespace Pong
 
                     // Second Row data
 
-                    caption = paddle.m_Stats_Player[0] /*won*/ .ToString();
+                    caption = paddle.m_Stats_Player[(int)Enums.PlayerStats.MatchesWon].ToString();
                     // In a networked session, a paddle with no player shows "-" instead of stored
                     // numbers. The same test is repeated for every value below.
                     if (Game1.mNetworkHelper.NetworkSession.SessionType != NetworkSessionType.Local && paddle.m_player == null)
@@ -432,7 +432,7 @@ namespace Pong
                                    (new Vector2(position.X + (dataOffset * 5), position.Y + 25)),
                                    Color.White, 0, Vector2.Zero, .8f, SpriteEffects.None, 0);
 
-                    caption = paddle.m_Stats_Player[1] /*Played*/ + "";
+                    caption = paddle.m_Stats_Player[(int)Enums.PlayerStats.MatchesPlayed] + "";
                     if (Game1.mNetworkHelper.NetworkSession.SessionType != NetworkSessionType.Local && paddle.m_player == null)
                     {
                         caption = "-";
@@ -443,9 +443,9 @@ namespace Pong
 
                     // When nothing has been won, the ratio shows 0.00 without dividing. Otherwise
                     // it is won / played, for example 3 won of 4 played gives "0.75".
-                    if (paddle.m_Stats_Player[0] > 0)
+                    if (paddle.m_Stats_Player[(int)Enums.PlayerStats.MatchesWon] > 0)
                     {
-                        caption = ((float)(paddle.m_Stats_Player[0]) / (float)paddle.m_Stats_Player[1]).ToString("F2");
+                        caption = ((float)(paddle.m_Stats_Player[(int)Enums.PlayerStats.MatchesWon]) / (float)paddle.m_Stats_Player[(int)Enums.PlayerStats.MatchesPlayed]).ToString("F2");
                     }
                     else
                     {
@@ -461,7 +461,7 @@ namespace Pong
 
                     // Third Row data
 
-                    caption = paddle.m_Stats_Player[2] /*Round Won*/ + "";
+                    caption = paddle.m_Stats_Player[(int)Enums.PlayerStats.RoundsWon] + "";
                     if (Game1.mNetworkHelper.NetworkSession.SessionType != NetworkSessionType.Local && paddle.m_player == null)
                     {
                         caption = "-";
@@ -470,7 +470,7 @@ namespace Pong
                                    (new Vector2(position.X + (dataOffset * 5), position.Y + 45)),
                                    Color.White, 0, Vector2.Zero, .8f, SpriteEffects.None, 0);
 
-                    caption = paddle.m_Stats_Player[3] /*Rounds Played*/ + "";
+                    caption = paddle.m_Stats_Player[(int)Enums.PlayerStats.RoundsPlayed] + "";
                     if (Game1.mNetworkHelper.NetworkSession.SessionType != NetworkSessionType.Local && paddle.m_player == null)
                     {
                         caption = "-";
@@ -481,9 +481,9 @@ namespace Pong
 
                     // Same rule as the match ratio, using rounds won over rounds played: 5 of 8
                     // gives "0.63".
-                    if (paddle.m_Stats_Player[2] > 0)
+                    if (paddle.m_Stats_Player[(int)Enums.PlayerStats.RoundsWon] > 0)
                     {
-                        caption = ((float)paddle.m_Stats_Player[2] / (float)paddle.m_Stats_Player[3]).ToString("F2");
+                        caption = ((float)paddle.m_Stats_Player[(int)Enums.PlayerStats.RoundsWon] / (float)paddle.m_Stats_Player[(int)Enums.PlayerStats.RoundsPlayed]).ToString("F2");
                     }
                     else
                     {
@@ -499,7 +499,7 @@ namespace Pong
 
                     // Fourth Row data
 
-                    TimeSpan longestRound = TimeSpan.FromMilliseconds(paddle.m_Stats_Player[8] /*Longest Round*/);
+                    TimeSpan longestRound = TimeSpan.FromMilliseconds(paddle.m_Stats_Player[(int)Enums.PlayerStats.LongestRoundSurvived]);
 
                     caption = longestRound.TotalSeconds.ToString();
                     // Subtracting the scaled measured width right-aligns the number so that it
@@ -513,7 +513,7 @@ namespace Pong
                                    Color.White, 0, Vector2.Zero, .8f, SpriteEffects.None, 0);
 
                     // Index 9 is also stored in milliseconds and shown in seconds.
-                    TimeSpan fastestGoals = TimeSpan.FromMilliseconds(paddle.m_Stats_Player[9] /*Fastest Goals*/);
+                    TimeSpan fastestGoals = TimeSpan.FromMilliseconds(paddle.m_Stats_Player[(int)Enums.PlayerStats.FastestRoundwon]);
 
                     caption = fastestGoals.TotalSeconds.ToString();
                     Shared.mSpriteBatch.DrawString(Game1.mVariables.spriteFont_Arial, caption,
