@@ -11,8 +11,7 @@ namespace Pong
     public class AnimationTemplates
     {
         /// <summary>
-        /// This is the same alpha as the literal 100 used in the crosshair colours below. Keep both
-        /// in step if one is changed.
+        /// Alpha of both crosshair colours.
         /// </summary>
         private const byte crossHairAlpha = 100;
 
@@ -26,7 +25,7 @@ namespace Pong
                     m_scale = new Vector2(0.5f),
                     m_texturePath = ".\\Textures\\Crosshair",
                     m_frameRate = 20,
-                    m_color = new Color(Color.Blue, 100),
+                    m_color = new Color(Color.Blue, crossHairAlpha),
                     m_Centered = true
                 };
             }
@@ -42,7 +41,7 @@ namespace Pong
                     m_scale = new Vector2(0.5f),
                     m_texturePath = ".\\Textures\\Crosshair",
                     m_frameRate = 20,
-                    m_color = new Color(Color.Red, 100),
+                    m_color = new Color(Color.Red, crossHairAlpha),
                     m_Centered = true
                 };
             }

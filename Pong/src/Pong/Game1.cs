@@ -70,7 +70,7 @@ namespace Pong
                 float nearPlane = 10;
                 float farPlane = 10000; 
                 
-                Shared.mCamera = new Camera(fieldOfView, aspectRatio, nearPlane, farPlane); ;
+                Shared.mCamera = new Camera(fieldOfView, aspectRatio, nearPlane, farPlane);
                 Shared.mCamera.ViewPosition = new Vector3(0, 0, 1000);
 
                 // The projection and view matrices are copied into Shared once here; moving the

@@ -335,8 +335,7 @@ namespace Pong
                         // paddle still waits a full delay before its next check.
                         m_LastSendDelayStarted = Shared.mGameTime.TotalGameTime;
 
-                        var v = networkSession.LocalGamers[0].Tag as NetworkPlayer;
-                        Paddle paddle = v.Paddle;
+                        Paddle paddle = (networkSession.LocalGamers[0].Tag as NetworkPlayer).Paddle;
 
                         // Sending only on change keeps unreliable traffic low. The last-sent value
                         // is updated before sending, so a lost packet is not retransmitted until
@@ -394,16 +393,16 @@ namespace Pong
                         // trip: the first Int32 on the wire is array[1].
                         case NetworkMessage.MessageType.PlayerStats_SendClientStatsToServer:
                             Int32[] array = (Int32[])message.m_args[0];
-                            clientPacketWriter.Write((Int32)array[1]);
-                            clientPacketWriter.Write((Int32)array[0]);
-                            clientPacketWriter.Write((Int32)array[3]);
-                            clientPacketWriter.Write((Int32)array[2]);
-                            clientPacketWriter.Write((Int32)array[4]);
-                            clientPacketWriter.Write((Int32)array[5]);
-                            clientPacketWriter.Write((Int32)array[6]);
-                            clientPacketWriter.Write((Int32)array[7]);
-                            clientPacketWriter.Write((Int32)array[8]);
-                            clientPacketWriter.Write((Int32)array[9]);
+                            clientPacketWriter.Write(array[1]);
+                            clientPacketWriter.Write(array[0]);
+                            clientPacketWriter.Write(array[3]);
+                            clientPacketWriter.Write(array[2]);
+                            clientPacketWriter.Write(array[4]);
+                            clientPacketWriter.Write(array[5]);
+                            clientPacketWriter.Write(array[6]);
+                            clientPacketWriter.Write(array[7]);
+                            clientPacketWriter.Write(array[8]);
+                            clientPacketWriter.Write(array[9]);
                             break;
                         case NetworkMessage.MessageType.SendPlayerCollision:
                             clientPacketWriter.Write((Int16)message.m_args[0]);
@@ -568,16 +567,14 @@ namespace Pong
                         && Game1.mQueueManager.QueueExists(Enums.GameQueueTarget.ShowRoundTime) == false)
                     {
                         // write paddle position
-                        var paddle = networkSession.Host.Tag as NetworkPlayer;
+                        Paddle paddle = (networkSession.Host.Tag as NetworkPlayer).Paddle;
 
-                        Paddle _paddle = paddle.Paddle;
-
-                        if (_paddle.m_position_cartesian != _paddle.m_position_cartesian_lastSent)
+                        if (paddle.m_position_cartesian != paddle.m_position_cartesian_lastSent)
                         {
-                            _paddle.m_position_cartesian_lastSent = _paddle.m_position_cartesian;
+                            paddle.m_position_cartesian_lastSent = paddle.m_position_cartesian;
 
                             serverPacketWriter.Write((Int16)NetworkMessage.MessageType.PaddlePosition);
-                            serverPacketWriter.Write(_paddle.m_position_cartesian);
+                            serverPacketWriter.Write(paddle.m_position_cartesian);
                             serverPacketWriter.Write((Int16)(0x0F));
                             serverPlayer.SendData(serverPacketWriter, SendDataOptions.None, clientPlayer);
                         }
@@ -632,16 +629,16 @@ namespace Pong
                                 break;
                             case NetworkMessage.MessageType.PlayerStats_SendServerStatsToClient:
                                 Int32[] arrayOutput = (Int32[])message.m_args[0];
-                                serverPacketWriter.Write((Int32)arrayOutput[1]);
-                                serverPacketWriter.Write((Int32)arrayOutput[0]);
-                                serverPacketWriter.Write((Int32)arrayOutput[3]);
-                                serverPacketWriter.Write((Int32)arrayOutput[2]);
-                                serverPacketWriter.Write((Int32)arrayOutput[4]);
-                                serverPacketWriter.Write((Int32)arrayOutput[5]);
-                                serverPacketWriter.Write((Int32)arrayOutput[6]);
-                                serverPacketWriter.Write((Int32)arrayOutput[7]);
-                                serverPacketWriter.Write((Int32)arrayOutput[8]);
-                                serverPacketWriter.Write((Int32)arrayOutput[9]);
+                                serverPacketWriter.Write(arrayOutput[1]);
+                                serverPacketWriter.Write(arrayOutput[0]);
+                                serverPacketWriter.Write(arrayOutput[3]);
+                                serverPacketWriter.Write(arrayOutput[2]);
+                                serverPacketWriter.Write(arrayOutput[4]);
+                                serverPacketWriter.Write(arrayOutput[5]);
+                                serverPacketWriter.Write(arrayOutput[6]);
+                                serverPacketWriter.Write(arrayOutput[7]);
+                                serverPacketWriter.Write(arrayOutput[8]);
+                                serverPacketWriter.Write(arrayOutput[9]);
                                 break;
                             // Carries no payload. The host queues the ClearGamerJoined step
                             // locally for 2 seconds.

@@ -316,9 +316,7 @@ namespace Pong
 
         public override void Activate()
         {
-            // The goal count is zeroed before base activation, because the stats kept while
-            // recentering read it.
-            m_goals = 0; //this needs to be set before the recenter happens, due to updatestats_scorekept(), which is called during recentering
+            m_goals = 0;
             base.Activate();
         }
 
@@ -707,9 +705,8 @@ namespace Pong
         {
             get
             {
-                Vector2 tempPos = m_IconBoxPosition;
                 // The meter width equals the energy, so 100 energy draws 100 px.
-                return new Rectangle((Int32)tempPos.X + 140, (Int32)tempPos.Y + 38, (Int32)m_WeaponEnergy, 15);
+                return new Rectangle((Int32)m_IconBoxPosition.X + 140, (Int32)m_IconBoxPosition.Y + 38, (Int32)m_WeaponEnergy, 15);
             }
         }
 
@@ -834,7 +831,7 @@ namespace Pong
                 m_DualCannonsRechargeTimer.Update();
 
                 //make sure the gun angle is correct             
-                float gunAngle = (float)m_gunAngle;
+                float gunAngle = m_gunAngle;
                 // The right paddle faces the other way, so its gun angle is turned by pi.
                 if (m_side == Enums.ScreenSide.Right)
                 {
@@ -931,8 +928,8 @@ namespace Pong
                         // The ball's vertical offset at the paddle is estimated from its heading
                         // angle and horizontal gap, then added to the ball's Y to predict where it
                         // arrives.
-                        float framesUntilCollision = Shared.CalculateRightTriangle_OppositeSideFromAngleAndAdjacentSide((float)(PositionAdjusted_RectanglePolar.Center.X - Game1.mVariables.mBallManager.m_Ball.PositionRect_Polar.Left), (float)angle);
-                        m_predictedPosition = new Vector2(PositionAdjusted_RectanglePolar.Center.X, Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y + framesUntilCollision);
+                        float offsetY = Shared.CalculateRightTriangle_OppositeSideFromAngleAndAdjacentSide(PositionAdjusted_RectanglePolar.Center.X - Game1.mVariables.mBallManager.m_Ball.PositionRect_Polar.Left, (float)angle);
+                        m_predictedPosition = new Vector2(PositionAdjusted_RectanglePolar.Center.X, Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y + offsetY);
 
 
                         if (m_predictedPosition.Y < PositionAdjusted_RectanglePolar.Top + BarSpeed(this))
@@ -971,14 +968,14 @@ namespace Pong
                             {
                                 // The blaster fires when the ball is level with this paddle but
                                 // more than 50 px above or below the opposing paddle.
-                                Int32 halfwayPoint = 50;
-                                if (m_side == Enums.ScreenSide.Left && (Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y < (Game1.mVariables.Paddle_Right.PositionAdjusted_RectanglePolar.Top - halfwayPoint)
-                                                                        || Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y > (Game1.mVariables.Paddle_Right.PositionAdjusted_RectanglePolar.Bottom + halfwayPoint)))
+                                Int32 margin = 50;
+                                if (m_side == Enums.ScreenSide.Left && (Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y < (Game1.mVariables.Paddle_Right.PositionAdjusted_RectanglePolar.Top - margin)
+                                                                        || Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y > (Game1.mVariables.Paddle_Right.PositionAdjusted_RectanglePolar.Bottom + margin)))
                                 {
                                     FireBlaster();
                                 }
-                                else if (m_side == Enums.ScreenSide.Right && (Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y < (Game1.mVariables.Paddle_Left.PositionAdjusted_RectanglePolar.Top - halfwayPoint)
-                                                                        || Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y > (Game1.mVariables.Paddle_Left.PositionAdjusted_RectanglePolar.Bottom + halfwayPoint)))
+                                else if (m_side == Enums.ScreenSide.Right && (Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y < (Game1.mVariables.Paddle_Left.PositionAdjusted_RectanglePolar.Top - margin)
+                                                                        || Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y > (Game1.mVariables.Paddle_Left.PositionAdjusted_RectanglePolar.Bottom + margin)))
                                 {
                                     FireBlaster();
                                 }
@@ -989,8 +986,8 @@ namespace Pong
                     else if (m_side == Enums.ScreenSide.Right)
                     {
                         double angle = Shared.CalculateAngleFromVelocity(Game1.mVariables.mBallManager.m_Ball.Velocity_Polar);
-                        float framesUntilCollision = Shared.CalculateRightTriangle_OppositeSideFromAngleAndAdjacentSide((float)(PositionAdjusted_RectanglePolar.Center.X - Game1.mVariables.mBallManager.m_Ball.PositionRect_Polar.Left), (float)angle);
-                        m_predictedPosition = new Vector2(PositionAdjusted_RectanglePolar.Center.X, Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y + framesUntilCollision);
+                        float offsetY = Shared.CalculateRightTriangle_OppositeSideFromAngleAndAdjacentSide(PositionAdjusted_RectanglePolar.Center.X - Game1.mVariables.mBallManager.m_Ball.PositionRect_Polar.Left, (float)angle);
+                        m_predictedPosition = new Vector2(PositionAdjusted_RectanglePolar.Center.X, Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y + offsetY);
 
                         if (m_predictedPosition.Y < PositionAdjusted_RectanglePolar.Top + BarSpeed(this))
                         {
@@ -1026,14 +1023,14 @@ namespace Pong
                             if (Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y > PositionAdjusted_RectanglePolar.Top &&
                                 Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y < PositionAdjusted_RectanglePolar.Bottom)
                             {
-                                Int32 halfwayPoint = 50;
-                                if (m_side == Enums.ScreenSide.Left && (Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y < (Game1.mVariables.Paddle_Right.PositionAdjusted_RectanglePolar.Top - halfwayPoint)
-                                                                        || Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y > (Game1.mVariables.Paddle_Right.PositionAdjusted_RectanglePolar.Bottom + halfwayPoint)))
+                                Int32 margin = 50;
+                                if (m_side == Enums.ScreenSide.Left && (Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y < (Game1.mVariables.Paddle_Right.PositionAdjusted_RectanglePolar.Top - margin)
+                                                                        || Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y > (Game1.mVariables.Paddle_Right.PositionAdjusted_RectanglePolar.Bottom + margin)))
                                 {
                                     FireBlaster();
                                 }
-                                else if (m_side == Enums.ScreenSide.Right && (Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y < (Game1.mVariables.Paddle_Left.PositionAdjusted_RectanglePolar.Top - halfwayPoint)
-                                                                        || Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y > (Game1.mVariables.Paddle_Left.PositionAdjusted_RectanglePolar.Bottom + halfwayPoint)))
+                                else if (m_side == Enums.ScreenSide.Right && (Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y < (Game1.mVariables.Paddle_Left.PositionAdjusted_RectanglePolar.Top - margin)
+                                                                        || Game1.mVariables.mBallManager.m_Ball.Center_Polar.Y > (Game1.mVariables.Paddle_Left.PositionAdjusted_RectanglePolar.Bottom + margin)))
                                 {
                                     FireBlaster();
                                 }
@@ -1210,7 +1207,7 @@ namespace Pong
                     }
                 }
                 Vector3 velocity = new Vector3();
-                Vector2 vector2;
+                Vector2 direction;
                 Rectangle rectanglePolar = PositionAdjusted_RectanglePolar;
 
                 float distance1 = 0;
@@ -1234,12 +1231,12 @@ namespace Pong
                             distance2 = Vector2.Distance(new Vector2(rectanglePolar.Center.X, rectanglePolar.Bottom), new Vector2(m_crosshairTarget.X, m_crosshairTarget.Y));
                             args[2] = distance1;
                             args[3] = distance2;
-                            vector2 = Shared.CalculateVelocityToDestination(m_crosshairTarget, new Vector2(rectanglePolar.Center.X, rectanglePolar.Top));
-                            vector2.Normalize();
+                            direction = Shared.CalculateVelocityToDestination(m_crosshairTarget, new Vector2(rectanglePolar.Center.X, rectanglePolar.Top));
+                            direction.Normalize();
                             // Y is negated because screen Y grows downward while the bullet's
                             // cartesian velocity grows upward. The magnitude is 800 times the
                             // shared firing speed.
-                            velocity = new Vector3(vector2.X, -vector2.Y, 0) * velocityMagnitude * m_firingSpeed;
+                            velocity = new Vector3(direction.X, -direction.Y, 0) * velocityMagnitude * m_firingSpeed;
                             // Only the top cannon's result decides whether the shot counts. The
                             // bottom cannon is fired without a check, and the charge cost, stat
                             // and network message are applied once for the pair.
@@ -1254,12 +1251,12 @@ namespace Pong
                                 args[0] = new Vector3(-20, m_SpriteSettings.m_LaserSettings.m_length * .5f, 0); //store the bullet position
                                 args[1] = velocity;             //store the bullet velocity 
 
-                                vector2 = Shared.CalculateVelocityToDestination(m_crosshairTarget, new Vector2(rectanglePolar.Center.X, rectanglePolar.Bottom));
-                                vector2.Normalize();
-                                velocity = new Vector3(vector2.X, -vector2.Y, 0) * velocityMagnitude * m_firingSpeed;
+                                direction = Shared.CalculateVelocityToDestination(m_crosshairTarget, new Vector2(rectanglePolar.Center.X, rectanglePolar.Bottom));
+                                direction.Normalize();
+                                velocity = new Vector3(direction.X, -direction.Y, 0) * velocityMagnitude * m_firingSpeed;
                                 mBulletManager_Bottom.Fire(velocity, 1, new Vector3(-20, -m_SpriteSettings.m_LaserSettings.m_length * .5f, 0), 0, 0, distance2);
 
-                                args[4] = new Vector3(-20, -m_SpriteSettings.m_LaserSettings.m_length * .5f, 0); ; //store the bullet position
+                                args[4] = new Vector3(-20, -m_SpriteSettings.m_LaserSettings.m_length * .5f, 0); //store the bullet position
                                 args[5] = velocity;             //store the bullet velocity
 
                                 if (SignedInGamer != null)
@@ -1275,9 +1272,9 @@ namespace Pong
                             distance2 = Vector2.Distance(new Vector2(rectanglePolar.Center.X, rectanglePolar.Bottom), new Vector2(m_crosshairTarget.X, m_crosshairTarget.Y));
                             args[2] = distance1;
                             args[3] = distance2;
-                            vector2 = Shared.CalculateVelocityToDestination(m_crosshairTarget, new Vector2(rectanglePolar.Center.X, rectanglePolar.Top));
-                            vector2.Normalize();
-                            velocity = new Vector3(vector2.X, -vector2.Y, 0) * velocityMagnitude * m_firingSpeed;
+                            direction = Shared.CalculateVelocityToDestination(m_crosshairTarget, new Vector2(rectanglePolar.Center.X, rectanglePolar.Top));
+                            direction.Normalize();
+                            velocity = new Vector3(direction.X, -direction.Y, 0) * velocityMagnitude * m_firingSpeed;
                             if (mBulletManager_Top.Fire(velocity, 1, new Vector3(-45, m_SpriteSettings.m_LaserSettings.m_length * .5f, 0), 0, 0, distance1))
                             {
                                 DecrementCannonCharge(mChargePerShot);
@@ -1286,12 +1283,12 @@ namespace Pong
                                 args[0] = new Vector3(-45, m_SpriteSettings.m_LaserSettings.m_length * .5f, 0); //store the bullet position
                                 args[1] = velocity;             //store the bullet velocity
 
-                                vector2 = Shared.CalculateVelocityToDestination(m_crosshairTarget, new Vector2(rectanglePolar.Center.X, rectanglePolar.Bottom));
-                                vector2.Normalize();
-                                velocity = new Vector3(vector2.X, -vector2.Y, 0) * velocityMagnitude * m_firingSpeed;
+                                direction = Shared.CalculateVelocityToDestination(m_crosshairTarget, new Vector2(rectanglePolar.Center.X, rectanglePolar.Bottom));
+                                direction.Normalize();
+                                velocity = new Vector3(direction.X, -direction.Y, 0) * velocityMagnitude * m_firingSpeed;
                                 mBulletManager_Bottom.Fire(velocity, 1, new Vector3(-45, -m_SpriteSettings.m_LaserSettings.m_length * .5f, 0), 0, 0, distance2);
 
-                                args[4] = new Vector3(-45, -m_SpriteSettings.m_LaserSettings.m_length * .5f, 0); ; //store the bullet position
+                                args[4] = new Vector3(-45, -m_SpriteSettings.m_LaserSettings.m_length * .5f, 0); //store the bullet position
                                 args[5] = velocity;             //store the bullet velocity
 
                                 if (SignedInGamer != null)

@@ -1168,13 +1168,13 @@ namespace Pong
                 {
                     // While the pause menu is open, the bar shows Accept and Cancel. Otherwise it
                     // shows the Start prompt for the lobby menu.
-                    Screens.Draw_Button(Buttons.A, new Vector2(Shared.mBounds2D_Screen.Center.X - (int)(151), position.Y + 115), " Accept", Color.White, .84f);
+                    Screens.Draw_Button(Buttons.A, new Vector2(Shared.mBounds2D_Screen.Center.X - 151, position.Y + 115), " Accept", Color.White, .84f);
 
-                    Screens.Draw_Button(Buttons.B, new Vector2(Shared.mBounds2D_Screen.Center.X + (int)(21), position.Y + 115), " Cancel", Color.White, .84f);
+                    Screens.Draw_Button(Buttons.B, new Vector2(Shared.mBounds2D_Screen.Center.X + 21, position.Y + 115), " Cancel", Color.White, .84f);
                 }
                 else
                 {
-                    Screens.Draw_Button(Buttons.Start, new Vector2(Shared.mBounds2D_Screen.Center.X - (int)(101), position.Y + 115), " Lobby Menu", Color.White, .84f);
+                    Screens.Draw_Button(Buttons.Start, new Vector2(Shared.mBounds2D_Screen.Center.X - 101, position.Y + 115), " Lobby Menu", Color.White, .84f);
                 }
 
                 if (Variables.mShowPauseMenu)

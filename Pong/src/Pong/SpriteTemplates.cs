@@ -38,8 +38,7 @@ namespace Pong
 
                 // The particle emitter is attached to the update step, so the fire trail is
                 // emitted every frame while the ball is alive.
-                XMLParticles _xmlp = new XMLParticles(@".\ParticleSettings\Commetfire", 3);                
-                _settings.m_XMLParticles_Update = _xmlp;
+                _settings.m_XMLParticles_Update = new XMLParticles(@".\ParticleSettings\Commetfire", 3);
 
                 return _settings;
             }

@@ -176,8 +176,7 @@ namespace Pong.Weapons {
 
                 // The pivot records the launch point for this pool slot and is indexed by the
                 // weapon's manager index.
-                ref Vector3 pivotPosition = ref m_pivotPositions[bullet.m_ManagerCollectionIndex];
-                pivotPosition = pos;
+                m_pivotPositions[bullet.m_ManagerCollectionIndex] = pos;
 
                 // A range of zero or less means no range detonation, so tracking is not started.
                 if (bullet.m_SpriteRange != null) {
@@ -206,7 +205,6 @@ namespace Pong.Weapons {
         public bool Fire(Vector3 velocity, int shotsToFire, Vector3 offset, int fuseDelay, float rotationZ, float detonationRange, bool bypassFireDelay, bool bypassOnSpriteActivate) {
             bool generatedSomething = false;
             try {
-                TimeSpan TimeSpan = Shared.mGameTime.ElapsedGameTime;
                 if (!ContentLoaded()) { throw new Exception("No Content Loaded for this WeaponManager"); }
 
                 int delay;
@@ -297,8 +295,7 @@ namespace Pong.Weapons {
                     shots = new Vector2[shotsToFire];
 
                     for (i = 0; i < shots.Length; i++) {
-                        ref Vector2 shotVel = ref shots[i];
-                        shotVel = Shared.CalculateVelocityFromAngle(currentAngle) * velocity.Length();
+                        shots[i] = Shared.CalculateVelocityFromAngle(currentAngle) * velocity.Length();
                         currentAngle += angleIncrement;
                     }
 
@@ -347,8 +344,7 @@ namespace Pong.Weapons {
                     shots = new Vector2[shotsToFire];
 
                     for (i = 0; i < shots.Length; i++) {
-                        ref Vector2 shotVel = ref shots[i];
-                        shotVel = Shared.CalculateVelocityFromAngle(currentAngle) * velocity.Length();
+                        shots[i] = Shared.CalculateVelocityFromAngle(currentAngle) * velocity.Length();
                         currentAngle += angleIncrement;
                     }
 
@@ -385,7 +381,7 @@ namespace Pong.Weapons {
             try {
                 if (!ContentLoaded()) { throw new Exception("No Content Loaded for this WeaponManager"); }
 
-                int delay;
+                int shotIndex;
                 float currentAngle;
                 float angleIncrement;
                 Vector2[] shots;
@@ -400,17 +396,14 @@ namespace Pong.Weapons {
                     shots = new Vector2[shotsToFire];
 
                     for (i = 0; i < shots.Length; i++) {
-                        ref Vector2 shotVel = ref shots[i];
-                        shotVel = Shared.CalculateVelocityFromAngle(currentAngle) * velocity.Length();
+                        shots[i] = Shared.CalculateVelocityFromAngle(currentAngle) * velocity.Length();
                         currentAngle += angleIncrement;
                     }
 
-                    delay = 0;
+                    shotIndex = 0;
                     for (h = 0; h < m_Weapons.Length; h++) {
                         if (m_Weapons[h].m_SpriteState == SpriteState.Available) {
-                            // Here delay counts shots launched and indexes the shot array; it is
-                            // not a time.
-                            m_Weapons[h].m_velocity_cartesian = new Vector3(shots[delay], 0);
+                            m_Weapons[h].m_velocity_cartesian = new Vector3(shots[shotIndex], 0);
                             // Timing comes from slot parity, not from fuseDelay: even slots wait
                             // 0–49 ms and odd slots 150–199 ms, so the fan appears in two waves.
                             m_Weapons[h].m_activateTimer.Start(Shared.mGameTime.TotalGameTime, ((h % 2 == 0) ? Shared.mRandom.Next(0, 50) : Shared.mRandom.Next(150, 200)), offset);
@@ -418,7 +411,7 @@ namespace Pong.Weapons {
                             m_Weapons[h].m_SpriteRange.Range = detonationRange;
 
                             shotsToFire--;
-                            delay++;
+                            shotIndex++;
 
                             if (shotsToFire <= 0) {
                                 break;
@@ -457,8 +450,7 @@ namespace Pong.Weapons {
                     shots = new Vector2[shotsToFire];
 
                     for (i = 0; i < shots.Length; i++) {
-                        ref Vector2 shotVel = ref shots[i];
-                        shotVel = Shared.CalculateVelocityFromAngle(Shared.RandomF(lowRange, highRange)) * velocity.Length();
+                        shots[i] = Shared.CalculateVelocityFromAngle(Shared.RandomF(lowRange, highRange)) * velocity.Length();
                     }
 
                     delay = 0;
