@@ -34,7 +34,7 @@ namespace Pong
                 this.Scale = scale;
                 this.RotationSpeed = rotationSpeed;
                 this.TimeSinceStart = 0f;
-                this.Rotation = Shared.RandomF(0f, 6.2831855f);
+                this.Rotation = Shared.RandomF(0f, MathHelper.TwoPi);
             }
             catch (Exception exception)
             {

@@ -67,7 +67,7 @@ namespace Pong
         protected float maxLifetime;
         protected float minScale;
         protected float maxScale;
-        protected BlendState spriteBlendMode;
+        protected BlendState blendState;
 
 
         //Constant methods
@@ -291,7 +291,7 @@ namespace Pong
             {
                 // The blend mode comes from each subclass's constants: additive for fire, alpha
                 // blend for smoke.
-                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, spriteBlendMode);
+                Shared.mSpriteBatch.Begin(SpriteSortMode.Deferred, blendState);
 
                 foreach (Particle particle in particles)
                 {

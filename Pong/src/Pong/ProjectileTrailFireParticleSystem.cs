@@ -41,7 +41,7 @@ namespace Pong
                 maxRotationSpeed = MathHelper.PiOver4;
 
                 // Set the blend state of this particle system to Additive.
-                spriteBlendMode = BlendState.Additive;
+                blendState = BlendState.Additive;
 
                 // Set the DrawOrder of this particle system to AdditiveDrawOrder,
                 // which is defined in ParticleSystem.cs as 200.

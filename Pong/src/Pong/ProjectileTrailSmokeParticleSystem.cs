@@ -39,7 +39,7 @@ namespace Pong
                 minRotationSpeed = -MathHelper.PiOver4;
                 maxRotationSpeed = MathHelper.PiOver4;
                 // Alpha blending at draw order 100, so smoke is drawn beneath the additive fire.
-                spriteBlendMode = BlendState.NonPremultiplied;
+                blendState = BlendState.NonPremultiplied;
                 DrawOrder = ParticleSystem.AlphaBlendDrawOrder;
             }
             catch (Exception ex)

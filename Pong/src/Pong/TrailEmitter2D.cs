@@ -76,17 +76,17 @@ namespace Pong
                     // Example: leftover 0.002, elapsed 0.016, interval 0.005. Bursts happen at
                     // times 0.003, 0.008 and 0.013, and 0.003 carries over. The strict > keeps a
                     // final whole interval for the next frame.
-                    float particlesToShow = this.timeLeftOver + elapsedTime;
+                    float timeToSpend = this.timeLeftOver + elapsedTime;
 
                     // Start all the way at the beginning of the timestep
                     float currentTime = -this.timeLeftOver;
 
                     // Create particles as long as we have a particle to create
-                    while(particlesToShow > this.timeBetweenParticles)
+                    while(timeToSpend > this.timeBetweenParticles)
                     {
                         // Work out where the particle should go
                         currentTime += this.timeBetweenParticles;
-                        particlesToShow -= this.timeBetweenParticles;
+                        timeToSpend -= this.timeBetweenParticles;
 
                         // Compute particle position
                         float mu = currentTime / elapsedTime;
@@ -97,7 +97,7 @@ namespace Pong
                         particleSystemFire.AddParticles(particlePosition);
                         particleSystemSmoke.AddParticles(particlePosition);
                     }
-                    this.timeLeftOver = particlesToShow;
+                    this.timeLeftOver = timeToSpend;
                 }
                 
                 // Updated even on zero-time frames, so the next frame interpolates from here.
