@@ -153,7 +153,7 @@ public class Digital_Readout_CondUpright_24
 
 	// The advance is cut to whole pixels after scaling. For example, a width of 12 at a scale of
 	// 1.5 advances 18, and at 1.3 it advances 15, not 15.6.
-	pos.X += (int)( (float)rect.Width * size.X );
+	pos.X += (int)( rect.Width * size.X );
 	
 	// XOffsets is indexed by the position in the whole string, spaces and newlines included. Extra
 	// entries are ignored, and missing entries count as zero.
@@ -168,7 +168,7 @@ public class Digital_Readout_CondUpright_24
 	// starts back at position.X, one glyph height lower (31 * scale.Y).
 	if(newline == true) 
 	{ 
-		pos.Y += (int)((float)rect.Height * scale.Y); 
+		pos.Y += (int)(rect.Height * scale.Y); 
 		pos.X = position.X; 
 		newline = false; 
 	}  	
@@ -201,7 +201,7 @@ public class Digital_Readout_CondUpright_24
 			{ minY = (int)characters[q].position.Y; }
 			
 			if(characters[q].position.Y > maxY)
-			{ maxY = (int)characters[q].position.Y + (int)( (float)characters[q].sourceRect.Height * characters[q].scale.Y );  }
+			{ maxY = (int)characters[q].position.Y + (int)( characters[q].sourceRect.Height * characters[q].scale.Y );  }
 			}
 		}
 	
@@ -252,7 +252,7 @@ public class Digital_Readout_CondUpright_24
 	Vector2 offset = MeasureText(text, size, style, XOffsets);
 	// The returned area's left edge follows the alignment move: centring moved the glyphs by
 	// -difference, right alignment by +difference.
-	return new Rectangle((align == Align.Right ? minX + (int)difference : minX - (int)difference), minY, (int)offset.X, (int)offset.Y);
+	return new Rectangle((align == Align.Right ? minX + difference : minX - difference), minY, (int)offset.X, (int)offset.Y);
 	}
 	/// <summary>
 	/// Sheet cells lie 25 px apart across and 36 px apart down, and each glyph is 12x31. A space is
@@ -395,7 +395,7 @@ public class Digital_Readout_CondUpright_24
 		newline = true; 
 		}
 	
-		size.X += (int)((float)rect.Width * scale.X);
+		size.X += (int)(rect.Width * scale.X);
 	 
 		if(XOffsets.Length > counter)
 		{ size.X += XOffsets[counter]; }
@@ -403,7 +403,7 @@ public class Digital_Readout_CondUpright_24
 		// The first character sets the first line's height. With no text at all, the size stays
 		// (0,0).
 		if (size.Y == 0)
-		{ size.Y += (int)((float)rect.Height * scale.Y); }
+		{ size.Y += (int)(rect.Height * scale.Y); }
 	
 		if(newline == true) // check for new line here
 		{ 
@@ -412,7 +412,7 @@ public class Digital_Readout_CondUpright_24
 				maxWidth = size.X;
 			}
 
-			  size.Y += (int)((float)rect.Height * scale.Y); 
+			  size.Y += (int)(rect.Height * scale.Y); 
 			  // Widths restart for each line, and maxWidth keeps the widest finished line. The
 			  // final comparison also counts the last line, which has no newline after it.
 			  size.X = 0; 

@@ -577,7 +577,7 @@ namespace Fonts
                         //jump to next line
                     }
                     Dimensions.X += (int)(_textureSpot.Width * scale.X);
-                    if(XOffsets.Length > charIndex) Dimensions.X += (int)(XOffsets[charIndex]);
+                    if(XOffsets.Length > charIndex) Dimensions.X += XOffsets[charIndex];
 
                     // The first character sets the height of the first line. Each newline then
                     // adds one more line.
@@ -651,7 +651,7 @@ namespace Fonts
 
         #region Enums
 
-        #region Colors
+        #region FontStyle
 
         /// <summary>
         /// Only Regular exists. GetRectangle returns an empty rectangle for any other style value.

@@ -224,294 +224,294 @@ namespace Fonts
                 switch (a)
                 {
                     case ' ':
-                        return new Rectangle(0, 0, 9, 0x1b);
+                        return new Rectangle(0, 0, 9, 27);
 
                     case '+':
-                        return new Rectangle(0x4a, 0xd9, 0x13, 0x1b);
+                        return new Rectangle(74, 217, 19, 27);
 
                     case ',':
-                        return new Rectangle(0x152, 0x7c, 0x13, 0x1b);
+                        return new Rectangle(338, 124, 19, 27);
 
                     case '-':
-                        return new Rectangle(0xce, 0x9b, 0x13, 0x1b);
+                        return new Rectangle(206, 155, 19, 27);
 
                     case '.':
-                        return new Rectangle(0x173, 0x7c, 0x13, 0x1b);
+                        return new Rectangle(371, 124, 19, 27);
 
                     case '/':
-                        return new Rectangle(0x194, 0x7c, 0x13, 0x1b);
+                        return new Rectangle(404, 124, 19, 27);
 
                     case '0':
-                        return new Rectangle(8, 0x7c, 0x13, 0x1b);
+                        return new Rectangle(8, 124, 19, 27);
 
                     case '1':
-                        return new Rectangle(0x29, 0x7c, 0x13, 0x1b);
+                        return new Rectangle(41, 124, 19, 27);
 
                     case '2':
-                        return new Rectangle(0x4a, 0x7c, 0x13, 0x1b);
+                        return new Rectangle(74, 124, 19, 27);
 
                     case '3':
-                        return new Rectangle(0x6b, 0x7c, 0x13, 0x1b);
+                        return new Rectangle(107, 124, 19, 27);
 
                     case '4':
-                        return new Rectangle(140, 0x7c, 0x13, 0x1b);
+                        return new Rectangle(140, 124, 19, 27);
 
                     case '5':
-                        return new Rectangle(0xad, 0x7c, 0x13, 0x1b);
+                        return new Rectangle(173, 124, 19, 27);
 
                     case '6':
-                        return new Rectangle(0xce, 0x7c, 0x13, 0x1b);
+                        return new Rectangle(206, 124, 19, 27);
 
                     case '7':
-                        return new Rectangle(0xef, 0x7c, 0x13, 0x1b);
+                        return new Rectangle(239, 124, 19, 27);
 
                     case '8':
-                        return new Rectangle(0x110, 0x7c, 0x13, 0x1b);
+                        return new Rectangle(272, 124, 19, 27);
 
                     case '9':
-                        return new Rectangle(0x131, 0x7c, 0x13, 0x1b);
+                        return new Rectangle(305, 124, 19, 27);
 
                     case ':':
-                        return new Rectangle(0x173, 0x9b, 0x13, 0x1b);
+                        return new Rectangle(371, 155, 19, 27);
 
                     case ';':
-                        return new Rectangle(8, 0x9b, 0x13, 0x1b);
+                        return new Rectangle(8, 155, 19, 27);
 
                     case '<':
-                        return new Rectangle(0x110, 0x9b, 0x13, 0x1b);
+                        return new Rectangle(272, 155, 19, 27);
 
                     case '=':
-                        return new Rectangle(0xef, 0x9b, 0x13, 0x1b);
+                        return new Rectangle(239, 155, 19, 27);
 
                     case '>':
-                        return new Rectangle(0x131, 0x9b, 0x13, 0x1b);
+                        return new Rectangle(305, 155, 19, 27);
 
                     case '?':
-                        return new Rectangle(0x152, 0x9b, 0x13, 0x1b);
+                        return new Rectangle(338, 155, 19, 27);
 
                     case '@':
-                        return new Rectangle(0xad, 0xba, 0x13, 0x1b);
+                        return new Rectangle(173, 186, 19, 27);
 
                     case 'A':
-                        return new Rectangle(8, 0x3e, 0x13, 0x1b);
+                        return new Rectangle(8, 62, 19, 27);
 
                     case 'B':
-                        return new Rectangle(0x29, 0x3e, 0x13, 0x1b);
+                        return new Rectangle(41, 62, 19, 27);
 
                     case 'C':
-                        return new Rectangle(0x4a, 0x3e, 0x13, 0x1b);
+                        return new Rectangle(74, 62, 19, 27);
 
                     case 'D':
-                        return new Rectangle(0x6b, 0x3e, 0x13, 0x1b);
+                        return new Rectangle(107, 62, 19, 27);
 
                     case 'E':
-                        return new Rectangle(140, 0x3e, 0x13, 0x1b);
+                        return new Rectangle(140, 62, 19, 27);
 
                     case 'F':
-                        return new Rectangle(0xad, 0x3e, 0x13, 0x1b);
+                        return new Rectangle(173, 62, 19, 27);
 
                     case 'G':
-                        return new Rectangle(0xce, 0x3e, 0x13, 0x1b);
+                        return new Rectangle(206, 62, 19, 27);
 
                     case 'H':
-                        return new Rectangle(0xef, 0x3e, 0x13, 0x1b);
+                        return new Rectangle(239, 62, 19, 27);
 
                     case 'I':
-                        return new Rectangle(0x110, 0x3e, 0x13, 0x1b);
+                        return new Rectangle(272, 62, 19, 27);
 
                     case 'J':
-                        return new Rectangle(0x131, 0x3e, 0x13, 0x1b);
+                        return new Rectangle(305, 62, 19, 27);
 
                     case 'K':
-                        return new Rectangle(0x152, 0x3e, 0x13, 0x1b);
+                        return new Rectangle(338, 62, 19, 27);
 
                     case 'L':
-                        return new Rectangle(0x173, 0x3e, 0x13, 0x1b);
+                        return new Rectangle(371, 62, 19, 27);
 
                     case 'M':
-                        return new Rectangle(0x194, 0x3e, 0x13, 0x1b);
+                        return new Rectangle(404, 62, 19, 27);
 
                     case 'N':
-                        return new Rectangle(8, 0x5d, 0x13, 0x1b);
+                        return new Rectangle(8, 93, 19, 27);
 
                     case 'O':
-                        return new Rectangle(0x29, 0x5d, 0x13, 0x1b);
+                        return new Rectangle(41, 93, 19, 27);
 
                     case 'P':
-                        return new Rectangle(0x4a, 0x5d, 0x13, 0x1b);
+                        return new Rectangle(74, 93, 19, 27);
 
                     case 'Q':
-                        return new Rectangle(0x6b, 0x5d, 0x13, 0x1b);
+                        return new Rectangle(107, 93, 19, 27);
 
                     case 'R':
-                        return new Rectangle(140, 0x5d, 0x13, 0x1b);
+                        return new Rectangle(140, 93, 19, 27);
 
                     case 'S':
-                        return new Rectangle(0xad, 0x5d, 0x13, 0x1b);
+                        return new Rectangle(173, 93, 19, 27);
 
                     case 'T':
-                        return new Rectangle(0xce, 0x5d, 0x13, 0x1b);
+                        return new Rectangle(206, 93, 19, 27);
 
                     case 'U':
-                        return new Rectangle(0xef, 0x5d, 0x13, 0x1b);
+                        return new Rectangle(239, 93, 19, 27);
 
                     case 'V':
-                        return new Rectangle(0x110, 0x5d, 0x13, 0x1b);
+                        return new Rectangle(272, 93, 19, 27);
 
                     case 'W':
-                        return new Rectangle(0x131, 0x5d, 0x13, 0x1b);
+                        return new Rectangle(305, 93, 19, 27);
 
                     case 'X':
-                        return new Rectangle(0x152, 0x5d, 0x13, 0x1b);
+                        return new Rectangle(338, 93, 19, 27);
 
                     case 'Y':
-                        return new Rectangle(0x173, 0x5d, 0x13, 0x1b);
+                        return new Rectangle(371, 93, 19, 27);
 
                     case 'Z':
-                        return new Rectangle(0x194, 0x5d, 0x13, 0x1b);
+                        return new Rectangle(404, 93, 19, 27);
 
                     case '[':
-                        return new Rectangle(0x4a, 0x9b, 0x13, 0x1b);
+                        return new Rectangle(74, 155, 19, 27);
 
                     case '\\':
-                        return new Rectangle(140, 0x9b, 0x13, 0x1b);
+                        return new Rectangle(140, 155, 19, 27);
 
                     case ']':
-                        return new Rectangle(0x6b, 0x9b, 0x13, 0x1b);
+                        return new Rectangle(107, 155, 19, 27);
 
                     case '^':
-                        return new Rectangle(0x131, 0xba, 0x13, 0x1b);
+                        return new Rectangle(305, 186, 19, 27);
 
                     case '_':
-                        return new Rectangle(0x29, 0xd9, 0x13, 0x1b);
+                        return new Rectangle(41, 217, 19, 27);
 
                     case '`':
-                        return new Rectangle(0xad, 0x9b, 0x13, 0x1b);
+                        return new Rectangle(173, 155, 19, 27);
 
                     case 'a':
-                        return new Rectangle(8, 0, 0x13, 0x1b);
+                        return new Rectangle(8, 0, 19, 27);
 
                     case 'b':
-                        return new Rectangle(0x29, 0, 0x13, 0x1b);
+                        return new Rectangle(41, 0, 19, 27);
 
                     case 'c':
-                        return new Rectangle(0x4a, 0, 0x13, 0x1b);
+                        return new Rectangle(74, 0, 19, 27);
 
                     case 'd':
-                        return new Rectangle(0x6b, 0, 0x13, 0x1b);
+                        return new Rectangle(107, 0, 19, 27);
 
                     case 'e':
-                        return new Rectangle(140, 0, 0x13, 0x1b);
+                        return new Rectangle(140, 0, 19, 27);
 
                     case 'f':
-                        return new Rectangle(0xad, 0, 0x13, 0x1b);
+                        return new Rectangle(173, 0, 19, 27);
 
                     case 'g':
-                        return new Rectangle(0xce, 0, 0x13, 0x1b);
+                        return new Rectangle(206, 0, 19, 27);
 
                     case 'h':
-                        return new Rectangle(0xef, 0, 0x13, 0x1b);
+                        return new Rectangle(239, 0, 19, 27);
 
                     case 'i':
-                        return new Rectangle(0x110, 0, 0x13, 0x1b);
+                        return new Rectangle(272, 0, 19, 27);
 
                     case 'j':
-                        return new Rectangle(0x131, 0, 0x13, 0x1b);
+                        return new Rectangle(305, 0, 19, 27);
 
                     case 'k':
-                        return new Rectangle(0x152, 0, 0x13, 0x1b);
+                        return new Rectangle(338, 0, 19, 27);
 
                     case 'l':
-                        return new Rectangle(0x173, 0, 0x13, 0x1b);
+                        return new Rectangle(371, 0, 19, 27);
 
                     case 'm':
-                        return new Rectangle(0x194, 0, 0x13, 0x1b);
+                        return new Rectangle(404, 0, 19, 27);
 
                     case 'n':
-                        return new Rectangle(8, 0x1f, 0x13, 0x1b);
+                        return new Rectangle(8, 31, 19, 27);
 
                     case 'o':
-                        return new Rectangle(0x29, 0x1f, 0x13, 0x1b);
+                        return new Rectangle(41, 31, 19, 27);
 
                     case 'p':
-                        return new Rectangle(0x4a, 0x1f, 0x13, 0x1b);
+                        return new Rectangle(74, 31, 19, 27);
 
                     case 'q':
-                        return new Rectangle(0x6b, 0x1f, 0x13, 0x1b);
+                        return new Rectangle(107, 31, 19, 27);
 
                     case 'r':
-                        return new Rectangle(140, 0x1f, 0x13, 0x1b);
+                        return new Rectangle(140, 31, 19, 27);
 
                     case 's':
-                        return new Rectangle(0xad, 0x1f, 0x13, 0x1b);
+                        return new Rectangle(173, 31, 19, 27);
 
                     case 't':
-                        return new Rectangle(0xce, 0x1f, 0x13, 0x1b);
+                        return new Rectangle(206, 31, 19, 27);
 
                     case 'u':
-                        return new Rectangle(0xef, 0x1f, 0x13, 0x1b);
+                        return new Rectangle(239, 31, 19, 27);
 
                     case 'v':
-                        return new Rectangle(0x110, 0x1f, 0x13, 0x1b);
+                        return new Rectangle(272, 31, 19, 27);
 
                     case 'w':
-                        return new Rectangle(0x131, 0x1f, 0x13, 0x1b);
+                        return new Rectangle(305, 31, 19, 27);
 
                     case 'x':
-                        return new Rectangle(0x152, 0x1f, 0x13, 0x1b);
+                        return new Rectangle(338, 31, 19, 27);
 
                     case 'y':
-                        return new Rectangle(0x173, 0x1f, 0x13, 0x1b);
+                        return new Rectangle(371, 31, 19, 27);
 
                     case 'z':
-                        return new Rectangle(0x194, 0x1f, 0x13, 0x1b);
+                        return new Rectangle(404, 31, 19, 27);
 
                     case '{':
-                        return new Rectangle(8, 0xba, 0x13, 0x1b);
+                        return new Rectangle(8, 186, 19, 27);
 
                     case '|':
-                        return new Rectangle(0x4a, 0xba, 0x13, 0x1b);
+                        return new Rectangle(74, 186, 19, 27);
 
                     case '}':
-                        return new Rectangle(0x29, 0xba, 0x13, 0x1b);
+                        return new Rectangle(41, 186, 19, 27);
 
                     case '~':
-                        return new Rectangle(0x6b, 0xba, 0x13, 0x1b);
+                        return new Rectangle(107, 186, 19, 27);
 
                     case '!':
-                        return new Rectangle(140, 0xba, 0x13, 0x1b);
+                        return new Rectangle(140, 186, 19, 27);
 
                     case '\'':
-                        return new Rectangle(0x29, 0x9b, 0x13, 0x1b);
+                        return new Rectangle(41, 155, 19, 27);
 
                     case '"':
-                        return new Rectangle(0x194, 0x9b, 0x13, 0x1b);
+                        return new Rectangle(404, 155, 19, 27);
 
                     case '#':
-                        return new Rectangle(0xce, 0xba, 0x13, 0x1b);
+                        return new Rectangle(206, 186, 19, 27);
 
                     case '$':
-                        return new Rectangle(0xef, 0xba, 0x13, 0x1b);
+                        return new Rectangle(239, 186, 19, 27);
 
                     case '%':
-                        return new Rectangle(0x110, 0xba, 0x13, 0x1b);
+                        return new Rectangle(272, 186, 19, 27);
 
                     case '&':
-                        return new Rectangle(0x152, 0xba, 0x13, 0x1b);
+                        return new Rectangle(338, 186, 19, 27);
 
                     case '(':
-                        return new Rectangle(0x194, 0xba, 0x13, 0x1b);
+                        return new Rectangle(404, 186, 19, 27);
 
                     case ')':
-                        return new Rectangle(8, 0xd9, 0x13, 0x1b);
+                        return new Rectangle(8, 217, 19, 27);
 
                     case '*':
-                        return new Rectangle(0x173, 0xba, 0x13, 0x1b);
+                        return new Rectangle(371, 186, 19, 27);
 
                     // A newline keeps a full line height but has no width. MeasureText relies on
                     // this height to step down a line.
                     case '\n':
-                        return new Rectangle(0, 0, 0, 0x1b);
+                        return new Rectangle(0, 0, 0, 27);
                 }
             }
             // The fallback for unmapped characters is zero-sized, so they take up no space when
@@ -532,7 +532,7 @@ namespace Fonts
         /// </summary>
         public Vector2 MeasureText(string text, Vector2 scale, FontStyle style, int[] XOffsets)
         {
-            Vector2 vector = new Vector2();
+            Vector2 size = new Vector2();
             try
             {
                 bool newLine = false;
@@ -547,41 +547,41 @@ namespace Fonts
                             newLine = true;
                             break;
                     }
-                    vector.X += (int) (rectangle.Width * scale.X);
+                    size.X += (int) (rectangle.Width * scale.X);
                     if (XOffsets.Length > index)
                     {
-                        vector.X += XOffsets[index];
+                        size.X += XOffsets[index];
                     }
                     // This counts the first line's height exactly once, using the height of the
                     // first character. An unmapped first character gives 0, so the next character
                     // tries again.
-                    if (vector.Y == 0f)
+                    if (size.Y == 0f)
                     {
-                        vector.Y += (int) (rectangle.Height * scale.Y);
+                        size.Y += (int) (rectangle.Height * scale.Y);
                     }
                     if (newLine)
                     {
                         // The line width is recorded before X resets. The last line is then
                         // compared after the loop.
-                        if (vector.X > maxWidth)
+                        if (size.X > maxWidth)
                         {
-                            maxWidth = vector.X;
+                            maxWidth = size.X;
                         }
-                        vector.Y += (int) (rectangle.Height * scale.Y);
-                        vector.X = 0f;
+                        size.Y += (int) (rectangle.Height * scale.Y);
+                        size.X = 0f;
                         newLine = false;
                     }
                     index++;
                 }
-                if (maxWidth > vector.X)
+                if (maxWidth > size.X)
                 {
-                    vector.X = maxWidth;
+                    size.X = maxWidth;
                 }
             }
             catch
             {
             }
-            return vector;
+            return size;
         }
 
         public Color DefaultColor
@@ -653,11 +653,11 @@ namespace Fonts
                 }
                 for (int i = 0; i < characters.Length; i++)
                 {
-                    this.m_spriteBatch.Draw(this.Texture, characters[i].position, new Rectangle?(characters[i].sourceRect), characters[i].color, characters[i].rotation, characters[i].origin, characters[i].scale, characters[i].effects, characters[i].layerDepth);
+                    this.m_spriteBatch.Draw(this.Texture, characters[i].position, characters[i].sourceRect, characters[i].color, characters[i].rotation, characters[i].origin, characters[i].scale, characters[i].effects, characters[i].layerDepth);
                 }
                 foreach (BackgroundsToRender render in this.m_backgroundImages)
                 {
-                    this.m_spriteBatch.Draw(render.texture, render.position, new Rectangle?(new Rectangle(0, 0, render.texture.Width, render.texture.Height)), render.color, render.rotation, Vector2.One, SpriteEffects.None, render.layerDepth);
+                    this.m_spriteBatch.Draw(render.texture, render.position, new Rectangle(0, 0, render.texture.Width, render.texture.Height), render.color, render.rotation, Vector2.One, SpriteEffects.None, render.layerDepth);
                 }
                 this.m_backgroundImages.Clear();
             }
