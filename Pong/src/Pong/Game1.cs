@@ -34,7 +34,6 @@ namespace Pong
         private const string mMusic_MenuSong1 = "Menu Song 1";
         private const string mMusic_LobbySong = "Lobby Drums";
         
-        // BEGIN GAME SETUP REGION
         public static Variables mVariables;
         public static NetworkHelper mNetworkHelper = new NetworkHelper();
         /// <summary>
@@ -62,7 +61,7 @@ namespace Pong
                 Shared.Bounds_Set(FixedDrawingWidth, FixedDrawingHeight);
                 Shared.mCollisionManager = new CollisionManager();
 
-                #region Memory Optimizations
+                #region Camera and Projection
                 float fieldOfView = (float)Math.PI / 4;// 45 degree field of view
                 // The perspective aspect ratio is fixed at 800/600, not taken from the 1024x768
                 // drawing size.
@@ -81,7 +80,7 @@ namespace Pong
                 // The orthographic projection uses the screen bounds set by Bounds_Set above, so
                 // Bounds_Set must run first.
                 Shared.MatProj_Orthographic = Matrix.CreateOrthographic(Shared.mBounds2D_Screen.Width, Shared.mBounds2D_Screen.Height, nearPlane, farPlane);
-                #endregion Memory Optimizations
+                #endregion Camera and Projection
 
                 // Variables takes the game instance, so this must come before anything that reads
                 // mVariables.
@@ -626,13 +625,13 @@ namespace Pong
                                     // ShowSignIn(4, ...) allows up to four panes. Only
                                     // Live-enabled profiles are offered when the Xbox Live menu
                                     // item is selected.
-                                    Guide.ShowSignIn(4, Menus.mMainMenu_SelectedItem == Enums.MainMenu.XboxLive ? true : false);
+                                    Guide.ShowSignIn(4, Menus.mMainMenu_SelectedItem == Enums.MainMenu.XboxLive);
                                 }
                             }
                         }
                         if (mVariables.mGameState == Enums.GameState.SidesMenu && !Guide.IsVisible && pair.Value.IsButtonPressed(Buttons.X))
                         {
-                            Guide.ShowSignIn(4, Menus.mMainMenu_SelectedItem == Enums.MainMenu.XboxLive ? true : false);
+                            Guide.ShowSignIn(4, Menus.mMainMenu_SelectedItem == Enums.MainMenu.XboxLive);
                         }
                     }
                 }
@@ -1096,10 +1095,10 @@ namespace Pong
                 // Enums.SearchProperties, so these indexes must match that enum.
                 properties[0] = (int)Enums.SearchProperties.LocalMultiPlayer;
                 properties[1] = 0;
-                properties[2] = (int)Menus.mDifficulty_SelectedItem;
+                properties[(int)Enums.SearchProperties.Difficulty] = (int)Menus.mDifficulty_SelectedItem;
                 // The side comes from the first playing local profile; with none playing, indexing
                 // [0] throws and the catch clears the overlays.
-                properties[3] = (short)(ListLocalPlayersPlaying(true)[0].Tag as LocalPlayer).m_side;
+                properties[(int)Enums.SearchProperties.HostSide] = (short)(ListLocalPlayersPlaying(true)[0].Tag as LocalPlayer).m_side;
 
                 // maxGamers 2, private slots 0. Host migration and join in progress are on.
                 mNetworkHelper.NetworkSession = NetworkSession.Create(NetworkSessionType.Local, GetLocalPlayersPlaying(), 2, 0, properties);
@@ -1138,8 +1137,8 @@ namespace Pong
 
                 properties[0] = (int)Enums.SearchProperties.LocalMultiPlayer;
                 properties[1] = 0;
-                properties[2] = (int)Menus.mDifficulty_SelectedItem;
-                properties[3] = (short)(ListLocalPlayersPlaying(true)[0].Tag as LocalPlayer).m_side;
+                properties[(int)Enums.SearchProperties.Difficulty] = (int)Menus.mDifficulty_SelectedItem;
+                properties[(int)Enums.SearchProperties.HostSide] = (short)(ListLocalPlayersPlaying(true)[0].Tag as LocalPlayer).m_side;
 
                 if (Menus.mMainMenu_SelectedItem == Enums.MainMenu.SystemLink)
                 {
@@ -1500,7 +1499,7 @@ namespace Pong
                 {
                     // Rewrites slot 3, the host side, to the remaining local gamer's side, so
                     // gamers who join later are placed against them.
-                    mNetworkHelper.NetworkSession.SessionProperties[3] = (int)(short)(mNetworkHelper.NetworkSession.LocalGamers[0].Tag as NetworkPlayer).m_side;
+                    mNetworkHelper.NetworkSession.SessionProperties[(int)Enums.SearchProperties.HostSide] = (short)(mNetworkHelper.NetworkSession.LocalGamers[0].Tag as NetworkPlayer).m_side;
 
                     // A countdown is queued only when no ball is in play, none is already queued,
                     // and no explosions are still showing, so a round in progress is not
@@ -1555,7 +1554,7 @@ namespace Pong
                 mVariables.mGame.InitializeMatch(true);
                 Menus.mCheckTutorialTask = false;
 
-                if ((mNetworkHelper.NetworkSession.LocalGamers[0] as LocalNetworkGamer).IsReady)
+                if (mNetworkHelper.NetworkSession.LocalGamers[0].IsReady)
                 {
                     mVariables.mGame.Round_QueueCountdown();
 

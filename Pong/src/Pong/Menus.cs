@@ -764,11 +764,11 @@ namespace Pong
                         _origPos.X += _width * _xFactor;
                         // Session property 3 holds the host's side, where 1 means Blue. Property 2
                         // holds the difficulty as an Enums.Difficulty value.
-                        _text = (int)Game1.mNetworkHelper.AvailableSessions[i].SessionProperties[3].Value == 1 ? "Blue" : "Red";
+                        _text = Game1.mNetworkHelper.AvailableSessions[i].SessionProperties[(int)Enums.SearchProperties.HostSide].Value == (int)Enums.ScreenSide.Left ? "Blue" : "Red";
                         Shared.mSpriteBatch.DrawString(Game1.mVariables.spriteFont_Arial, _text, new Vector2(_origPos.X, _origPos.Y), _color, 0f, Vector2.Zero, _scale, SpriteEffects.None, 0f);
 
                         _origPos.X += _width * _xFactor;
-                        _text = ((Enums.Difficulty)Game1.mNetworkHelper.AvailableSessions[i].SessionProperties[2].Value).ToString();
+                        _text = ((Enums.Difficulty)Game1.mNetworkHelper.AvailableSessions[i].SessionProperties[(int)Enums.SearchProperties.Difficulty].Value).ToString();
                         Shared.mSpriteBatch.DrawString(Game1.mVariables.spriteFont_Arial, _text, new Vector2(_origPos.X, _origPos.Y), _color, 0f, Vector2.Zero, _scale, SpriteEffects.None, 0f);
                     }
                 }
@@ -913,11 +913,11 @@ namespace Pong
                         Shared.mSpriteBatch.DrawString(Game1.mVariables.spriteFont_Arial, _text, new Vector2(_origPos.X, _origPos.Y), _color, 0f, Vector2.Zero, _scale, SpriteEffects.None, 0f);
 
                         _origPos.X += _width * _xFactor;
-                        _text = (int)Game1.mNetworkHelper.AvailableSessions[i].SessionProperties[3].Value == 1 ? "Blue" : "Red";
+                        _text = Game1.mNetworkHelper.AvailableSessions[i].SessionProperties[(int)Enums.SearchProperties.HostSide].Value == (int)Enums.ScreenSide.Left ? "Blue" : "Red";
                         Shared.mSpriteBatch.DrawString(Game1.mVariables.spriteFont_Arial, _text, new Vector2(_origPos.X, _origPos.Y), _color, 0f, Vector2.Zero, _scale, SpriteEffects.None, 0f);
 
                         _origPos.X += _width * _xFactor;
-                        _text = ((Enums.Difficulty)Game1.mNetworkHelper.AvailableSessions[i].SessionProperties[2].Value).ToString();
+                        _text = ((Enums.Difficulty)Game1.mNetworkHelper.AvailableSessions[i].SessionProperties[(int)Enums.SearchProperties.Difficulty].Value).ToString();
                         Shared.mSpriteBatch.DrawString(Game1.mVariables.spriteFont_Arial, _text, new Vector2(_origPos.X, _origPos.Y), _color, 0f, Vector2.Zero, _scale, SpriteEffects.None, 0f);
 
                         _origPos.X += _width * _xFactor;
@@ -1050,10 +1050,10 @@ namespace Pong
                 _pos = new Vector2(Shared.mBounds2D_SafeArea.Left + 115, Shared.mBounds2D_Screen.Center.Y + 20);
                 Shared.mSpriteBatch.Draw(Textures.mPongImages, new Rectangle(0, (int)_pos.Y, Shared.mBounds2D_Screen.Width, 230), ImageRectangles.PongImages.whiteBar, new Color(0, 0, 0, 150));
 
-                int _width = 270;
-                int _centerY = Shared.mBounds2D_Screen.Center.Y - 70;
+                int _windowHeight = 270;
+                int _windowTop = Shared.mBounds2D_Screen.Center.Y - 70;
 
-                _pos = new Vector2(Shared.mBounds2D_SafeArea.Center.X, _centerY + _width - mCreditsYPosition_Offset);
+                _pos = new Vector2(Shared.mBounds2D_SafeArea.Center.X, _windowTop + _windowHeight - mCreditsYPosition_Offset);
                 Game1.mVariables.mFont_Felix_Titling_48.DrawText("Developed By", _pos, Fonts.Felix_Titling_48.FontStyle.Regular, Color.White, FontShared.Align.Center, new Vector2(0.75f));
                 _pos.Y += 60;
                 Game1.mVariables.mFont_Felix_Titling_48.DrawText("Jordan Example", _pos, Fonts.Felix_Titling_48.FontStyle.Regular, Color.White, FontShared.Align.Center, new Vector2(0.45f));
@@ -1075,11 +1075,11 @@ namespace Pong
 
                 Shared.mSpriteBatch.Draw(Textures.mPongImages, new Vector2((_pos.X - ImageRectangles.PongImages.xboxboxart.Width * 0.58f * 0.5f), _pos.Y), ImageRectangles.PongImages.xboxboxart, Color.White, 0f, Vector2.Zero, new Vector2(0.58f, 0.58f), SpriteEffects.None, 0f);
 
-                _pos = new Vector2(Shared.mBounds2D_SafeArea.Left + 115, _centerY);
+                _pos = new Vector2(Shared.mBounds2D_SafeArea.Left + 115, _windowTop);
                 // Opaque bars above and below a 270-unit window hide the credits that scroll
                 // outside it. The title is drawn afterwards so it sits on top of the mask.
                 Shared.mSpriteBatch.Draw(Textures.mPongImages, new Rectangle(0, 0, Shared.mBounds2D_Screen.Width, (int)_pos.Y), ImageRectangles.PongImages.whiteBar, new Color(0, 0, 0, 255));
-                Shared.mSpriteBatch.Draw(Textures.mPongImages, new Rectangle(0, (int)_pos.Y + _width, Shared.mBounds2D_Screen.Width, Shared.mBounds2D_Screen.Height), ImageRectangles.PongImages.whiteBar, new Color(0, 0, 0, 255));
+                Shared.mSpriteBatch.Draw(Textures.mPongImages, new Rectangle(0, (int)_pos.Y + _windowHeight, Shared.mBounds2D_Screen.Width, Shared.mBounds2D_Screen.Height), ImageRectangles.PongImages.whiteBar, new Color(0, 0, 0, 255));
 
                 Shared.mSpriteBatch.End();
 
@@ -1232,7 +1232,7 @@ namespace Pong
                         break;
                 }
 
-                Game1.mVariables.mFont_Felix_Titling_48.DrawText(_text, new Vector2((float)Shared.mBounds2D_Screen.Center.X, (float)(Shared.mBounds2D_SafeArea.Top + 50)), Fonts.Felix_Titling_48.FontStyle.Regular, Color.White, FontShared.Align.Center);
+                Game1.mVariables.mFont_Felix_Titling_48.DrawText(_text, new Vector2(Shared.mBounds2D_Screen.Center.X, Shared.mBounds2D_SafeArea.Top + 50), Fonts.Felix_Titling_48.FontStyle.Regular, Color.White, FontShared.Align.Center);
                                 
                 Point _playerPicture_dims = new Point(220, 72);
                 Point _picture_dims = new Point(55, 55);
@@ -1984,7 +1984,7 @@ namespace Pong
                     case Enums.TutorialStep.PaddleMovement_Deflect:
                         // Only the first local gamer's side decides the serve direction, so the
                         // tutorial assumes a single local player in the session.
-                        if (((Game1.mNetworkHelper.NetworkSession.LocalGamers[0] as NetworkGamer).Tag as NetworkPlayer).m_side == Enums.ScreenSide.Left)
+                        if ((Game1.mNetworkHelper.NetworkSession.LocalGamers[0].Tag as NetworkPlayer).m_side == Enums.ScreenSide.Left)
                         {
                             // The ball is sent toward the player's own paddle: left players get a
                             // negative X velocity, right players a positive one, so the Deflect
@@ -2337,7 +2337,7 @@ namespace Pong
                             {
                                 Game1.mNetworkHelper.ServerMessages.Add(NetworkMessage.MessageType.SendDifficultyToClient, SendDataOptions.Reliable);
                             }
-                            Game1.mNetworkHelper.NetworkSession.SessionProperties[2] = (int)mDifficulty_SelectedItem;
+                            Game1.mNetworkHelper.NetworkSession.SessionProperties[(int)Enums.SearchProperties.Difficulty] = (int)mDifficulty_SelectedItem;
                             // Both paddles reload their stats so the new difficulty takes effect
                             // at once.
                             Game1.mVariables.Paddle_Left.PlayerStats_Load();
